@@ -1,0 +1,8 @@
+using Belviro.Core;
+using UnityEngine;
+
+namespace Belviro{
+  public class NGUICameraResolution : MonoBehaviour {
+		public bool ScaleSwitch = true;
+  }
+}

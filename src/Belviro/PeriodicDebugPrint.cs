@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Belviro
+{
+	public class PeriodicDebugPrint
+	{
+		public PeriodicDebugPrint()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Belviro.Social.Facebook.FacebookSDKData
+{
+    [System.Serializable]
+    public class PicuteUploadedResponse
+    {
+        public string id;
+    }
+}

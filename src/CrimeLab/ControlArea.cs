@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CrimeLab
+{
+	public class ControlArea : MonoBehaviour {
+	
+		public bool InControl{get; set;}
+		
+	}
+}

@@ -1,0 +1,9 @@
+using Belviro;
+using UnityEngine;
+
+namespace CrimeLab
+{
+	public class DragTransformInteraction : Interaction
+	{
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace CrimeLab
+{
+	public class GainedKnowledgeInteraction : Interaction
+	{
+		public List<InventoryItem> m_itemsInOrder;
+		private int m_currentItem;
+
+		public void Start()
+		{
+			GameSpecificGlobals.GameGlobals.m_inventoryManager.ItemAddedEvent += (item) =>
+			{
+				if (m_currentItem >= m_itemsInOrder.Count)
+					return;
+
+				if (item == m_itemsInOrder[m_currentItem])
+				{
+					m_currentItem++;
+					if (m_currentItem == m_itemsInOrder.Count)
+					{
+						Fire();
+					}
+				}
+			};
+		}
+
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CrimeLab
+{
+    public class GlareEmissionZone : MonoBehaviour
+    {
+        public float Intensity = 1.618f;
+    }
+}

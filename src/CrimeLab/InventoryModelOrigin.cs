@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace CrimeLab {
+    public class InventoryModelOrigin : MonoBehaviour {
+        public Transform m_origin;
+    }
+}

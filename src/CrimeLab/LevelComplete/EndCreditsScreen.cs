@@ -1,0 +1,20 @@
+using UnityEngine;
+using Belviro;
+using Belviro.Core;
+using Belviro.Audio;
+using Belviro.Assets;
+using Belviro.Localisation;
+using CrimeLab.Frontend;
+
+namespace CrimeLab.LevelComplete {
+	public class EndCreditsScreen : MonoBehaviour {
+		[SerializeField]
+		Credits m_credits;
+
+		void Start() {
+			m_credits.GetComponent<BackButton>().Clicked += () => {
+				GameAreaManager.Exit(null);
+			};
+		}
+	}
+}

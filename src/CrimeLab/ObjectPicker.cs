@@ -1,0 +1,26 @@
+using UnityEngine;
+using Belviro.Core;
+
+namespace CrimeLab
+{
+	public class ObjectPicker : SingletonBehaviour
+	{
+		void Start()
+		{
+			
+		}
+		
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+		}
+		
+		void OnPinch(PinchGesture gesture)
+		{
+		}
+
+		void OnTap(TapGesture gesture)
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace CrimeLab
+{
+    public class PostProcessCompositor : PostProcessStage
+    {
+        void OnPreRender()
+        {
+            Source = (RenderTexture)PostProcessor.Material.GetTexture("_InputTex");
+
+            PostProcessor.OnStageUpdated(this);
+        }
+    }
+}

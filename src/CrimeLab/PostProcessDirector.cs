@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CrimeLab
+{
+    public abstract class PostProcessDirector : MonoBehaviour
+    {
+        public abstract void OnProcess(PostProcessManager manager);
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace CrimeLab
+{
+	public class ProxyInteraction : Interaction
+	{
+		[SerializeField]
+		private Interaction m_remoteInteraction;
+		
+		private void Start()
+		{
+			if (m_remoteInteraction != null)
+				m_remoteInteraction.Interacted += delegate {
+					Fire();
+				};
+		}
+	}
+}

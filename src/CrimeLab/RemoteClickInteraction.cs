@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace CrimeLab
+{
+	public class RemoteClickInteraction : ClickInteractionBase
+	{
+		[SerializeField]
+		private Collider m_target;
+		
+		private void Start()
+		{
+			SetupCollider(m_target);
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Belviro.SceneCapture;
+using System.Collections;
+using Fabric;
+
+namespace CrimeLab
+{
+    public class SaveCaptureReaction : Reaction
+    {
+
+        protected override IEnumerator _React()
+        {
+            SceneCapture.SaveScene();
+            yield break;
+        }
+    }
+}

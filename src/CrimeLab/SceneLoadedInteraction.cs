@@ -1,0 +1,15 @@
+using UnityEngine;
+using Belviro;
+
+namespace CrimeLab
+{
+	public class SceneLoadedInteraction : Interaction
+	{
+		public void Start()
+		{
+			Belviro.SceneCapture.SceneCapture.SceneLoaded += delegate {
+				Fire();
+			};
+		}
+	}
+}

@@ -1,0 +1,132 @@
+using Belviro.Core;
+using Belviro.SceneCapture;
+using System;
+using UnityEngine;
+
+namespace CrimeLab.Tutorial
+{
+  public class InteractiveTutorialFragment : MonoBehaviour, IObjectCapture
+  {
+    [SerializeField]
+    protected RuntimeIdentity m_affectedObject;
+    protected GameObject m_resolvedGameObject;
+    public Action Completed;
+    [SerializeField]
+    private RuntimeIdentity m_overrideDisplayReaction;
+    [SerializeField]
+    private Reaction.Moment m_displayMoment;
+    [SerializeField]
+    private RuntimeIdentity m_overrideDismissReaction;
+    [SerializeField]
+    private Reaction.Moment m_dismissMoment;
+    private Reaction m_startReaction;
+    private bool m_alreadyExecuted;
+    protected bool m_completed;
+    [SerializeField]
+    private bool InitOnStart;
+
+    public bool HasDisplayOverride
+    {
+      get
+      {
+        return (UnityEngine.Object) this.m_overrideDisplayReaction != (UnityEngine.Object) null;
+      }
+    }
+
+    public bool HasDismissOverride
+    {
+      get
+      {
+        return (UnityEngine.Object) this.m_overrideDismissReaction != (UnityEngine.Object) null;
+      }
+    }
+
+    private void Start()
+    {
+      SceneCapture.SceneLoaded += new Action(this.AfterLoad);
+    }
+
+    private void AfterLoad()
+    {
+      if (!this.InitOnStart || this.m_completed)
+        return;
+      this.Setup();
+    }
+
+    public void Setup()
+    {
+      if (this.m_alreadyExecuted || this.m_completed)
+        return;
+      if ((UnityEngine.Object) this.m_affectedObject != (UnityEngine.Object) null)
+      {
+        this.m_affectedObject.WhenResolved((Action<GameObject>) (go =>
+        {
+          this.m_resolvedGameObject = go;
+          RuntimeIdentity.WhenResolved(this.m_overrideDismissReaction, (Action<GameObject>) (react =>
+          {
+            Reaction component = react.GetComponent<Reaction>();
+            component.AttachListener(this.m_dismissMoment, new Action(this.Complete));
+          }));
+          if ((UnityEngine.Object) this.m_overrideDisplayReaction != (UnityEngine.Object) null)
+            RuntimeIdentity.WhenResolved(this.m_overrideDisplayReaction, (Action<GameObject>) (react =>
+            {
+              Reaction component = react.GetComponent<Reaction>();
+              component.AttachListener(this.m_displayMoment, new Action(this.Execute));
+            }));
+          else
+            this.Execute();
+        }));
+      }
+      else
+      {
+        RuntimeIdentity.WhenResolved(this.m_overrideDismissReaction, (Action<GameObject>) (react =>
+        {
+          Reaction component = react.GetComponent<Reaction>();
+          component.AttachListener(this.m_dismissMoment, new Action(this.Complete));
+        }));
+        if ((UnityEngine.Object) this.m_overrideDisplayReaction != (UnityEngine.Object) null)
+          RuntimeIdentity.WhenResolved(this.m_overrideDisplayReaction, (Action<GameObject>) (react =>
+          {
+            Reaction component = react.GetComponent<Reaction>();
+            component.AttachListener(this.m_displayMoment, new Action(this.Execute));
+          }));
+        else
+          this.Execute();
+      }
+    }
+
+    private void Execute()
+    {
+      this.Init();
+      this.m_alreadyExecuted = true;
+    }
+
+    protected virtual bool Init()
+    {
+      if (this.m_alreadyExecuted)
+        return false;
+      return true;
+    }
+
+    public virtual void Complete()
+    {
+      this.m_completed = true;
+      if (this.Completed == null)
+        return;
+      this.Completed();
+    }
+
+    public void OnCaptureLoad(CaptureReader loader, int version)
+    {
+      if (version != 1)
+        return;
+      this.m_completed = loader.LoadNative<bool>("HasExecuted");
+    }
+
+    public int OnCaptureSave(CaptureWriter saver)
+    {
+      saver.SaveNative<bool>("HasExecuted", this.m_completed);
+      return 1;
+    }
+  }
+}

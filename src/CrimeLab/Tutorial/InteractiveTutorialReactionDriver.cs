@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+
+namespace CrimeLab.Tutorial
+{
+  public class InteractiveTutorialReactionDriver : MonoBehaviour
+  {
+    [SerializeField]
+    private InteractiveTutorial m_tutorial;
+    [SerializeField]
+    private Reaction m_completed;
+
+    private void Start()
+    {
+      this.m_tutorial.AllFragmentsComplete += new Action(this.Complete);
+    }
+
+    private void Complete()
+    {
+      ReactionDriver.Fire(this.m_completed, (MonoBehaviour) this);
+      this.m_tutorial.AllFragmentsComplete -= new Action(this.Complete);
+    }
+  }
+}

@@ -1,0 +1,21 @@
+using Belviro.Core;
+using System;
+using UnityEngine;
+
+namespace CrimeLab.Tutorial
+{
+  public class MoveForwardTutorialFragment : InteractiveTutorialFragment
+  {
+    [SerializeField]
+    private RuntimeIdentity m_cameraPoint;
+    private CameraPointBehaviour m_cameraPointBeh;
+
+    protected override bool Init()
+    {
+      if (!base.Init())
+        return false;
+      this.m_cameraPoint.WhenResolved((Action<GameObject>) (go => this.m_cameraPointBeh = go.GetComponent<CameraPointBehaviour>()));
+      return true;
+    }
+  }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Belviro;
+
+public class FireballGenerator : MonoBehaviour
+{
+	public MeshFilter filters;
+}

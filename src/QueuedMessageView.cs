@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class QueuedMessageView : MonoBehaviour {
+
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
