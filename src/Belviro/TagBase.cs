@@ -1,4 +1,3 @@
-using Belviro.Video;
 using UnityEngine;
 
 namespace Belviro

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Belviro.SceneCapture;
 using System.Collections;
-using Fabric;
 
 namespace CrimeLab
 {

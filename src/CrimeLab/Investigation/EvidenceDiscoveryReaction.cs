@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using Belviro;
 using Belviro.Core;
-using Belviro.Localisation;
 using CrimeLab;
 
 namespace CrimeLab.Investigation

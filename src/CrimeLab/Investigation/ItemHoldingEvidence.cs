@@ -1,7 +1,6 @@
 using Belviro;
 using Belviro.Core;
 using Belviro.SceneCapture;
-using Belviro.Score;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CrimeLab.Investigation.Events;
 using Belviro;
 
 namespace CrimeLab.Investigation.ClueMatcher 

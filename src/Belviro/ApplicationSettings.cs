@@ -1,0 +1,12 @@
+namespace Belviro
+{
+	/// <summary>
+	/// The build's settings, shipped beside the game in ApplicationSettings.json.
+	/// </summary>
+	public class ApplicationSettings
+	{
+		public string bundleVersion;
+		public ProfileFriendlyName friendlyProfileName;
+		public float splashMinimumWaitTimeInSeconds;
+	}
+}

@@ -1,0 +1,144 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Belviro.Core;
+using CrimeLab;
+using UnityEngine;
+
+namespace Belviro.SceneCapture
+{
+	/// <summary>
+	/// One object's saved state: the version its OnCaptureSave returned and its keyed values.
+	/// </summary>
+	public class ObjectCapture
+	{
+		public int Version;
+		public Dictionary<string, string> Values = new Dictionary<string, string>();
+	}
+
+	/// <summary>
+	/// Saves every IObjectCapture of the running scene to the current save slot, and restores them after the scene loads.
+	/// </summary>
+	public static class SceneCapture
+	{
+		private static int s_delays;
+		private static bool s_savePending;
+
+		/// <summary>
+		/// Raised once a loaded scene has started and its saved state, if any, is restored.
+		/// </summary>
+		public static event Action SceneLoaded;
+
+		private static GameDataStore CurrentSlot
+		{
+			get
+			{
+				var manager = SingletonManager.Get<GameDataStoreManager>();
+				return manager != null ? manager.CurrentSlot : null;
+			}
+		}
+
+		public static void SaveScene()
+		{
+			if (s_delays > 0)
+			{
+				s_savePending = true;
+				return;
+			}
+
+			var slot = CurrentSlot;
+			if (slot == null)
+			{
+				Logging.LogWarning("SceneCapture: no save slot, " + Application.loadedLevelName + " is not saved");
+				return;
+			}
+
+			var scene = new Dictionary<string, ObjectCapture>();
+			foreach (var pair in Captures())
+			{
+				var capture = new ObjectCapture();
+				capture.Version = pair.Value.OnCaptureSave(new CaptureWriter(capture.Values));
+				scene[pair.Key] = capture;
+			}
+			slot.Data.m_sceneCaptures[Application.loadedLevelName] = scene;
+			slot.Save();
+		}
+
+		/// <summary>
+		/// Holds saving off until the result is disposed; a save asked for meanwhile happens then. Disposing twice is harmless.
+		/// </summary>
+		public static IDisposable Delay()
+		{
+			return DelaySaving().MakeDisposable();
+		}
+
+		private static IEnumerator<bool> DelaySaving()
+		{
+			s_delays++;
+			try
+			{
+				yield return true;
+			}
+			finally
+			{
+				if (--s_delays == 0 && s_savePending)
+				{
+					s_savePending = false;
+					SaveScene();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Run when a scene has loaded: after its Start calls, restores the saved state and raises SceneLoaded.
+		/// </summary>
+		internal static IEnumerator RestoreScene()
+		{
+			yield return null;
+
+			var slot = CurrentSlot;
+			Dictionary<string, ObjectCapture> scene;
+			if (slot != null && slot.Data.m_sceneCaptures.TryGetValue(Application.loadedLevelName, out scene))
+			{
+				foreach (var pair in Captures())
+				{
+					ObjectCapture capture;
+					if (scene.TryGetValue(pair.Key, out capture))
+					{
+						pair.Value.OnCaptureLoad(new CaptureReader(capture.Values), capture.Version);
+					}
+				}
+			}
+
+			if (SceneLoaded != null)
+			{
+				SceneLoaded();
+			}
+		}
+
+		/// <summary>
+		/// Every IObjectCapture in the scene, active or not, under a key that is stable from one load to the next.
+		/// </summary>
+		private static IEnumerable<KeyValuePair<string, IObjectCapture>> Captures()
+		{
+			var counts = new Dictionary<string, int>();
+			foreach (MonoBehaviour behaviour in Resources.FindObjectsOfTypeAll(typeof(MonoBehaviour)))
+			{
+				var capture = behaviour as IObjectCapture;
+				if (capture != null)
+				{
+					string key = PathOf(behaviour.transform) + ":" + behaviour.GetType().Name;
+					int count;
+					counts.TryGetValue(key, out count);
+					counts[key] = count + 1;
+					yield return new KeyValuePair<string, IObjectCapture>(count == 0 ? key : key + "#" + count, capture);
+				}
+			}
+		}
+
+		private static string PathOf(Transform transform)
+		{
+			return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
+		}
+	}
+}

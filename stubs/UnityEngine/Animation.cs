@@ -1,0 +1,343 @@
+// Part of the .NET stand-in for Unity's UnityEngine: legacy Animation timing (states advance with game time; no poses are applied).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Clamp = 1,
+        Loop = 2,
+        PingPong = 4,
+        ClampForever = 8,
+    }
+
+    public abstract class TrackedReference
+    {
+    }
+
+    public sealed class AnimationClip : Object
+    {
+        private float m_frameRate = 60f;
+
+        // Host data: Unity reads the length from the clip asset; the scene builder sets it here.
+        public float length { get; set; }
+
+        public WrapMode wrapMode { get; set; }
+
+        public float frameRate
+        {
+            get { return m_frameRate; }
+            set { m_frameRate = value; }
+        }
+    }
+
+    public sealed class AnimationState : TrackedReference
+    {
+        private readonly string m_name;
+        private readonly AnimationClip m_clip;
+        private float m_speed = 1f;
+
+        internal AnimationState(string name, AnimationClip clip, WrapMode wrapMode)
+        {
+            m_name = name;
+            m_clip = clip;
+            this.wrapMode = wrapMode;
+        }
+
+        public string name
+        {
+            get { return m_name; }
+        }
+
+        public AnimationClip clip
+        {
+            get { return m_clip; }
+        }
+
+        public float time { get; set; }
+
+        public float length
+        {
+            get { return m_clip != null ? m_clip.length : 0f; }
+        }
+
+        public float normalizedTime
+        {
+            get
+            {
+                float len = length;
+                return len > 0f ? time / len : 0f;
+            }
+            set { time = value * length; }
+        }
+
+        public float speed
+        {
+            get { return m_speed; }
+            set { m_speed = value; }
+        }
+
+        public int layer { get; set; }
+
+        public bool enabled { get; set; }
+
+        public float weight { get; set; }
+
+        // Default defers to the clip's wrap mode, and Default there means Once.
+        public WrapMode wrapMode { get; set; }
+
+        internal WrapMode EffectiveWrapMode
+        {
+            get
+            {
+                if (wrapMode != WrapMode.Default)
+                {
+                    return wrapMode;
+                }
+                if (m_clip != null && m_clip.wrapMode != WrapMode.Default)
+                {
+                    return m_clip.wrapMode;
+                }
+                return WrapMode.Once;
+            }
+        }
+
+        internal void StopAndRewind()
+        {
+            enabled = false;
+            weight = 0f;
+            time = 0f;
+        }
+
+        internal void Advance(float deltaTime)
+        {
+            if (!enabled || m_speed == 0f)
+            {
+                return;
+            }
+            time += deltaTime * m_speed;
+            float len = length;
+            switch (EffectiveWrapMode)
+            {
+                case WrapMode.Loop:
+                case WrapMode.PingPong:
+                    break;
+                case WrapMode.ClampForever:
+                    if (time > len)
+                    {
+                        time = len;
+                    }
+                    else if (time < 0f)
+                    {
+                        time = 0f;
+                    }
+                    break;
+                default:
+                    bool ended = time > len || time < 0f
+                        || (m_speed > 0f && time >= len)
+                        || (m_speed < 0f && time <= 0f);
+                    if (ended)
+                    {
+                        StopAndRewind();
+                    }
+                    break;
+            }
+        }
+    }
+
+    public sealed class Animation : Behaviour, IEnumerable
+    {
+        private readonly List<AnimationState> m_states = new List<AnimationState>();
+        private bool m_playAutomatically = true;
+        private WrapMode m_wrapMode = WrapMode.Default;
+
+        // The default clip, played by Play() and on Start when playAutomatically is set.
+        public AnimationClip clip { get; set; }
+
+        public bool playAutomatically
+        {
+            get { return m_playAutomatically; }
+            set { m_playAutomatically = value; }
+        }
+
+        // Setting it sets the wrap mode of every state, as in Unity.
+        public WrapMode wrapMode
+        {
+            get { return m_wrapMode; }
+            set
+            {
+                m_wrapMode = value;
+                foreach (AnimationState state in m_states)
+                {
+                    state.wrapMode = value;
+                }
+            }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                foreach (AnimationState state in m_states)
+                {
+                    if (state.enabled)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        public AnimationState this[string name]
+        {
+            get { return FindState(name); }
+        }
+
+        // How the host hands over the serialized clip list.
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            if (clip == null || newName == null)
+            {
+                return;
+            }
+            AnimationState existing = FindState(newName);
+            if (existing != null)
+            {
+                m_states.Remove(existing);
+            }
+            m_states.Add(new AnimationState(newName, clip, m_wrapMode));
+        }
+
+        public bool IsPlaying(string name)
+        {
+            AnimationState state = FindState(name);
+            return state != null && state.enabled;
+        }
+
+        public bool Play()
+        {
+            AnimationState state = DefaultState();
+            return state != null && Play(state.name);
+        }
+
+        // Stops the other states on the same layer and enables this one without rewinding it.
+        public bool Play(string animation)
+        {
+            AnimationState state = FindState(animation);
+            if (state == null)
+            {
+                return false;
+            }
+            foreach (AnimationState other in m_states)
+            {
+                if (other != state && other.layer == state.layer && other.enabled)
+                {
+                    other.StopAndRewind();
+                }
+            }
+            state.enabled = true;
+            state.weight = 1f;
+            return true;
+        }
+
+        public void Stop()
+        {
+            foreach (AnimationState state in m_states)
+            {
+                state.StopAndRewind();
+            }
+        }
+
+        public void Stop(string name)
+        {
+            AnimationState state = FindState(name);
+            if (state != null)
+            {
+                state.StopAndRewind();
+            }
+        }
+
+        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
+        {
+            AnimationState state = FindState(animation);
+            if (state != null)
+            {
+                state.enabled = true;
+                state.weight = targetWeight;
+            }
+        }
+
+        public void Sample()
+        {
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return new List<AnimationState>(m_states).GetEnumerator();
+        }
+
+        private void Start()
+        {
+            if (m_playAutomatically && clip != null)
+            {
+                Play();
+            }
+        }
+
+        private void Update()
+        {
+            float deltaTime = Time.deltaTime;
+            foreach (AnimationState state in m_states.ToArray())
+            {
+                state.Advance(deltaTime);
+            }
+        }
+
+        private AnimationState FindState(string name)
+        {
+            if (name == null)
+            {
+                return null;
+            }
+            foreach (AnimationState state in m_states)
+            {
+                if (state.name == name)
+                {
+                    return state;
+                }
+            }
+            return null;
+        }
+
+        // The state of the default clip, added on demand if the host set clip without AddClip.
+        private AnimationState DefaultState()
+        {
+            if (clip == null)
+            {
+                return null;
+            }
+            AnimationState state = FindState(clip.name);
+            if (state != null && state.clip == clip)
+            {
+                return state;
+            }
+            foreach (AnimationState candidate in m_states)
+            {
+                if (candidate.clip == clip)
+                {
+                    return candidate;
+                }
+            }
+            if (state != null)
+            {
+                return state;
+            }
+            AddClip(clip, clip.name ?? string.Empty);
+            return FindState(clip.name ?? string.Empty);
+        }
+    }
+}

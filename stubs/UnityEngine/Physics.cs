@@ -1,0 +1,352 @@
+// Part of the .NET stand-in for Unity's UnityEngine: ray casts against box and sphere colliders.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        private Vector3 m_point;
+        private Vector3 m_normal;
+        private float m_distance;
+        private Collider m_collider;
+
+        public Vector3 point
+        {
+            get { return m_point; }
+            set { m_point = value; }
+        }
+
+        public Vector3 normal
+        {
+            get { return m_normal; }
+            set { m_normal = value; }
+        }
+
+        public float distance
+        {
+            get { return m_distance; }
+            set { m_distance = value; }
+        }
+
+        public Collider collider
+        {
+            get { return m_collider; }
+            internal set { m_collider = value; }
+        }
+
+        public Transform transform
+        {
+            get { return m_collider != null ? m_collider.transform : null; }
+        }
+    }
+
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 1 << 2;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public const int AllLayers = ~0;
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+        {
+            return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers);
+        }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            bool found = false;
+            foreach (Collider collider in CandidateColliders(layerMask))
+            {
+                RaycastHit hit;
+                if (collider.Raycast(ray, out hit, distance) && (!found || hit.distance < hitInfo.distance))
+                {
+                    hitInfo = hit;
+                    found = true;
+                }
+            }
+            return found;
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+        {
+            List<RaycastHit> hits = new List<RaycastHit>();
+            foreach (Collider collider in CandidateColliders(layerMask))
+            {
+                RaycastHit hit;
+                if (collider.Raycast(ray, out hit, distance))
+                {
+                    hits.Add(hit);
+                }
+            }
+            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            return hits.ToArray();
+        }
+
+        private static IEnumerable<Collider> CandidateColliders(int layerMask)
+        {
+            foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+            {
+                if (collider == null || !collider.enabled)
+                {
+                    continue;
+                }
+                GameObject go = collider.gameObject;
+                if (go == null || !go.activeInHierarchy)
+                {
+                    continue;
+                }
+                if (((1 << go.layer) & layerMask) == 0)
+                {
+                    continue;
+                }
+                yield return collider;
+            }
+        }
+    }
+
+    // Unity 4: a Collider is a Component with its own enabled flag, not a Behaviour.
+    public class Collider : Component
+    {
+        private bool m_enabled = true;
+
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set { m_enabled = value; }
+        }
+
+        // World-space axis-aligned bounding box.
+        public Bounds bounds
+        {
+            get { return ComputeWorldBounds(); }
+        }
+
+        // A ray against this collider alone; like Unity, a ray starting inside the shape does not hit it.
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            if (!m_enabled || gameObject == null || !gameObject.activeInHierarchy)
+            {
+                return false;
+            }
+            Vector3 direction = ray.direction;
+            if (direction.sqrMagnitude <= 0f)
+            {
+                return false;
+            }
+            direction = direction.normalized;
+            float distance;
+            Vector3 normal;
+            if (!RaycastShape(ray.origin, direction, out distance, out normal))
+            {
+                return false;
+            }
+            if (distance < 0f || distance > maxDistance)
+            {
+                return false;
+            }
+            hitInfo.point = ray.origin + direction * distance;
+            hitInfo.normal = normal;
+            hitInfo.distance = distance;
+            hitInfo.collider = this;
+            return true;
+        }
+
+        // Shape test in world space; direction is normalized, distance is the world distance to the entry point.
+        protected virtual bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            distance = 0f;
+            normal = Vector3.zero;
+            return false;
+        }
+
+        protected virtual Bounds ComputeWorldBounds()
+        {
+            return new Bounds(transform.position, Vector3.zero);
+        }
+
+        internal static float Axis(Vector3 v, int axis)
+        {
+            switch (axis)
+            {
+                case 0: return v.x;
+                case 1: return v.y;
+                default: return v.z;
+            }
+        }
+
+        internal static Bounds TransformBounds(Matrix4x4 localToWorld, Vector3 localCenter, Vector3 localSize)
+        {
+            Vector3 half = new Vector3(Math.Abs(localSize.x), Math.Abs(localSize.y), Math.Abs(localSize.z)) * 0.5f;
+            Bounds result = new Bounds(localToWorld.MultiplyPoint(localCenter), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 corner = new Vector3(
+                    localCenter.x + ((i & 1) == 0 ? -half.x : half.x),
+                    localCenter.y + ((i & 2) == 0 ? -half.y : half.y),
+                    localCenter.z + ((i & 4) == 0 ? -half.z : half.z));
+                result.Encapsulate(localToWorld.MultiplyPoint(corner));
+            }
+            return result;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        private Vector3 m_center = Vector3.zero;
+        private Vector3 m_size = Vector3.one;
+
+        public Vector3 center
+        {
+            get { return m_center; }
+            set { m_center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return m_size; }
+            set { m_size = value; }
+        }
+
+        protected override bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            distance = 0f;
+            normal = Vector3.zero;
+
+            // Work in the collider's local space; the ray parameter is unchanged by the affine map,
+            // so the entry parameter is the world distance along the normalized world direction.
+            Matrix4x4 worldToLocal = transform.worldToLocalMatrix;
+            Vector3 o = worldToLocal.MultiplyPoint(origin);
+            Vector3 d = worldToLocal.MultiplyVector(direction);
+            Vector3 half = new Vector3(Math.Abs(m_size.x), Math.Abs(m_size.y), Math.Abs(m_size.z)) * 0.5f;
+            Vector3 min = m_center - half;
+            Vector3 max = m_center + half;
+
+            float tNear = float.NegativeInfinity;
+            float tFar = float.PositiveInfinity;
+            int nearAxis = -1;
+            float nearSign = 0f;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float oi = Axis(o, axis);
+                float di = Axis(d, axis);
+                float lo = Axis(min, axis);
+                float hi = Axis(max, axis);
+                if (Math.Abs(di) < 1e-12f)
+                {
+                    if (oi < lo || oi > hi)
+                    {
+                        return false;
+                    }
+                    continue;
+                }
+                float t1 = (lo - oi) / di;
+                float t2 = (hi - oi) / di;
+                float sign = -1f;
+                if (t1 > t2)
+                {
+                    float tmp = t1;
+                    t1 = t2;
+                    t2 = tmp;
+                    sign = 1f;
+                }
+                if (t1 > tNear)
+                {
+                    tNear = t1;
+                    nearAxis = axis;
+                    nearSign = sign;
+                }
+                if (t2 < tFar)
+                {
+                    tFar = t2;
+                }
+                if (tNear > tFar)
+                {
+                    return false;
+                }
+            }
+            if (nearAxis < 0 || tNear < 0f)
+            {
+                // Origin inside the box, or the box is behind the ray.
+                return false;
+            }
+
+            // Outward normal: the face normal transformed by the inverse transpose of local-to-world,
+            // i.e. the transpose of world-to-local, which is row nearAxis of worldToLocal.
+            Vector3 n = new Vector3(worldToLocal[nearAxis, 0], worldToLocal[nearAxis, 1], worldToLocal[nearAxis, 2]) * nearSign;
+            normal = n.sqrMagnitude > 0f ? n.normalized : Vector3.zero;
+            distance = tNear;
+            return true;
+        }
+
+        protected override Bounds ComputeWorldBounds()
+        {
+            return TransformBounds(transform.localToWorldMatrix, m_center, m_size);
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        private Vector3 m_center = Vector3.zero;
+        private float m_radius = 0.5f;
+
+        public Vector3 center
+        {
+            get { return m_center; }
+            set { m_center = value; }
+        }
+
+        public float radius
+        {
+            get { return m_radius; }
+            set { m_radius = value; }
+        }
+
+        private float WorldRadius
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+                return Math.Abs(m_radius) * scale;
+            }
+        }
+
+        protected override bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            distance = 0f;
+            normal = Vector3.zero;
+            Vector3 c = transform.TransformPoint(m_center);
+            float r = WorldRadius;
+            Vector3 l = origin - c;
+            float b = Vector3.Dot(l, direction);
+            float cc = Vector3.Dot(l, l) - r * r;
+            if (cc <= 0f)
+            {
+                // Origin inside the sphere.
+                return false;
+            }
+            float disc = b * b - cc;
+            if (disc < 0f)
+            {
+                return false;
+            }
+            float t = -b - (float)Math.Sqrt(disc);
+            if (t < 0f)
+            {
+                return false;
+            }
+            distance = t;
+            Vector3 n = origin + direction * t - c;
+            normal = n.sqrMagnitude > 0f ? n.normalized : Vector3.zero;
+            return true;
+        }
+
+        protected override Bounds ComputeWorldBounds()
+        {
+            float r = WorldRadius;
+            return new Bounds(transform.TransformPoint(m_center), new Vector3(r, r, r) * 2f);
+        }
+    }
+}

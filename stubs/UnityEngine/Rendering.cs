@@ -1,0 +1,518 @@
+// Part of the .NET stand-in for Unity's UnityEngine: rendering data holders (nothing is drawn).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Unity 4: a Renderer is a Component with its own enabled flag.
+    public class Renderer : Component
+    {
+        private bool m_enabled = true;
+        private Material[] m_materials = new Material[0];
+        private bool[] m_instanced = new bool[0];
+        private int m_lightmapIndex = -1;
+        private bool m_isPartOfStaticBatch;
+
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set { m_enabled = value; }
+        }
+
+        public bool isVisible
+        {
+            get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; }
+        }
+
+        public int lightmapIndex
+        {
+            get { return m_lightmapIndex; }
+            set { m_lightmapIndex = value; }
+        }
+
+        public bool isPartOfStaticBatch
+        {
+            get { return m_isPartOfStaticBatch; }
+            set { m_isPartOfStaticBatch = value; }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return m_materials.Length > 0 ? m_materials[0] : null; }
+            set
+            {
+                if (m_materials.Length == 0)
+                {
+                    m_materials = new Material[1];
+                    m_instanced = new bool[1];
+                }
+                m_materials[0] = value;
+                m_instanced[0] = false;
+            }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])m_materials.Clone(); }
+            set
+            {
+                m_materials = value != null ? (Material[])value.Clone() : new Material[0];
+                m_instanced = new bool[m_materials.Length];
+            }
+        }
+
+        // First access replaces the shared material with a per-renderer copy, as in Unity.
+        public Material material
+        {
+            get
+            {
+                if (m_materials.Length == 0)
+                {
+                    return null;
+                }
+                InstanceSlot(0);
+                return m_materials[0];
+            }
+            set
+            {
+                sharedMaterial = value;
+                if (m_instanced.Length > 0)
+                {
+                    m_instanced[0] = true;
+                }
+            }
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                for (int i = 0; i < m_materials.Length; i++)
+                {
+                    InstanceSlot(i);
+                }
+                return (Material[])m_materials.Clone();
+            }
+            set
+            {
+                sharedMaterials = value;
+                for (int i = 0; i < m_instanced.Length; i++)
+                {
+                    m_instanced[i] = true;
+                }
+            }
+        }
+
+        private void InstanceSlot(int index)
+        {
+            if (m_instanced[index])
+            {
+                return;
+            }
+            Material shared = m_materials[index];
+            if (shared != null)
+            {
+                Material copy = new Material(shared);
+                copy.name = shared.name + " (Instance)";
+                m_materials[index] = copy;
+            }
+            m_instanced[index] = true;
+        }
+
+        // World bounds of the mesh on this GameObject's MeshFilter, or an empty box at the position.
+        public Bounds bounds
+        {
+            get
+            {
+                MeshFilter filter = GetComponent<MeshFilter>();
+                Mesh mesh = filter != null ? filter.sharedMesh : null;
+                if (mesh == null)
+                {
+                    return new Bounds(transform.position, Vector3.zero);
+                }
+                return Collider.TransformBounds(transform.localToWorldMatrix, mesh.bounds.center, mesh.bounds.size);
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        private Mesh m_sharedMesh;
+        private bool m_instanced;
+
+        public Mesh sharedMesh
+        {
+            get { return m_sharedMesh; }
+            set
+            {
+                m_sharedMesh = value;
+                m_instanced = false;
+            }
+        }
+
+        // First access replaces the shared mesh with a per-filter copy, as in Unity.
+        public Mesh mesh
+        {
+            get
+            {
+                if (!m_instanced && m_sharedMesh != null)
+                {
+                    Mesh copy = new Mesh();
+                    copy.name = m_sharedMesh.name + " Instance";
+                    copy.bounds = m_sharedMesh.bounds;
+                    m_sharedMesh = copy;
+                    m_instanced = true;
+                }
+                return m_sharedMesh;
+            }
+            set
+            {
+                m_sharedMesh = value;
+                m_instanced = true;
+            }
+        }
+    }
+
+    public sealed class Mesh : Object
+    {
+        public Bounds bounds { get; set; }
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
+        private readonly List<string> m_keywords = new List<string>();
+
+        public Material()
+        {
+        }
+
+        public Material(Material source)
+        {
+            if (source == null)
+            {
+                return;
+            }
+            name = source.name;
+            shader = source.shader;
+            foreach (KeyValuePair<string, object> pair in source.m_properties)
+            {
+                m_properties[pair.Key] = pair.Value;
+            }
+            m_keywords.AddRange(source.m_keywords);
+        }
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Shader shader { get; set; }
+
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
+        public Texture mainTexture
+        {
+            get { return GetTexture("_MainTex"); }
+            set { SetTexture("_MainTex", value); }
+        }
+
+        public string[] shaderKeywords
+        {
+            get { return m_keywords.ToArray(); }
+            set
+            {
+                m_keywords.Clear();
+                if (value != null)
+                {
+                    foreach (string keyword in value)
+                    {
+                        EnableKeyword(keyword);
+                    }
+                }
+            }
+        }
+
+        public bool HasProperty(string propertyName)
+        {
+            return propertyName != null && m_properties.ContainsKey(propertyName);
+        }
+
+        public void SetFloat(string propertyName, float value)
+        {
+            m_properties[propertyName] = value;
+        }
+
+        public float GetFloat(string propertyName)
+        {
+            object value;
+            if (m_properties.TryGetValue(propertyName, out value) && value is float)
+            {
+                return (float)value;
+            }
+            return 0f;
+        }
+
+        public void SetColor(string propertyName, Color value)
+        {
+            m_properties[propertyName] = value;
+        }
+
+        public Color GetColor(string propertyName)
+        {
+            object value;
+            if (m_properties.TryGetValue(propertyName, out value))
+            {
+                if (value is Color)
+                {
+                    return (Color)value;
+                }
+                if (value is Vector4)
+                {
+                    Vector4 v = (Vector4)value;
+                    return new Color(v.x, v.y, v.z, v.w);
+                }
+            }
+            return new Color(0f, 0f, 0f, 0f);
+        }
+
+        public void SetVector(string propertyName, Vector4 value)
+        {
+            m_properties[propertyName] = value;
+        }
+
+        public Vector4 GetVector(string propertyName)
+        {
+            object value;
+            if (m_properties.TryGetValue(propertyName, out value))
+            {
+                if (value is Vector4)
+                {
+                    return (Vector4)value;
+                }
+                if (value is Color)
+                {
+                    Color c = (Color)value;
+                    return new Vector4(c.r, c.g, c.b, c.a);
+                }
+            }
+            return new Vector4(0f, 0f, 0f, 0f);
+        }
+
+        public void SetTexture(string propertyName, Texture value)
+        {
+            m_properties[propertyName] = value;
+        }
+
+        public Texture GetTexture(string propertyName)
+        {
+            object value;
+            if (m_properties.TryGetValue(propertyName, out value))
+            {
+                return value as Texture;
+            }
+            return null;
+        }
+
+        public void EnableKeyword(string keyword)
+        {
+            if (!m_keywords.Contains(keyword))
+            {
+                m_keywords.Add(keyword);
+            }
+        }
+
+        public void DisableKeyword(string keyword)
+        {
+            m_keywords.Remove(keyword);
+        }
+
+        public bool IsKeywordEnabled(string keyword)
+        {
+            return m_keywords.Contains(keyword);
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
+        private static readonly Dictionary<string, float> s_globalFloats = new Dictionary<string, float>();
+
+        public static Shader Find(string name)
+        {
+            if (name == null)
+            {
+                return null;
+            }
+            Shader shader;
+            if (!s_shaders.TryGetValue(name, out shader) || shader == null)
+            {
+                shader = new Shader();
+                shader.name = name;
+                s_shaders[name] = shader;
+            }
+            return shader;
+        }
+
+        public static void SetGlobalFloat(string propertyName, float value)
+        {
+            s_globalFloats[propertyName] = value;
+        }
+
+        public static float GetGlobalFloat(string propertyName)
+        {
+            float value;
+            return s_globalFloats.TryGetValue(propertyName, out value) ? value : 0f;
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+
+        public virtual int height { get; set; }
+    }
+
+    public sealed class Texture2D : Texture
+    {
+        public Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+
+    public sealed class RenderTexture : Texture
+    {
+        public RenderTexture()
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+
+    public sealed class Cubemap : Texture
+    {
+    }
+
+    public sealed class Light : Behaviour
+    {
+        private Color m_color = new Color(1f, 1f, 1f, 1f);
+        private float m_intensity = 1f;
+        private float m_range = 10f;
+
+        public Color color
+        {
+            get { return m_color; }
+            set { m_color = value; }
+        }
+
+        public float intensity
+        {
+            get { return m_intensity; }
+            set { m_intensity = value; }
+        }
+
+        public float range
+        {
+            get { return m_range; }
+            set { m_range = value; }
+        }
+    }
+
+    public sealed class LightProbes : Object
+    {
+    }
+
+    public static class LightmapSettings
+    {
+        public static LightProbes lightProbes { get; set; }
+    }
+
+    // Immediate-mode GUI: state is kept, nothing is drawn, buttons are never pressed.
+    public static class GUI
+    {
+        private static Color s_color = new Color(1f, 1f, 1f, 1f);
+        private static Color s_contentColor = new Color(1f, 1f, 1f, 1f);
+        private static Color s_backgroundColor = new Color(1f, 1f, 1f, 1f);
+
+        public static Color color
+        {
+            get { return s_color; }
+            set { s_color = value; }
+        }
+
+        public static Color contentColor
+        {
+            get { return s_contentColor; }
+            set { s_contentColor = value; }
+        }
+
+        public static Color backgroundColor
+        {
+            get { return s_backgroundColor; }
+            set { s_backgroundColor = value; }
+        }
+
+        public static int depth { get; set; }
+
+        public static void Label(Rect position, string text)
+        {
+        }
+
+        public static void Box(Rect position, string text)
+        {
+        }
+
+        public static void DrawTexture(Rect position, Texture image)
+        {
+        }
+
+        public static bool Button(Rect position, string text)
+        {
+            return false;
+        }
+    }
+
+    public static class GUILayout
+    {
+        public static void Label(string text)
+        {
+        }
+    }
+
+    public static class Gizmos
+    {
+        private static Color s_color = new Color(1f, 1f, 1f, 1f);
+
+        public static Color color
+        {
+            get { return s_color; }
+            set { s_color = value; }
+        }
+
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling = true)
+        {
+        }
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
+    }
+}
