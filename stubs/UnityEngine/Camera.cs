@@ -33,22 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> cameras = new List<Camera>();
-                foreach (Camera camera in Object.FindObjectsOfType<Camera>())
-                {
-                    if (IsLive(camera))
-                    {
-                        cameras.Add(camera);
-                    }
-                }
-                return cameras.ToArray();
-            }
-        }
-
         private static bool IsLive(Camera camera)
         {
             return camera != null && camera.enabled && camera.gameObject != null && camera.gameObject.activeInHierarchy;
@@ -91,13 +75,6 @@ namespace UnityEngine
             set { m_orthographic = value; }
         }
 
-        // Unity 4 spelling, used by some NGUI versions.
-        public bool isOrthoGraphic
-        {
-            get { return m_orthographic; }
-            set { m_orthographic = value; }
-        }
-
         // Half the vertical size of the view volume in world units.
         public float orthographicSize
         {
@@ -122,11 +99,6 @@ namespace UnityEngine
                 m_aspect = value;
                 m_aspectSet = true;
             }
-        }
-
-        public void ResetAspect()
-        {
-            m_aspectSet = false;
         }
 
         // Normalized viewport rectangle.
@@ -289,10 +261,6 @@ namespace UnityEngine
         public bool RenderToCubemap(Cubemap cubemap)
         {
             return false;
-        }
-
-        public void Render()
-        {
         }
     }
 }

@@ -219,28 +219,6 @@ namespace UnityEngine
             set { SetColor("_Color", value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
-
-        public string[] shaderKeywords
-        {
-            get { return m_keywords.ToArray(); }
-            set
-            {
-                m_keywords.Clear();
-                if (value != null)
-                {
-                    foreach (string keyword in value)
-                    {
-                        EnableKeyword(keyword);
-                    }
-                }
-            }
-        }
-
         public bool HasProperty(string propertyName)
         {
             return propertyName != null && m_properties.ContainsKey(propertyName);
@@ -365,12 +343,6 @@ namespace UnityEngine
         public static void SetGlobalFloat(string propertyName, float value)
         {
             s_globalFloats[propertyName] = value;
-        }
-
-        public static float GetGlobalFloat(string propertyName)
-        {
-            float value;
-            return s_globalFloats.TryGetValue(propertyName, out value) ? value : 0f;
         }
     }
 
@@ -508,10 +480,6 @@ namespace UnityEngine
         }
 
         public static void DrawIcon(Vector3 center, string name, bool allowScaling = true)
-        {
-        }
-
-        public static void DrawLine(Vector3 from, Vector3 to)
         {
         }
     }
