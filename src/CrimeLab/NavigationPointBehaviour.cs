@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Belviro;
 using Belviro.Core;
-using Rewired;
 using UnityEngine;
 
 // ReSharper disable once CheckNamespace

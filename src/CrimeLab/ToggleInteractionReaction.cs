@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using Fabric;
 using UnityEngine;
 
 namespace CrimeLab

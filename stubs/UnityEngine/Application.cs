@@ -111,28 +111,6 @@ namespace UnityEngine
         public static int height { get; set; } = 768;
     }
 
-    public static class Input
-    {
-        private static readonly bool[] s_buttons = new bool[3];
-
-        /// <summary>Host setting: the pointer in pixels, origin bottom-left.</summary>
-        public static Vector3 mousePosition { get; set; }
-
-        /// <summary>Host setting.</summary>
-        public static int touchCount { get; set; }
-
-        public static bool GetMouseButton(int button)
-        {
-            return s_buttons[button];
-        }
-
-        /// <summary>Host input: presses or releases a mouse button.</summary>
-        public static void SetMouseButton(int button, bool down)
-        {
-            s_buttons[button] = down;
-        }
-    }
-
     public static class Resources
     {
         /// <summary>Every live object of the type, inactive scene objects and assets included.</summary>

@@ -101,10 +101,10 @@ namespace UnityEngine
 
         #region Messages
 
-        private static MethodInfo FindMethod(Type type, string name, bool anyArguments)
+        private static MethodInfo FindMethod(Type type, string name, object value, bool withValue)
         {
             MethodInfo method;
-            var key = (type, anyArguments ? name + "/*" : name);
+            var key = (type, withValue ? name + "/" + (value == null ? "null" : value.GetType().FullName) : name);
             if (s_methods.TryGetValue(key, out method))
             {
                 return method;
@@ -112,11 +112,22 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var t = type; method == null && t != null && t != typeof(Object); t = t.BaseType)
             {
-                method = t.GetMethods(flags).FirstOrDefault(m => m.Name == name && !m.IsGenericMethodDefinition
-                    && m.GetParameters().Length <= (anyArguments ? 1 : 0));
+                method = t.GetMethods(flags).FirstOrDefault(m => m.Name == name && !m.IsGenericMethodDefinition && Accepts(m, value, withValue));
             }
             s_methods[key] = method;
             return method;
+        }
+
+        /// <summary>A message method takes no argument, or one that the value fits.</summary>
+        private static bool Accepts(MethodInfo method, object value, bool withValue)
+        {
+            var parameters = method.GetParameters();
+            if (parameters.Length == 0 || !withValue)
+            {
+                return parameters.Length == 0;
+            }
+            var type = parameters[0].ParameterType;
+            return parameters.Length == 1 && (value == null ? !type.IsValueType : type.IsInstanceOfType(value));
         }
 
         private static object Call(object target, MethodInfo method, object value)
@@ -135,13 +146,13 @@ namespace UnityEngine
         /// <summary>Calls an engine message (Awake, Start, Update, ...) declared on the behaviour's type or a base, whatever its access.</summary>
         private static object Message(Behaviour b, string name)
         {
-            var method = FindMethod(b.GetType(), name, false);
+            var method = FindMethod(b.GetType(), name, null, false);
             return method == null ? null : Call(b, method, null);
         }
 
         internal static object CallByName(MonoBehaviour b, string name, object value)
         {
-            var method = FindMethod(b.GetType(), name, true);
+            var method = FindMethod(b.GetType(), name, value, true);
             if (method == null)
             {
                 Debug.LogError("Method " + name + " not found on " + b.GetType().Name);
@@ -152,7 +163,7 @@ namespace UnityEngine
 
         internal static bool SendMessage(MonoBehaviour b, string name, object value)
         {
-            var method = FindMethod(b.GetType(), name, true);
+            var method = FindMethod(b.GetType(), name, value, true);
             if (method != null)
             {
                 Call(b, method, value);
@@ -525,6 +536,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
+            Input.NewFrame();
             RunStarts();
             s_fixedTime += deltaTime;
             while (s_fixedTime >= Time.fixedDeltaTime)
@@ -619,6 +631,7 @@ namespace UnityEngine
             s_tracked.Clear();
             s_pendingLoad = null;
             s_fixedTime = 0f;
+            Input.Reset();
             Time.frameCount = 0;
             Time.time = 0f;
             Time.deltaTime = 0f;

@@ -51,5 +51,48 @@ namespace CrimeLab.Tests
 		{
 			return new GameObject(name).AddComponent<T>();
 		}
+
+		/// <summary>
+		/// The scene camera, 10 units in front of the origin, with NGUI's event system on it.
+		/// </summary>
+		protected static Camera AddCamera()
+		{
+			var camera = Add<Camera>("Main Camera");
+			camera.tag = "MainCamera";
+			camera.transform.position = new Vector3(0f, 0f, -10f);
+			camera.gameObject.AddComponent<UICamera>();
+			return camera;
+		}
+
+		/// <summary>
+		/// An object the pointer can hit, at that place in the scene.
+		/// </summary>
+		protected static GameObject AddTarget(string name, float x, float y)
+		{
+			var target = Add<BoxCollider>(name).gameObject;
+			target.transform.position = new Vector3(x, y, 0f);
+			return target;
+		}
+
+		protected static Vector2 ScreenPointOf(GameObject go)
+		{
+			return Camera.main.WorldToScreenPoint(go.transform.position);
+		}
+
+		/// <summary>
+		/// The host's mouse: moves to the point with the left button down or up, for one frame.
+		/// </summary>
+		protected static void Mouse(Vector2 position, bool down)
+		{
+			Input.mousePosition = position;
+			Input.SetMouseButton(0, down);
+			PlayerLoop.Step();
+		}
+
+		protected static void Click(GameObject go)
+		{
+			Mouse(ScreenPointOf(go), true);
+			Mouse(ScreenPointOf(go), false);
+		}
 	}
 }

@@ -1,7 +1,6 @@
 using Belviro.Core;
 using Belviro.Tools;
 using Belviro.Social.Common;
-using Facebook.MiniJSON;
 
 namespace Belviro.Social.Facebook
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Boomlagoon.JSON;
 using CoreBehaviour.SharedDllSourceCode.CoreBehaviour.SingletonBehaviour;
 using Belviro.Social.Common;
 using Belviro.Social.Facebook.FacebookUnitySDK;

@@ -10,7 +10,6 @@ using Belviro.Social.GooglePlay.GooglePlusGetList;
 using System.Collections.Generic;
 using System.Text;
 using Belviro.LocalNotification;
-using Smart.IOS.XiBeacon;
 using Belviro.Social.GooglePlay.UsingWebPicasaService;
 using UnityEngine;
 

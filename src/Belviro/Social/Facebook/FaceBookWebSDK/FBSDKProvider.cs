@@ -1,4 +1,3 @@
-using Facebook.MiniJSON;
 using Belviro.Social.Common;
 using Belviro.Social.Facebook.FacebookUnitySDK;
 

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace CrimeLab
+{
+	public static class GameObjectExtensions
+	{
+		/// <summary>
+		/// The components of the object and its children, active or not, that implement T.
+		/// </summary>
+		public static IEnumerable<T> GetInterfacesInChildren<T>(this GameObject go) where T : class
+		{
+			return go.GetComponentsInChildren<MonoBehaviour>(true).OfType<T>();
+		}
+
+		public static T GetInterfaceInChildren<T>(this GameObject go) where T : class
+		{
+			return go.GetInterfacesInChildren<T>().FirstOrDefault();
+		}
+	}
+}
