@@ -30,6 +30,7 @@ public static class Scenes
 		new GameObject("ApplicationSettings").AddComponent<ApplicationSettingsBehaviour>();
 		new GameObject("GameDataStore").AddComponent<GameDataStoreManager>();
 		new GameObject("GameAreaManager").AddComponent<GameAreaManager>().SetField("m_gameAreas", areas);
+		new GameObject("QualityManager").AddComponent<QualityManager>();
 
 		var splash = new GameObject("Splash");
 		var version = new GameObject("Version").AddComponent<UILabel>();

@@ -14,6 +14,7 @@ namespace CrimeLab
 
         public void Start()
         {
+            base.Start();
             ASSERT.NotNull( m_animationController, "Missing animation controller on " + gameObject.name );
             ASSERT.NotNull( m_animationClip, "Missing animation clip on " + gameObject.name );
         }

@@ -1,4 +1,5 @@
-// Part of the .NET stand-in for Unity's UnityEngine: legacy Animation timing (states advance with game time; no poses are applied).
+// Part of the .NET stand-in for Unity's UnityEngine: legacy Animation timing (states advance with game time) and clips whose curves pose transforms.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -21,6 +22,48 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         private float m_frameRate = 60f;
+        internal readonly List<KeyValuePair<string, AnimationCurve>> m_curves = new List<KeyValuePair<string, AnimationCurve>>();
+
+        /// <summary>Animates a Transform property ("localPosition.x" ... "localScale.z") of the object at the path.</summary>
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            m_curves.Add(new KeyValuePair<string, AnimationCurve>(relativePath + ":" + propertyName, curve));
+        }
+
+        /// <summary>Poses the object's transforms as the clip has them at that time.</summary>
+        internal void Sample(GameObject go, float time)
+        {
+            foreach (var binding in m_curves)
+            {
+                string[] parts = binding.Key.Split(':');
+                var target = go.transform;
+                foreach (string name in parts[0].Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    target = target == null ? null : target.FindChild(name);
+                }
+                if (target == null)
+                {
+                    continue;
+                }
+                float value = binding.Value.Evaluate(time);
+                bool position = parts[1].StartsWith("localPosition.");
+                var vector = position ? target.localPosition : target.localScale;
+                switch (parts[1][parts[1].Length - 1])
+                {
+                    case 'x': vector.x = value; break;
+                    case 'y': vector.y = value; break;
+                    case 'z': vector.z = value; break;
+                }
+                if (position)
+                {
+                    target.localPosition = vector;
+                }
+                else
+                {
+                    target.localScale = vector;
+                }
+            }
+        }
 
         // Host data: Unity reads the length from the clip asset; the scene builder sets it here.
         public float length { get; set; }
@@ -294,6 +337,10 @@ namespace UnityEngine
             foreach (AnimationState state in m_states.ToArray())
             {
                 state.Advance(deltaTime);
+                if (state.enabled && state.clip != null)
+                {
+                    state.clip.Sample(gameObject, state.time);
+                }
             }
         }
 

@@ -168,7 +168,7 @@ namespace UnityEngine
 
         public void SampleAnimation(AnimationClip clip, float time)
         {
-            // Posing from clip curves is visual only; the stand-in keeps no curves.
+            clip.Sample(this, time);
         }
     }
 }

@@ -85,5 +85,27 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(1.5f);
 			Assert.True(slot.Data.m_sceneCaptures.ContainsKey("Level"));
 		}
+
+		[Fact]
+		public void ADelayLeftRunningInASceneThatIsLeftDoesNotHoldSavesInTheNext()
+		{
+			ManualInteraction trigger = null;
+			Load("Level", () =>
+			{
+				trigger = Add<ManualInteraction>("Trigger");
+				var wait = Add<TimeoutReaction>("Wait");
+				wait.m_time = 60f;
+				Add<SequenceReaction>("Sequence").SetField("m_trigger", trigger).SetField("m_reactionSequence", new Reaction[] { wait });
+			});
+			trigger.Fire();
+			PlayerLoop.Step();
+
+			LoadLevel(null);
+			m_open.Fire();
+			PlayerLoop.Run(0.5f);
+
+			var slot = SingletonManager.Get<GameDataStoreManager>().CurrentSlot;
+			Assert.True(slot.Data.m_sceneCaptures.ContainsKey("Level"));
+		}
 	}
 }

@@ -23,6 +23,7 @@ namespace Belviro.SceneCapture
 	{
 		private static int s_delays;
 		private static bool s_savePending;
+		private static int s_scene;
 
 		/// <summary>
 		/// Raised once a loaded scene has started and its saved state, if any, is restored.
@@ -74,6 +75,7 @@ namespace Belviro.SceneCapture
 
 		private static IEnumerator<bool> DelaySaving()
 		{
+			int scene = s_scene;
 			s_delays++;
 			try
 			{
@@ -81,7 +83,7 @@ namespace Belviro.SceneCapture
 			}
 			finally
 			{
-				if (--s_delays == 0 && s_savePending)
+				if (scene == s_scene && --s_delays == 0 && s_savePending)
 				{
 					s_savePending = false;
 					SaveScene();
@@ -91,9 +93,13 @@ namespace Belviro.SceneCapture
 
 		/// <summary>
 		/// Run when a scene has loaded: after its Start calls, restores the saved state and raises SceneLoaded.
+		/// Delays held by the scene that was left are dropped with it.
 		/// </summary>
 		internal static IEnumerator RestoreScene()
 		{
+			s_scene++;
+			s_delays = 0;
+			s_savePending = false;
 			yield return null;
 
 			var slot = CurrentSlot;

@@ -80,6 +80,10 @@ public class UICamera : MonoBehaviour
     private void OnDisable()
     {
         s_cameras.Remove(this);
+        if (s_cameras.Count == 0)
+        {
+            s_touches.Clear();
+        }
     }
 
     private void Update()

@@ -1,0 +1,19 @@
+using Belviro.Core;
+using UnityEngine;
+
+namespace CrimeLab
+{
+	/// <summary>
+	/// The service that holds the graphics quality level the game runs at: 0 is the lowest.
+	/// </summary>
+	public class QualityManager : SingletonBehaviour
+	{
+		[SerializeField]
+		private int m_quality = 5;
+
+		public int Quality
+		{
+			get { return m_quality; }
+		}
+	}
+}
