@@ -23,6 +23,12 @@ namespace CrimeLab
 			}
 		}
 
+		// SKELETON(framework): the one-argument form LabChatExchangeView uses: fails (logged and thrown) when the value is null or a destroyed object.
+		public static void NotNull(object value)
+		{
+			throw new System.NotImplementedException("skeleton");
+		}
+
 		public static void Now(string message)
 		{
 			Belviro.Logging.LogError("ASSERT: " + message);

@@ -50,7 +50,7 @@ namespace CrimeLab
 
 		public override void OnProcess(PostProcessManager manager)
 		{
-			manager.Modify("Brightness", this.m_value, roll: 0.0f);
+			manager.Modify("Brightness", this.m_value, offset: 0.0f);
 		}
 	}
 }

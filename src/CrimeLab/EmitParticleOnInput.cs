@@ -1,8 +1,6 @@
 using UnityEngine;
 using Belviro.Core;
 using Belviro;
-using Movement;
-using Interaction;
 
 namespace CrimeLab
 {

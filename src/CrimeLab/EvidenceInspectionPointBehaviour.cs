@@ -34,7 +34,7 @@ namespace CrimeLab
 					{
 						if (!accessPoints.Locked)
 						{
-							m_navManager.AutoMoveTo(accessPoints);
+							m_navManager.AutoMoveTo(accessPoints, false);
 						}
 					}
 				}

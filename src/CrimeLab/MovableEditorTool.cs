@@ -1,7 +1,5 @@
 using UnityEngine;
 using Belviro;
-using Movement;
-using Belviro.Extensions;
 
 namespace CrimeLab
 {

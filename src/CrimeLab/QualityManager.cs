@@ -1,3 +1,4 @@
+using System;
 using Belviro.Core;
 using UnityEngine;
 
@@ -10,6 +11,9 @@ namespace CrimeLab
 	{
 		[SerializeField]
 		private int m_quality = 5;
+
+		// SKELETON(framework): (previous, current) quality; to be raised when the quality level changes (nothing changes it yet).
+		public event Action<int, int> QualityChanged;
 
 		public int Quality
 		{

@@ -10,6 +10,12 @@ namespace Belviro.Core
 	{
 		public event Action Destroyed;
 
+		// SKELETON(framework): to be raised from OnEnable (raising is still to write).
+		public event Action Enabled;
+
+		// SKELETON(framework): to be raised from OnDisable (raising is still to write).
+		public event Action Disabled;
+
 		public static ComponentEvents Get(GameObject go)
 		{
 			var events = go.GetComponent<ComponentEvents>();

@@ -23,5 +23,23 @@ namespace Belviro.SceneCapture
 		{
 			SaveNative(key, value);
 		}
+
+		// SKELETON(framework): saves a struct that captures itself (its own OnCaptureSave keys and version) under the key.
+		public void SaveStruct<T>(string key, ref T value) where T : struct, IObjectCapture
+		{
+			throw new System.NotImplementedException("skeleton");
+		}
+
+		// SKELETON(framework): saves an array of values under the key, in the same store as Save/SaveNative.
+		public void SaveArray<T>(string key, ref T[] values)
+		{
+			throw new System.NotImplementedException("skeleton");
+		}
+
+		// SKELETON(framework): saves a reference to a scene object (or null) by its scene identity, so LoadReference finds the same object after the scene loads again.
+		public void SaveReference<T>(string key, T reference) where T : UnityEngine.Object
+		{
+			throw new System.NotImplementedException("skeleton");
+		}
 	}
 }

@@ -3,8 +3,6 @@ using Belviro.Core;
 using Belviro.Localisation;
 using System.Collections;
 using System.Collections.Generic;
-using Fabric.Core;
-using Belviro.Core.Injection;
 
 namespace CrimeLab.Investigation
 {

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Collections;
 using Belviro.Localisation;
 using CrimeLab.SceneReaction;
-using Belviro.Debugging;
 
 namespace CrimeLab.Investigation
 {

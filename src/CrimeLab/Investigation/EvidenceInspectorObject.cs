@@ -6,7 +6,6 @@ using Belviro;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Belviro.Debugging;
 
 namespace CrimeLab.Investigation
 {

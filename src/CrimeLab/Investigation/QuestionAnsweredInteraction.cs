@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace CrimeLab.Investigation
 {
-	public class QuestionAnsweredInteraction : global::Interaction
+	public class QuestionAnsweredInteraction : CrimeLab.Interaction
 	{
 		[SerializeField] Question m_question = null;
 

@@ -125,7 +125,7 @@ namespace CrimeLab.Investigation.ClueMatcher
         {
             bool plural = m_count > 1;
 
-            var localiser = Localisation.NGUILocaliser.Get(m_title);
+            var localiser = Belviro.Localisation.NGUILocaliser.Get(m_title);
             var key =
                 plural ?
                 "FrontEnd_MultiToast_Heading_Plural" :

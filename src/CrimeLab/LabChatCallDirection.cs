@@ -1,0 +1,10 @@
+// labchat: how a lab chat call starts: the player dials out, the call is already in progress (no caller-ID flow), or it comes in (the player picks up).
+namespace CrimeLab
+{
+	public enum LabChatCallDirection
+	{
+		Dialing,
+		AlreadyInProgress,
+		Incoming,
+	}
+}
