@@ -1,13 +1,22 @@
-// SKELETON(inventory): a reaction that activates (or deactivates) a game object; only named as a field type by MovableEditorTool.
 using System.Collections;
+using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// Activates (or deactivates) a game object.
+	/// </summary>
 	public class ActivateGameobjectReaction : Reaction
 	{
+		[SerializeField]
+		private GameObject m_object;
+		[SerializeField]
+		private bool m_activate = true;
+
 		protected override IEnumerator _React()
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_object.SetActive(m_activate);
+			yield break;
 		}
 	}
 }

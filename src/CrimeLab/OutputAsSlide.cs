@@ -1,11 +1,25 @@
-// SKELETON(inventory): moves its object along an axis by the Movable's delta times the multiplier (optionally only while the relied-on input is sending).
+using UnityEngine;
+
 namespace CrimeLab
 {
+	/// <summary>
+	/// Slides its target along the slide axis's x by the Movable's moves times the multiplier.
+	/// </summary>
 	public class OutputAsSlide : LinearOutput
 	{
+		[SerializeField]
+		private Transform m_target;
+		[SerializeField]
+		private Transform m_slideAxis;
+
 		protected override void DoOutput(Movable m, float delta)
 		{
-			throw new System.NotImplementedException("skeleton");
+			if (m_reliesOn != null && !m_reliedInputSent)
+			{
+				return;
+			}
+
+			m_target.position += m_slideAxis.right * (delta * Multiplier);
 		}
 	}
 }
