@@ -134,5 +134,42 @@ namespace CrimeLab.Tests
 			Assert.Equal(1f, dial.transform.right.y, 2);
 			Assert.Empty(Errors);
 		}
+
+		[Fact]
+		public void ALockOpensThroughItsUnlockInteractionRunningItsReactionsAndIgnoresRequestsWhileBusy()
+		{
+			GameObject padlock = null;
+			ManualInteraction toggle = null;
+			Lock theLock = null;
+			Load("Lock", () =>
+			{
+				AddCamera();
+				padlock = AddTarget("Padlock", 0f, 0f);
+				toggle = Add<ManualInteraction>("Toggle");
+				var unlocking = Reactions(padlock, "unlocking");
+				var wait = new GameObject("Wait").AddComponent<TimeoutReaction>();
+				wait.m_time = 1f;
+				wait.transform.parent = unlocking.transform;
+				theLock = padlock.AddComponent<Lock>().SetField("m_unlockInteraction", padlock.AddComponent<ClickInteraction>())
+					.SetField("m_toggleInteraction", toggle).SetField("m_startToUnlockReaction", unlocking)
+					.SetField("m_startToLockReaction", Print(padlock, "locking"));
+			});
+			int changes = 0;
+			theLock.Changed += () => changes++;
+
+			Click(padlock);
+			PlayerLoop.Run(0.5f);
+			toggle.Fire();
+			PlayerLoop.Run(0.2f);
+			Assert.True(theLock.IsLocked);
+			PlayerLoop.Run(0.5f);
+			Assert.False(theLock.IsLocked);
+			Assert.Equal(1, changes);
+
+			toggle.Fire();
+			PlayerLoop.Run(0.2f);
+			Assert.True(theLock.IsLocked);
+			Assert.Equal(new List<string> { "unlocking", "locking" }, Logged);
+		}
 	}
 }
