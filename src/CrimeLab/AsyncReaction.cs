@@ -1,11 +1,13 @@
-// SKELETON(labchat): runs a reaction fire-and-forget (starts its React() on some runner that outlives the caller), as a lab chat message's event does.
 namespace CrimeLab
 {
+	/// <summary>
+	/// Runs a reaction without waiting for it: on the reaction itself, so it goes on after the caller is gone.
+	/// </summary>
 	public static class AsyncReaction
 	{
 		public static void Run(Reaction reaction)
 		{
-			throw new System.NotImplementedException("skeleton");
+			ReactionDriver.Fire(reaction, reaction);
 		}
 	}
 }

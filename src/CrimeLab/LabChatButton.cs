@@ -1,24 +1,44 @@
-// SKELETON(labchat): a lab chat button (pick up, dialling spinner, advance, hang up): Show and Hide animate it in and out, AwaitClick ends when it is clicked (hiding it after if asked).
 using System.Collections;
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// A lab chat button (pick up, dialling spinner, advance, hang up): shown and hidden with its object, and clicked through
+	/// its collider.
+	/// </summary>
 	public class LabChatButton : MonoBehaviour
 	{
+		bool m_clicked;
+
 		public IEnumerator Show()
 		{
-			throw new System.NotImplementedException("skeleton");
+			gameObject.SetActive(true);
+			yield break;
 		}
 
 		public IEnumerator Hide()
 		{
-			throw new System.NotImplementedException("skeleton");
+			gameObject.SetActive(false);
+			yield break;
 		}
 
 		public IEnumerator AwaitClick(bool hideAfter)
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_clicked = false;
+			while (!m_clicked)
+			{
+				yield return null;
+			}
+			if (hideAfter)
+			{
+				yield return Hide();
+			}
+		}
+
+		void OnClick()
+		{
+			m_clicked = true;
 		}
 	}
 }

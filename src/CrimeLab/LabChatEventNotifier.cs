@@ -1,18 +1,34 @@
-// SKELETON(labchat): on the lab chat anchor: fires, through ReactionDriver, the reactions set up for the chat opening and for it closing.
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// On the lab chat anchor: runs the reactions set up for the chat opening and for it closing.
+	/// </summary>
 	public class LabChatEventNotifier : MonoBehaviour
 	{
+		[SerializeField]
+		Reaction[] m_openReactions;
+
+		[SerializeField]
+		Reaction[] m_closeReactions;
+
 		public void FireOpenReactions()
 		{
-			throw new System.NotImplementedException("skeleton");
+			Fire(m_openReactions);
 		}
 
 		public void FireCloseReactions()
 		{
-			throw new System.NotImplementedException("skeleton");
+			Fire(m_closeReactions);
+		}
+
+		void Fire(Reaction[] reactions)
+		{
+			foreach (var reaction in reactions)
+			{
+				ReactionDriver.Fire(reaction, this);
+			}
 		}
 	}
 }

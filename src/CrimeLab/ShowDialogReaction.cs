@@ -1,18 +1,24 @@
-// SKELETON(labchat): a reaction that shows the dialog set with setDialog (raising its Viewing) until the player dismisses it.
 using System.Collections;
+using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// Shows its dialog in the scene's dialog view until the player has clicked through its lines.
+	/// </summary>
 	public class ShowDialogReaction : Reaction
 	{
+		[SerializeField]
+		Dialog.Dialog m_dialog;
+
 		public void setDialog(Dialog.Dialog dialog)
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_dialog = dialog;
 		}
 
 		protected override IEnumerator _React()
 		{
-			throw new System.NotImplementedException("skeleton");
+			return FindObjectOfType<Dialog.DialogView>().Show(m_dialog);
 		}
 	}
 }

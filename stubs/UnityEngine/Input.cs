@@ -1,4 +1,4 @@
-// Part of the stand-in for Unity's UnityEngine: Input. The host sets the pointer, buttons and touches between frames;
+// Part of the stand-in for Unity's UnityEngine: Input. The host sets the pointer, buttons, keys and touches between frames;
 // each frame starts by taking them in, so Down/Up and touch phases last one frame, as on a device.
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +12,11 @@ namespace UnityEngine
         Stationary,
         Ended,
         Canceled,
+    }
+
+    public enum KeyCode
+    {
+        Escape = 27,
     }
 
     public struct Touch
@@ -31,6 +36,9 @@ namespace UnityEngine
         private static readonly SortedDictionary<int, Vector2> s_fingers = new SortedDictionary<int, Vector2>();
         private static readonly Dictionary<int, Touch> s_lastTouches = new Dictionary<int, Touch>();
         private static Touch[] s_touches = new Touch[0];
+        private static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_heldKeys = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> s_downKeys = new HashSet<KeyCode>();
 
         /// <summary>Host setting: the pointer in pixels, origin bottom-left.</summary>
         public static Vector3 mousePosition { get; set; }
@@ -51,6 +59,24 @@ namespace UnityEngine
         public static void EndTouch(int fingerId)
         {
             s_fingers.Remove(fingerId);
+        }
+
+        /// <summary>Host input: presses or releases a key (Escape is Android's Back key).</summary>
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down)
+            {
+                s_keys.Add(key);
+            }
+            else
+            {
+                s_keys.Remove(key);
+            }
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return s_downKeys.Contains(key);
         }
 
         public static bool GetMouseButton(int button)
@@ -87,6 +113,10 @@ namespace UnityEngine
                 s_up[i] = !s_buttons[i] && s_held[i];
                 s_held[i] = s_buttons[i];
             }
+            s_downKeys.Clear();
+            s_downKeys.UnionWith(s_keys.Except(s_heldKeys));
+            s_heldKeys.Clear();
+            s_heldKeys.UnionWith(s_keys);
 
             var touches = new List<Touch>();
             foreach (var finger in s_fingers)
@@ -124,6 +154,9 @@ namespace UnityEngine
             s_fingers.Clear();
             s_lastTouches.Clear();
             s_touches = new Touch[0];
+            s_keys.Clear();
+            s_heldKeys.Clear();
+            s_downKeys.Clear();
             mousePosition = Vector3.zero;
         }
     }
