@@ -1,5 +1,7 @@
 using Belviro;
 using Belviro.Core;
+using Belviro.Localisation;
+using Belviro.Network.Analytics;
 using CrimeLab;
 using UnityEngine;
 
@@ -31,6 +33,9 @@ public static class Scenes
 		new GameObject("GameDataStore").AddComponent<GameDataStoreManager>();
 		new GameObject("GameAreaManager").AddComponent<GameAreaManager>().SetField("m_gameAreas", areas);
 		new GameObject("QualityManager").AddComponent<QualityManager>();
+		new GameObject("Localisation").AddComponent<LocalisationBehaviour>();
+		new GameObject("ResolutionManager").AddComponent<ResolutionManager>();
+		new GameObject("Telemetry").AddComponent<TelemetryManager>();
 
 		var splash = new GameObject("Splash");
 		var version = new GameObject("Version").AddComponent<UILabel>();

@@ -1,11 +1,17 @@
-// SKELETON(framework): the old static localisation entry point: Get returns the localised text of a key from the LocalisationBehaviour service, or null when the key is missing.
+using Belviro.Core;
+using Belviro.Localisation;
+
 namespace Belviro
 {
+	/// <summary>
+	/// The old static way to localised text: the localisation service's text for the key, or null when it has none.
+	/// </summary>
 	public static class EZi18n
 	{
 		public static string Get(string key)
 		{
-			throw new System.NotImplementedException("skeleton");
+			var localisation = SingletonManager.Get<LocalisationBehaviour>();
+			return localisation != null ? localisation.GetText(key) : null;
 		}
 	}
 }

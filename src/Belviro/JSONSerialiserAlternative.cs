@@ -11,6 +11,7 @@ namespace Belviro
 		private static readonly JsonSerializerOptions s_options = new JsonSerializerOptions
 		{
 			IncludeFields = true,
+			IgnoreReadOnlyProperties = true,
 			Converters = { new JsonStringEnumConverter() },
 		};
 

@@ -23,10 +23,9 @@ namespace CrimeLab
 			}
 		}
 
-		// SKELETON(framework): the one-argument form LabChatExchangeView uses: fails (logged and thrown) when the value is null or a destroyed object.
 		public static void NotNull(object value)
 		{
-			throw new System.NotImplementedException("skeleton");
+			NotNull(value, "value is null");
 		}
 
 		public static void Now(string message)

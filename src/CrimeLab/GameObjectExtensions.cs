@@ -19,16 +19,15 @@ namespace CrimeLab
 			return go.GetInterfacesInChildren<T>().FirstOrDefault();
 		}
 
-		// SKELETON(framework): true if the object's layer is in the mask ((mask & 1 << layer) != 0).
 		public static bool IsMaskedBy(this GameObject go, LayerMask mask)
 		{
-			throw new System.NotImplementedException("skeleton");
+			return (mask.value & 1 << go.layer) != 0;
 		}
 
-		// SKELETON(framework): the object's component of type T, added first if it has none.
 		public static T GetOrAddComponent<T>(this GameObject go) where T : Component
 		{
-			throw new System.NotImplementedException("skeleton");
+			var component = go.GetComponent<T>();
+			return component != null ? component : go.AddComponent<T>();
 		}
 	}
 }

@@ -4,22 +4,35 @@ using UnityEngine;
 namespace Belviro.Core
 {
 	/// <summary>
-	/// Tells listeners when its GameObject is destroyed.
+	/// Tells listeners when its GameObject is enabled, disabled or destroyed.
 	/// </summary>
 	public class ComponentEvents : MonoBehaviour
 	{
 		public event Action Destroyed;
 
-		// SKELETON(framework): to be raised from OnEnable (raising is still to write).
 		public event Action Enabled;
-
-		// SKELETON(framework): to be raised from OnDisable (raising is still to write).
 		public event Action Disabled;
 
 		public static ComponentEvents Get(GameObject go)
 		{
 			var events = go.GetComponent<ComponentEvents>();
 			return events != null ? events : go.AddComponent<ComponentEvents>();
+		}
+
+		private void OnEnable()
+		{
+			if (Enabled != null)
+			{
+				Enabled();
+			}
+		}
+
+		private void OnDisable()
+		{
+			if (Disabled != null)
+			{
+				Disabled();
+			}
 		}
 
 		private void OnDestroy()

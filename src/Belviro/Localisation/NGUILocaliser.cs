@@ -1,23 +1,43 @@
-// SKELETON(framework): on a UILabel: sets the label's text to the localised text of its key, formatted with the replacements, re-applied on every call; Get gets or adds it.
+using Belviro.Core;
 using UnityEngine;
 
 namespace Belviro.Localisation
 {
+	/// <summary>
+	/// On a UILabel: shows the localised text of its key, formatted with its replacements; set either and the text is shown again.
+	/// </summary>
 	public class NGUILocaliser : MonoBehaviour
 	{
+		private string m_key;
+		private object[] m_replacements = new object[0];
+
 		public static NGUILocaliser Get(UILabel label)
 		{
-			throw new System.NotImplementedException("skeleton");
+			var localiser = label.GetComponent<NGUILocaliser>();
+			return localiser != null ? localiser : label.gameObject.AddComponent<NGUILocaliser>();
 		}
 
 		public void SetNamedTextKey(string key)
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_key = key;
+			Apply();
 		}
 
 		public void SetStringFormatReplacements(params object[] replacements)
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_replacements = replacements;
+			Apply();
+		}
+
+		private void Apply()
+		{
+			var localisation = SingletonManager.Get<LocalisationBehaviour>();
+			if (m_key == null || localisation == null)
+			{
+				return;
+			}
+			string text = localisation.GetText(m_key) ?? m_key;
+			GetComponent<UILabel>().text = m_replacements.Length > 0 ? string.Format(text, m_replacements) : text;
 		}
 	}
 }

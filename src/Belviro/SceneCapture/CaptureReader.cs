@@ -23,28 +23,37 @@ namespace Belviro.SceneCapture
 			return m_values.TryGetValue(key, out json) ? JSONSerialiserAlternative.Parse<T>(json) : default(T);
 		}
 
-		// SKELETON(framework): reads back a value written with Save<T>(key, ref value) into value.
+		/// <summary>
+		/// Sets the value to the one saved under the key, if there is one.
+		/// </summary>
 		public void Load<T>(string key, ref T value)
 		{
-			throw new System.NotImplementedException("skeleton");
+			if (m_values.ContainsKey(key))
+			{
+				value = LoadNative<T>(key);
+			}
 		}
 
-		// SKELETON(framework): reads back a struct written with SaveStruct through its own OnCaptureLoad.
 		public void LoadStruct<T>(string key, ref T value) where T : struct, IObjectCapture
 		{
-			throw new System.NotImplementedException("skeleton");
+			var capture = LoadNative<ObjectCapture>(key);
+			if (capture != null)
+			{
+				value.OnCaptureLoad(new CaptureReader(capture.Values), capture.Version);
+			}
 		}
 
-		// SKELETON(framework): reads back an array written with SaveArray into values.
 		public void LoadArray<T>(string key, ref T[] values)
 		{
-			throw new System.NotImplementedException("skeleton");
+			Load(key, ref values);
 		}
 
-		// SKELETON(framework): finds the scene object a SaveReference under the key named (null if none).
+		/// <summary>
+		/// The scene object saved with SaveReference under the key, or null.
+		/// </summary>
 		public T LoadReference<T>(string key) where T : UnityEngine.Object
 		{
-			throw new System.NotImplementedException("skeleton");
+			return SceneCapture.Find(LoadNative<string>(key)) as T;
 		}
 	}
 }

@@ -24,22 +24,27 @@ namespace Belviro.SceneCapture
 			SaveNative(key, value);
 		}
 
-		// SKELETON(framework): saves a struct that captures itself (its own OnCaptureSave keys and version) under the key.
+		/// <summary>
+		/// Saves a struct that captures itself: its own keys and version, under the key.
+		/// </summary>
 		public void SaveStruct<T>(string key, ref T value) where T : struct, IObjectCapture
 		{
-			throw new System.NotImplementedException("skeleton");
+			var capture = new ObjectCapture();
+			capture.Version = value.OnCaptureSave(new CaptureWriter(capture.Values));
+			SaveNative(key, capture);
 		}
 
-		// SKELETON(framework): saves an array of values under the key, in the same store as Save/SaveNative.
 		public void SaveArray<T>(string key, ref T[] values)
 		{
-			throw new System.NotImplementedException("skeleton");
+			SaveNative(key, values);
 		}
 
-		// SKELETON(framework): saves a reference to a scene object (or null) by its scene identity, so LoadReference finds the same object after the scene loads again.
+		/// <summary>
+		/// Saves which scene object (or null) the reference points to, by its place in the scene.
+		/// </summary>
 		public void SaveReference<T>(string key, T reference) where T : UnityEngine.Object
 		{
-			throw new System.NotImplementedException("skeleton");
+			SaveNative(key, SceneCapture.IdentityOf(reference));
 		}
 	}
 }

@@ -146,5 +146,46 @@ namespace Belviro.SceneCapture
 		{
 			return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
 		}
+
+		/// <summary>
+		/// A scene object's place: the path of its GameObject, and for a component its type and index among those on it.
+		/// </summary>
+		internal static string IdentityOf(UnityEngine.Object reference)
+		{
+			var component = reference as Component;
+			if (component != null)
+			{
+				var type = component.GetType();
+				var sameType = Array.FindAll(component.GetComponents<Component>(), c => c.GetType() == type);
+				return PathOf(component.transform) + ":" + type.FullName + "#" + Array.IndexOf(sameType, component);
+			}
+			var go = reference as GameObject;
+			return go != null ? PathOf(go.transform) : null;
+		}
+
+		internal static UnityEngine.Object Find(string identity)
+		{
+			if (identity == null)
+			{
+				return null;
+			}
+			string[] parts = identity.Split(':');
+			foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
+			{
+				if (PathOf(go.transform) != parts[0])
+				{
+					continue;
+				}
+				if (parts.Length == 1)
+				{
+					return go;
+				}
+				string[] typeAndIndex = parts[1].Split('#');
+				var matches = Array.FindAll(go.GetComponents<Component>(), c => c.GetType().FullName == typeAndIndex[0]);
+				int index = int.Parse(typeAndIndex[1]);
+				return index < matches.Length ? matches[index] : null;
+			}
+			return null;
+		}
 	}
 }
