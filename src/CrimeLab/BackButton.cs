@@ -6,12 +6,12 @@ namespace CrimeLab
 {
 	/// <summary>
 	/// The hardware Back key (Escape to the engine): the handler pushed last handles a press. An enabled BackButton pushes
-	/// itself and raises Clicked; every enabled one listens for the key.
+	/// a handler that raises Clicked; the first one enabled listens for the key.
 	/// </summary>
 	public class BackButton : MonoBehaviour
 	{
 		static readonly List<Action> s_handlers = new List<Action>();
-		static int s_handledFrame = -1;
+		static readonly List<BackButton> s_listeners = new List<BackButton>();
 
 		IDisposable m_registration;
 
@@ -37,6 +37,7 @@ namespace CrimeLab
 
 		void OnEnable()
 		{
+			s_listeners.Add(this);
 			m_registration = PushHandler(() =>
 			{
 				if (Clicked != null)
@@ -48,14 +49,14 @@ namespace CrimeLab
 
 		void OnDisable()
 		{
+			s_listeners.Remove(this);
 			m_registration.Dispose();
 		}
 
 		void Update()
 		{
-			if (Input.GetKeyDown(KeyCode.Escape) && s_handledFrame != Time.frameCount)
+			if (s_listeners[0] == this && Input.GetKeyDown(KeyCode.Escape))
 			{
-				s_handledFrame = Time.frameCount;
 				s_handlers[s_handlers.Count - 1]();
 			}
 		}

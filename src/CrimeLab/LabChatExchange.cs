@@ -1,8 +1,10 @@
-// labchat: a lab chat call as data: its direction, caller, messages in order, and whether it ends without a hang-up.
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// A lab chat call as data: its direction, caller, messages in order, and whether it ends without a hang-up.
+	/// </summary>
 	public class LabChatExchange : ScriptableObject
 	{
 		[SerializeField]

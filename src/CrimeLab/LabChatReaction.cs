@@ -61,6 +61,7 @@ namespace CrimeLab
             broadcaster.FireOpenReactions();
 
             // Instantiate our view
+            var prefab = m_MessageExchangeView;
             m_MessageExchangeView = Instantiate(m_MessageExchangeView) as LabChatExchangeView;
             m_MessageExchangeView.Initialise(m_InstantiateLocation);
 
@@ -72,6 +73,7 @@ namespace CrimeLab
 
             // Clean us up, and trigger any cleanup.
             Destroy(m_MessageExchangeView.gameObject);
+            m_MessageExchangeView = prefab;
             broadcaster.FireCloseReactions();
         }
 
