@@ -131,7 +131,8 @@ namespace CrimeLab {
             }
 
             ItemDropInteraction dropInteraction = m_currentLockObject.GetComponent<ItemDropInteraction>();
-            if (dropInteraction && dropInteraction.Dropped(m_inventoryManager[m_selectedIndex])) {
+            Socket socket = m_currentLockObject.GetComponent<Socket>();
+            if (dropInteraction && dropInteraction.Dropped(m_inventoryManager[m_selectedIndex]) || socket && socket.OnItemDrop(m_inventoryManager[m_selectedIndex])) {
                 Logging.Log("DROPPED ON " + m_currentLockObject.name);
                 didNotSnap = false;
 
@@ -273,7 +274,10 @@ namespace CrimeLab {
 
             m_stateListener.RequestOpen();
             UpdateItemDimensions();
-            AddItem(item);
+            UITexture texture = AddItem(item);
+            if (texture != null) {
+                CreateDescriptionBox(texture, item);
+            }
             m_stateListener.RequestClose(3f);
         }
 

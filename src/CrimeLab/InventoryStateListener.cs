@@ -51,6 +51,7 @@ namespace CrimeLab {
         }
 
         public void RequestClose(float time) {
+            ReactionDriver.Fire(m_inventoryDestroyed, this);
             StartCoroutine(CallAfter(time, HideInventory));
         }
 

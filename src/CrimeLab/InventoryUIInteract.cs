@@ -66,7 +66,7 @@ namespace CrimeLab
 
         private void OnClick()
         {
-
+            StartCoroutine(m_invView.ItemWasSelected(m_texture, this));
         }
 
         private void OnPress(bool isPressed)

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using Belviro.Core;
+using Belviro.Network.Analytics;
+using UnityEngine;
+using Xunit;
+
+namespace CrimeLab.Tests
+{
+	public class InventoryTests : GameTest
+	{
+		private const int c_uiLayer = 5;
+
+		private readonly InventoryItem m_key = Item("Key", "A brass key", true);
+		private readonly InventoryItem m_fuse = Item("Fuse", "A spare fuse", false);
+		private readonly InventoryItem m_spareKey = Item("Spare Key", "Another key", true);
+		private InventoryManager m_inventory;
+		private Camera m_uiCamera;
+		private GameObject m_peekButton;
+		private Transform m_descriptionRoot;
+
+		public InventoryTests()
+		{
+			Load("Boot", () =>
+			{
+				Add<GameDataStoreManager>("GameDataStore");
+				Add<TelemetryManager>("Telemetry");
+			});
+		}
+
+		private static InventoryItem Item(string name, string description, bool isAKey)
+		{
+			var item = new InventoryItem { m_itemDescription = description, m_isAKey = isAKey, m_itemTexture = new Texture2D(64, 64) };
+			item.name = name;
+			return item;
+		}
+
+		private static T Print<T>(T reaction, string text) where T : Reaction
+		{
+			return reaction.SetField("m_text", text);
+		}
+
+		private static PrintToConsoleReaction Print(string text)
+		{
+			return Print(Add<PrintToConsoleReaction>(text), text);
+		}
+
+		private static T UI<T>(string name, Transform parent, float x, float y) where T : Component
+		{
+			var ui = Add<T>(name);
+			ui.gameObject.layer = c_uiLayer;
+			ui.transform.parent = parent;
+			ui.transform.localPosition = new Vector3(x, y, 0f);
+			ui.transform.localScale = Vector3.one;
+			return ui;
+		}
+
+		/// <summary>
+		/// A level with the inventory and its UI (on its own camera), joined through GameSpecificGlobals, and a model in the
+		/// scene that gives the items when clicked. Then the test's own objects.
+		/// </summary>
+		private GameObject LoadLevel(Action extras, params InventoryItem[] items)
+		{
+			GameObject model = null;
+			Load("Level", () =>
+			{
+				var globals = Add<GameSpecificGlobals>("Globals");
+				var camera = AddCamera();
+				m_uiCamera = Add<Camera>("UI Camera");
+				m_uiCamera.orthographic = true;
+				m_uiCamera.depth = 1f;
+				m_uiCamera.cullingMask = 1 << c_uiLayer;
+				m_uiCamera.transform.position = new Vector3(1000f, 0f, -10f);
+				m_uiCamera.gameObject.AddComponent<UICamera>();
+				var uiRoot = new GameObject("UI Root").transform;
+				uiRoot.position = new Vector3(1000f, 0f, 0f);
+				uiRoot.localScale = Vector3.one * 0.01f;
+
+				var prefab = new GameObject("Inventory Item");
+				prefab.AddComponent<Animation>();
+				UI<UITexture>("Texture", prefab.transform, 0f, 0f).gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0f);
+				prefab.transform.position = new Vector3(-1000f, 0f, 0f);
+				var box = Add<InventoryItemDescriptionBox>("Description Box");
+				box.m_icon = UI<UITexture>("Icon", box.transform, 0f, 0f);
+				box.m_description = UI<UILabel>("Description", box.transform, 0f, 0f);
+				box.transform.position = new Vector3(-1000f, 0f, 0f);
+				m_descriptionRoot = UI<UIWidget>("Descriptions", uiRoot, 0f, -300f).transform;
+
+				var listener = UI<InventoryStateListener>("Inventory UI", uiRoot, 0f, 0f);
+				var peek = UI<UIButton>("Peek Button", listener.transform, -300f, 0f);
+				peek.gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 0f);
+				peek.gameObject.AddComponent<Animation>();
+				m_peekButton = peek.gameObject;
+				m_peekButton.SetActive(false);
+				listener.SetField("m_inventoryPeekButton", peek)
+					.SetField("m_inventoryCreated", Print("inventory opened")).SetField("m_inventoryDestroyed", Print("inventory closed"));
+				listener.SetField("m_inventorySlideAnimation", listener.gameObject.AddComponent<Animation>());
+
+				m_inventory = Add<InventoryManager>("Inventory")
+					.SetField("m_persistentInvReference", new PersistentInventoryData().SetField("m_items", new List<InventoryItem> { m_key, m_fuse, m_spareKey }));
+				var view = m_inventory.GetComponent<InventoryItemView>();
+				view.m_inventoryItemPrefab = prefab;
+				view.SetField("m_inventoryItemSpawnPoint", UI<UIWidget>("Slots", uiRoot, 0f, 300f)).SetField("m_descBoxPrefab", box)
+					.SetField("m_itemBoxDescRoot", m_descriptionRoot);
+				foreach (string sound in new[] { "m_itemTouched", "m_itemOverSocket", "m_itemOverIncorrectSocket", "m_itemReturnedToUI" })
+				{
+					view.SetField(sound, m_inventory.gameObject.AddComponent<FabricEventsReaction>());
+				}
+
+				globals.m_inventoryManager = m_inventory;
+				globals.m_cameraManager = Add<CameraManager>("Camera Manager");
+				globals.m_cameraManager.m_mainCamera = camera;
+				// The camera area's navigation, parked at a point: the inventory asks it to hold still while an item is held.
+				var navigation = new GameObject("Navigation");
+				navigation.SetActive(false);
+				var point = new GameObject("Point").AddComponent<InterestingPointBehaviour>().SetField("m_cameraTransformPoint", camera.gameObject);
+				point.transform.parent = navigation.transform;
+				globals.m_navigationManager = navigation.AddComponent<NavigationManager>().SetField("m_activeCamera", camera)
+					.SetField("m_currentCameraPoint", point);
+
+				model = AddTarget("Model", -3f, -3f);
+				var pickup = Add<InventoryObject>("Pickup");
+				pickup.m_pickupInteraction = model.AddComponent<ClickInteraction>();
+				pickup.SetField("m_items", new List<InventoryItem>(items)).SetField("m_objectToPickup", model).SetField("m_timeBeforePickup", 0.1f);
+				if (items.Length == 1)
+				{
+					pickup.m_item = items[0];
+					pickup.SetField("m_items", new List<InventoryItem>());
+				}
+
+				extras();
+			});
+			return model;
+		}
+
+		private Vector2 SlotPoint(int slot)
+		{
+			return m_uiCamera.WorldToScreenPoint(m_inventory.View.itemSlots[slot].transform.position);
+		}
+
+		/// <summary>
+		/// Holds the item in the slot and drags it in ten frames onto the object in the scene, then lets go.
+		/// </summary>
+		private void DragItem(int slot, GameObject target)
+		{
+			Vector2 from = SlotPoint(slot), to = ScreenPointOf(target);
+			Mouse(from, true);
+			for (int step = 1; step <= 10; step++)
+			{
+				Mouse(from + (to - from) * (step / 10f), true);
+			}
+			Mouse(to, false);
+			PlayerLoop.Run(0.2f);
+		}
+
+		[Fact]
+		public void APickedUpItemGoesInItsSlotWithItsDescriptionFiresItsClickInteractionAndIsRestoredWithTheLevel()
+		{
+			Action extras = () =>
+			{
+				var clicked = Add<InventoryItemClickedInteraction>("Key Clicked").SetField("m_item", m_key);
+				Print(clicked.gameObject.AddComponent<PrintToConsoleReaction>(), "key clicked").SetField("m_trigger", clicked);
+			};
+			var model = LoadLevel(extras, m_key);
+
+			Click(model);
+			PlayerLoop.Run(0.5f);
+			Assert.Equal(1, m_inventory.InventoryCount);
+			Assert.Same(m_key, m_inventory[0]);
+			Assert.False(model.activeSelf);
+			Assert.True(m_peekButton.activeSelf);
+			Assert.Same(m_key.m_itemTexture, m_inventory.View.itemSlots[0].mainTexture);
+			var description = m_descriptionRoot.GetComponentInChildren<InventoryItemDescriptionBox>();
+			Assert.Equal("A brass key", description.m_description.text);
+			Assert.Same(m_key.m_itemTexture, description.m_icon.mainTexture);
+			Assert.Contains("Telemetry: InventoryItemPickedUp (Item=Key, Level=Level)", Logged);
+
+			Mouse(SlotPoint(0), true);
+			Mouse(SlotPoint(0), false);
+			PlayerLoop.Step();
+			Assert.Contains("key clicked", Logged);
+
+			model = LoadLevel(extras, m_key);
+			PlayerLoop.Step();
+			Assert.Same(m_key, m_inventory[0]);
+			Assert.Single(m_inventory.View.itemSlots);
+			Assert.False(model.activeSelf);
+			Mouse(SlotPoint(0), true);
+			Mouse(SlotPoint(0), false);
+			PlayerLoop.Step();
+			Assert.Equal(2, Logged.FindAll(line => line == "key clicked").Count);
+			Assert.Single(Logged.FindAll(line => line == "inventory opened"));
+			Assert.Empty(Errors);
+		}
+	}
+}
