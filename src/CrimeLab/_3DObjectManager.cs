@@ -1,10 +1,13 @@
-// SKELETON(inventory): shows 3D "monologue" objects on request: each request goes through the static _3DObjectRequested handler (which decides whether to run the show), and ObjectShown is raised with the reaction whose object is shown.
 using System;
 using System.Collections;
+using CrimeLab.Investigation.Events;
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// Shows 3D "monologue" objects on request, each until it is tapped or the monologues are dismissed.
+	/// </summary>
 	public class _3DObjectManager : MonoBehaviour
 	{
 		/// <summary>
@@ -13,5 +16,38 @@ namespace CrimeLab
 		public static event Func<Show3DObjectReaction, Func<IEnumerator>, IEnumerator> _3DObjectRequested;
 
 		public event Action<Show3DObjectReaction> ObjectShown;
+
+		/// <summary>
+		/// Shows the reaction's object, unless the request handler skips it; ends when it is hidden again.
+		/// </summary>
+		public IEnumerator Show(Show3DObjectReaction reaction, GameObject shown)
+		{
+			Func<IEnumerator> show = () => ShowUntilDismissed(reaction, shown);
+			return _3DObjectRequested != null ? _3DObjectRequested(reaction, show) : show();
+		}
+
+		private IEnumerator ShowUntilDismissed(Show3DObjectReaction reaction, GameObject shown)
+		{
+			bool dismissed = false;
+			Action dismiss = () => dismissed = true;
+			UIEventListener.VoidDelegate tapped = go => dismissed = true;
+			UIEventListener.Get(shown).onClick += tapped;
+			DismissToastsAndMonologues.Dismiss += dismiss;
+
+			shown.SetActive(true);
+			if (ObjectShown != null)
+			{
+				ObjectShown(reaction);
+			}
+
+			while (!dismissed)
+			{
+				yield return null;
+			}
+
+			DismissToastsAndMonologues.Dismiss -= dismiss;
+			UIEventListener.Get(shown).onClick -= tapped;
+			shown.SetActive(false);
+		}
 	}
 }

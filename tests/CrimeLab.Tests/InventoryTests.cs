@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Belviro.Core;
 using Belviro.Network.Analytics;
 using UnityEngine;
@@ -153,6 +155,27 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(0.2f);
 		}
 
+		/// <summary>
+		/// An object in the scene that takes the item: its drop interaction (switched on, as its camera point does on arrival),
+		/// a reaction to the interaction firing, and the reaction driver, whose reactions print the names given.
+		/// </summary>
+		private static ItemDropReactionDriver AddDropTarget(string name, float x, InventoryItem correct, string fired)
+		{
+			var target = AddTarget(name, x, -2f);
+			var drop = target.AddComponent<ItemDropInteraction>().SetField("m_correctItem", correct);
+			drop.CanInteract = true;
+			Print(target.AddComponent<PrintToConsoleReaction>(), fired).SetField("m_trigger", drop);
+			return target.AddComponent<ItemDropReactionDriver>().SetField("m_itemDropInteraction", drop);
+		}
+
+		/// <summary>
+		/// The lines logged that are among these, in order.
+		/// </summary>
+		private List<string> LoggedOf(params string[] lines)
+		{
+			return Logged.FindAll(line => Array.IndexOf(lines, line) >= 0);
+		}
+
 		[Fact]
 		public void APickedUpItemGoesInItsSlotWithItsDescriptionFiresItsClickInteractionAndIsRestoredWithTheLevel()
 		{
@@ -191,6 +214,127 @@ namespace CrimeLab.Tests
 			Assert.Equal(2, Logged.FindAll(line => line == "key clicked").Count);
 			Assert.Single(Logged.FindAll(line => line == "inventory opened"));
 			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void AnItemDroppedOnItsSocketOrDropInteractionIsUsedUpAndAWrongOneIsRefusedAndReturned()
+		{
+			GameObject door = null, openDoor = null, fuseBox = null, fuseInBox = null;
+			var model = LoadLevel(() =>
+			{
+				var driver = AddDropTarget("Door", 2f, m_key, "door opened");
+				door = driver.gameObject;
+				driver.SetField("m_reactionsWhenCorrectItem", Print("right item")).SetField("m_reactionsWhenIncorrectItem", Print("wrong item"));
+				openDoor = new GameObject("Open Door");
+				door.GetComponent<ItemDropInteraction>().SetField("m_setActiveOnCorrect", openDoor);
+
+				fuseBox = AddTarget("Fuse Box", -1f, -2f);
+				fuseInBox = new GameObject("Fuse In Box");
+				var fitted = fuseBox.AddComponent<DropInteraction>();
+				Print(fuseBox.AddComponent<PrintToConsoleReaction>(), "fuse fitted").SetField("m_trigger", fitted);
+				var refused = Add<DropInteraction>("Refused");
+				Print(refused.gameObject.AddComponent<PrintToConsoleReaction>(), "not a fuse").SetField("m_trigger", refused);
+				fuseBox.AddComponent<ObjectSocket>().SetField("m_key", m_fuse).SetField("m_objectInLock", fuseInBox)
+					.SetField("m_dropInteraction", fitted).SetField("m_incorrectDropInteraction", refused);
+			}, m_key, m_fuse);
+			var printed = new[] { "not a fuse", "wrong item", "right item", "door opened", "fuse fitted" };
+			Click(model);
+			PlayerLoop.Run(0.5f);
+			Assert.Equal(2, m_inventory.InventoryCount);
+			Assert.False(openDoor.activeSelf);
+			Assert.False(fuseInBox.activeSelf);
+
+			DragItem(0, fuseBox);
+			DragItem(1, door);
+			Assert.Equal(2, m_inventory.InventoryCount);
+			Assert.Equal(Vector3.zero, m_inventory.View.itemSlots[1].transform.localPosition);
+			Assert.Equal(new List<string> { "not a fuse", "wrong item" }, LoggedOf(printed));
+
+			DragItem(0, door);
+			Assert.True(openDoor.activeSelf);
+			Assert.Same(m_fuse, m_inventory[0]);
+			Assert.Single(m_inventory.View.itemSlots);
+			DragItem(0, fuseBox);
+			Assert.True(fuseInBox.activeSelf);
+			Assert.Equal(0, m_inventory.InventoryCount);
+			Assert.Empty(m_inventory.View.itemSlots);
+			Assert.Equal(printed, LoggedOf(printed));
+			Assert.Contains("Telemetry: InventoryItemUsed (Item=Key, CorrectItem=Key, IsCorrect=True, CanInteract=True, ConditionState=NoCondition, Level=Level)", Logged);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheInventoryOpeningAndClosingAndDropsOnAConditionOrWithTheWrongKeyRaiseTheirReactions()
+		{
+			BooleanProperty power = null;
+			GameObject safe = null;
+			var model = LoadLevel(() =>
+			{
+				var driver = AddDropTarget("Safe", 2f, m_key, "safe tried");
+				safe = driver.gameObject;
+				power = Add<BooleanProperty>("Power");
+				safe.GetComponent<ItemDropInteraction>().SetField("m_isConditionMet", power);
+				driver.SetField("m_DropConditionFalseAndCorrectItem", Print("no power")).SetField("m_DropConditionTrueAndCorrectItem", Print("powered"))
+					.SetField("m_isKeyAndDroppedWrongKey", Print("wrong key"));
+			}, m_spareKey, m_key);
+			var printed = new[] { "inventory opened", "inventory closed", "wrong key", "no power", "powered", "safe tried" };
+			Click(model);
+			PlayerLoop.Run(0.5f);
+
+			DragItem(0, safe);
+			DragItem(1, safe);
+			Assert.Equal(2, m_inventory.InventoryCount);
+			power.Value = true;
+			DragItem(1, safe);
+			Assert.Equal(1, m_inventory.InventoryCount);
+			Assert.Equal(new List<string> { "inventory opened", "inventory closed", "inventory opened", "inventory closed", "wrong key",
+				"no power", "safe tried", "powered", "safe tried", "inventory closed" }, LoggedOf(printed));
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void AMonologueObjectShowsUntilTappedUnlessItsRequestIsTurnedDown()
+		{
+			ManualInteraction trigger = null;
+			GameObject monologue = null;
+			_3DObjectManager manager = null;
+			Load("Monologue", () =>
+			{
+				AddCamera();
+				manager = Add<_3DObjectManager>("3D GUI");
+				Add<GameSpecificGlobals>("Globals").m_3dguiManager = manager;
+				monologue = AddTarget("Monologue", 0f, 0f);
+				monologue.SetActive(false);
+				trigger = Add<ManualInteraction>("Trigger");
+				var show = trigger.gameObject.AddComponent<Show3DObjectReaction>().SetField("m_trigger", trigger).SetField("m_object", monologue);
+				Print(Add<PrintToConsoleReaction>("Done"), "monologue over").SetField("m_triggerReaction", show);
+			});
+			Show3DObjectReaction shown = null;
+			manager.ObjectShown += reaction => shown = reaction;
+
+			trigger.Fire();
+			PlayerLoop.Run(1f);
+			Assert.True(monologue.activeSelf);
+			Assert.Same(trigger.GetComponent<Show3DObjectReaction>(), shown);
+			Assert.Empty(Logged);
+			Click(monologue);
+			PlayerLoop.Step();
+			Assert.False(monologue.activeSelf);
+			Assert.Single(Logged, "monologue over");
+
+			Func<Show3DObjectReaction, Func<IEnumerator>, IEnumerator> turnDown = (reaction, show) => Enumerable.Empty<object>().GetEnumerator();
+			_3DObjectManager._3DObjectRequested += turnDown;
+			try
+			{
+				trigger.Fire();
+				PlayerLoop.Run(0.5f);
+			}
+			finally
+			{
+				_3DObjectManager._3DObjectRequested -= turnDown;
+			}
+			Assert.False(monologue.activeSelf);
+			Assert.Equal(2, LoggedOf("monologue over").Count);
 		}
 	}
 }
