@@ -61,6 +61,7 @@ namespace CrimeLab.Tests
 		{
 			GameObject slider = null, dial = null, prize = null;
 			Movable slide = null, turn = null;
+			ScalarProperty position = null;
 			ManualInteraction retuneFilter = null, retuneMovable = null;
 			Load("Puzzle", () =>
 			{
@@ -78,6 +79,7 @@ namespace CrimeLab.Tests
 
 				var driver = slide.gameObject.AddComponent<MovableReactionDriver>();
 				driver.m_movable = slide;
+				driver.m_positionProperty = position = driver.gameObject.AddComponent<ScalarProperty>();
 				driver.m_opened = Reactions(driver.gameObject, "opened");
 				prize = new GameObject("Prize");
 				prize.SetActive(false);
@@ -102,12 +104,15 @@ namespace CrimeLab.Tests
 				pivot.position = dial.transform.position;
 				turn = AddPart<InterpretDragAsTurn, OutputAsTurn>(dial, pivot, 360f, input => input);
 			});
+			float reported = -1f;
+			position.PropertyChanged += value => reported = value;
 
 			Drag(At(-3f, -2f), At(0f, -2f));
 			PlayerLoop.Run(0.5f);
 			Assert.Equal(2f, slide.Value);
 			Assert.Equal(-1f, slider.transform.position.x, 3);
 			Assert.True(prize.activeSelf);
+			Assert.Equal(2f, reported);
 
 			Drag(At(-1f, -2f), At(-2.4f, -2f));
 			PlayerLoop.Run(0.5f);

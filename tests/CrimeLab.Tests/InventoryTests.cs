@@ -37,7 +37,7 @@ namespace CrimeLab.Tests
 			return item;
 		}
 
-		private static T Print<T>(T reaction, string text) where T : Reaction
+		private static PrintToConsoleReaction Print(PrintToConsoleReaction reaction, string text)
 		{
 			return reaction.SetField("m_text", text);
 		}
