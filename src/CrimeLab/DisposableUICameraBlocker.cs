@@ -1,13 +1,50 @@
-// SKELETON(investigation): blocks NGUI UICamera input while any token from Request is held (reference-counted); disposing the last lets input through again.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// Blocks NGUI input while any token from Request is held: the UI cameras are switched off, and back on when the last
+	/// token is disposed.
+	/// </summary>
 	public static class DisposableUICameraBlocker
 	{
+		private static int s_requests;
+		private static List<UICamera> s_blocked = new List<UICamera>();
+
 		public static IDisposable Request()
 		{
-			throw new System.NotImplementedException("skeleton");
+			return Block().MakeDisposable();
+		}
+
+		private static IEnumerator<object> Block()
+		{
+			if (s_requests++ == 0)
+			{
+				s_blocked = UnityEngine.Object.FindObjectsOfType<UICamera>().Where(c => c.enabled).ToList();
+				foreach (var camera in s_blocked)
+				{
+					camera.enabled = false;
+				}
+			}
+
+			try
+			{
+				yield return null;
+			}
+			finally
+			{
+				if (--s_requests == 0)
+				{
+					foreach (var camera in s_blocked.Where(c => c))
+					{
+						camera.enabled = true;
+					}
+					s_blocked.Clear();
+				}
+			}
 		}
 	}
 }

@@ -1,26 +1,121 @@
-// SKELETON(investigation): plays a deduction's flashback (its cutscene and screenshot) with its summary, optionally listing its questions and clues, and the investigation's epilogue; the Async form runs it and then calls onDone.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using Belviro.Core;
+using Belviro.Localisation;
 using CrimeLab.Investigation;
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// Plays a deduction's flashback: its cutscene (the reaction on the object that claims Deduction.Cutscene), then its
+	/// screenshot, listing its questions and their clues if asked, until the player taps to continue. The investigation's
+	/// epilogue is the cutscene of its mega deduction.
+	/// </summary>
 	public class FlashbackViewer : MonoBehaviour
 	{
+		[SerializeField]
+		private GameObject m_summaryPanel;
+
+		[SerializeField]
+		private UISprite m_screenshot;
+
+		[SerializeField]
+		private UIGrid m_lines;
+
+		[SerializeField]
+		private UILabel m_linePrefab;
+
+		[SerializeField]
+		private Collider m_continueButton;
+
 		public void ShowDeductionSummaryAsync(Deduction deduction, Action onDone, bool populateClues)
 		{
-			throw new System.NotImplementedException("skeleton");
+			StartCoroutine(ShowDeductionSummary(deduction, onDone, populateClues));
 		}
 
 		public IEnumerator ShowDeductionSummary(Deduction deduction, Action onDone, bool populateClues)
 		{
-			throw new System.NotImplementedException("skeleton");
+			var cutscene = PlayCutscene(deduction.Cutscene);
+			while (cutscene.MoveNext())
+			{
+				yield return null;
+			}
+
+			m_screenshot.spriteName = deduction.ScreenshotSpriteName;
+			var lines = new List<UILabel>();
+			if (populateClues)
+			{
+				foreach (var q in deduction.Questions)
+				{
+					lines.Add(AddLine(q.SummaryKey));
+					foreach (var c in q.Clues)
+					{
+						lines.Add(AddLine(c.SummaryKey));
+					}
+				}
+				m_lines.Reposition();
+			}
+			m_summaryPanel.SetActive(true);
+
+			bool continued = false;
+			var listener = UIEventListener.Get(m_continueButton.gameObject);
+			UIEventListener.VoidDelegate onContinue = go => continued = true;
+			listener.onClick += onContinue;
+			while (!continued)
+			{
+				yield return null;
+			}
+			listener.onClick -= onContinue;
+
+			m_summaryPanel.SetActive(false);
+			foreach (var line in lines)
+			{
+				Destroy(line.gameObject);
+			}
+
+			if (onDone != null)
+			{
+				onDone();
+			}
 		}
 
 		public IEnumerator ShowInvestigationEpilogue(Investigation.Investigation investigation)
 		{
-			throw new System.NotImplementedException("skeleton");
+			return PlayCutscene(investigation.MegaDeduction);
+		}
+
+		private UILabel AddLine(string key)
+		{
+			var line = Instantiate(m_linePrefab) as UILabel;
+			line.transform.parent = m_lines.transform;
+			line.transform.localPosition = Vector3.zero;
+			line.transform.localScale = Vector3.one;
+			NGUILocaliser.Get(line).SetNamedTextKey(key);
+			return line;
+		}
+
+		// Runs the claimant's reaction as a coroutine of its own, so that its waits count however this one is driven.
+		private IEnumerator PlayCutscene(RuntimeIdentity cutscene)
+		{
+			if (cutscene == null || !cutscene.IsResolved)
+			{
+				yield break;
+			}
+
+			bool done = false;
+			StartCoroutine(RunThen(cutscene.CurrentClaimant.GetComponent<Reaction>().React(), () => done = true));
+			while (!done)
+			{
+				yield return null;
+			}
+		}
+
+		private IEnumerator RunThen(IEnumerator routine, Action then)
+		{
+			yield return StartCoroutine(routine);
+			then();
 		}
 	}
 }

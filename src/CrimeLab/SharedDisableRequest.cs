@@ -1,19 +1,48 @@
-// SKELETON(investigation): reference-counted disabling of a game object (a widget or button): it stays disabled while any token from Disable is alive and comes back when the last is disposed; Get gets or adds it.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// Reference-counted disabling of a game object: it stays inactive while any token from Disable is alive, and gets its
+	/// former state back when the last is disposed.
+	/// </summary>
 	public class SharedDisableRequest : MonoBehaviour
 	{
+		private int m_requests;
+		private bool m_wasActive;
+
 		public static SharedDisableRequest Get(GameObject go)
 		{
-			throw new System.NotImplementedException("skeleton");
+			var request = go.GetComponent<SharedDisableRequest>();
+			return request != null ? request : go.AddComponent<SharedDisableRequest>();
 		}
 
 		public IDisposable Disable(object requester)
 		{
-			throw new System.NotImplementedException("skeleton");
+			return DisableInternal().MakeDisposable();
+		}
+
+		private IEnumerator<object> DisableInternal()
+		{
+			if (m_requests++ == 0)
+			{
+				m_wasActive = gameObject.activeSelf;
+				gameObject.SetActive(false);
+			}
+
+			try
+			{
+				yield return null;
+			}
+			finally
+			{
+				if (--m_requests == 0 && this)
+				{
+					gameObject.SetActive(m_wasActive);
+				}
+			}
 		}
 	}
 }

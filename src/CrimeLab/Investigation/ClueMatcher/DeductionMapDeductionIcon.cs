@@ -1,50 +1,72 @@
-// SKELETON(investigation): a deduction's icon on the deduction map: Setup places it at its point and takes the point's Deduction; it looks locked until unveiled (already unveiled for deductions made before the map opened), ChangeToScrenShot shows the deduction's screenshot, the Mark methods raise UnveilStarted/Unveiled, and a tap raises Clicked.
 using System;
 using UnityEngine;
 
 namespace CrimeLab.Investigation.ClueMatcher
 {
+	/// <summary>
+	/// A deduction's icon on the deduction map, at its point: locked until the deduction is unveiled (already unveiled for
+	/// deductions made before the map opened), then showing the deduction's screenshot.
+	/// </summary>
 	public class DeductionMapDeductionIcon : MonoBehaviour
 	{
+		[SerializeField]
+		private string m_lockedSpriteName;
+
 		public event Action UnveilStarted;
 
 		public event Action Unveiled;
 
 		public event Action Clicked;
 
-		public Deduction Deduction
-		{
-			get { throw new System.NotImplementedException("skeleton"); }
-		}
+		public Deduction Deduction { get; private set; }
 
-		public bool IsUnveiled
-		{
-			get { throw new System.NotImplementedException("skeleton"); }
-		}
+		public bool IsUnveiled { get; private set; }
 
 		public bool IsLocked
 		{
-			get { throw new System.NotImplementedException("skeleton"); }
+			get { return !IsUnveiled; }
 		}
 
 		public void Setup(DeductionMapDeductionPoint point)
 		{
-			throw new System.NotImplementedException("skeleton");
+			Deduction = point.Deduction;
+			name = string.Format("DeductionMapDeductionIcon for \"{0}\"", Deduction.name);
+			transform.parent = point.transform;
+			transform.localPosition = Vector3.zero;
+			transform.localScale = Vector3.one;
+
+			IsUnveiled = Deduction.IsDeduced;
+			GetComponent<UISprite>().spriteName = IsUnveiled ? Deduction.ScreenshotSpriteName : m_lockedSpriteName;
+
+			UIEventListener.Get(gameObject).onClick += go =>
+			{
+				if (Clicked != null)
+				{
+					Clicked();
+				}
+			};
 		}
 
 		public void MarkUnveilStarted()
 		{
-			throw new System.NotImplementedException("skeleton");
+			if (UnveilStarted != null)
+			{
+				UnveilStarted();
+			}
 		}
 
 		public void ChangeToScrenShot()
 		{
-			throw new System.NotImplementedException("skeleton");
+			GetComponent<UISprite>().spriteName = Deduction.ScreenshotSpriteName;
 		}
 
 		public void MarkUnveilComplete()
 		{
-			throw new System.NotImplementedException("skeleton");
+			IsUnveiled = true;
+			if (Unveiled != null)
+			{
+				Unveiled();
+			}
 		}
 	}
 }

@@ -1,9 +1,15 @@
-// SKELETON(investigation): marks where a deduction's icon goes in the deduction map prefab; must carry the Deduction it stands for (its DeductionMapQuestionPoints are its children).
 using UnityEngine;
 
 namespace CrimeLab.Investigation.ClueMatcher
 {
+	/// <summary>
+	/// Marks where a deduction's icon goes in the deduction map prefab; its DeductionMapQuestionPoints are its children.
+	/// </summary>
 	public class DeductionMapDeductionPoint : MonoBehaviour
 	{
+		[SerializeField]
+		private Deduction m_deduction;
+
+		public Deduction Deduction { get { return m_deduction; } }
 	}
 }

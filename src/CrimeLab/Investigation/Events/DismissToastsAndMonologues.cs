@@ -1,10 +1,20 @@
-// SKELETON(investigation): the global "dismiss toasts and monologues" signal; still needs the static method that raises Dismiss (nothing in src raises it yet).
 using System;
 
 namespace CrimeLab.Investigation.Events
 {
+	/// <summary>
+	/// The global "dismiss toasts and monologues" signal: Raise tells every toast and monologue on screen to go away.
+	/// </summary>
 	public static class DismissToastsAndMonologues
 	{
 		public static event Action Dismiss;
+
+		public static void Raise()
+		{
+			if (Dismiss != null)
+			{
+				Dismiss();
+			}
+		}
 	}
 }
