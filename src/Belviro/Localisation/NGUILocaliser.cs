@@ -8,6 +8,7 @@ namespace Belviro.Localisation
 	/// </summary>
 	public class NGUILocaliser : MonoBehaviour
 	{
+		[SerializeField]
 		private string m_key;
 		private object[] m_replacements = new object[0];
 

@@ -335,7 +335,7 @@ namespace CrimeLab.Investigation
             foreach (var q in this.Questions.Where(x => !x.IsAnswered))
             {
                 var suggestionIndex = 0;
-                foreach (var hint in q.SuggestedClues)
+                foreach (var hint in q.SuggestedClues.ToList())
                 {
                     if (hint == c)
                     {

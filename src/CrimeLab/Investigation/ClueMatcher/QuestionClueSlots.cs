@@ -115,11 +115,10 @@ namespace CrimeLab.Investigation.ClueMatcher
                 slotIndex++;
                 if(clue == null) continue; // hack fix for #65005
 
-                bool wasIrrelevant = false;
+                bool wasIrrelevant = !clue.IsRelevant;
                 if(q.IsAnswered)
                 {
                     clue.MarkRelevant();
-                    wasIrrelevant = true;
                 }else
                 {
                     clue.SetInSlot();
