@@ -6,8 +6,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// Blocks NGUI input while any token from Request is held: the UI cameras are switched off, and back on when the last
-	/// token is disposed.
+	/// Blocks NGUI input (the UI cameras are switched off) while any token from Request is held.
 	/// </summary>
 	public static class DisposableUICameraBlocker
 	{

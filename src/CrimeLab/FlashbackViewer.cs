@@ -9,9 +9,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// Plays a deduction's flashback: its cutscene (the reaction on the object that claims Deduction.Cutscene), then its
-	/// screenshot, listing its questions and their clues if asked, until the player taps to continue. The investigation's
-	/// epilogue is the cutscene of its mega deduction.
+	/// Plays a deduction's flashback (its cutscene, then its screenshot and, if asked, its questions and clues) and the epilogue.
 	/// </summary>
 	public class FlashbackViewer : MonoBehaviour
 	{

@@ -5,8 +5,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// Reference-counted disabling of a game object: it stays inactive while any token from Disable is alive, and gets its
-	/// former state back when the last is disposed.
+	/// Reference-counted disabling of a game object: inactive while any token from Disable lives, restored after the last.
 	/// </summary>
 	public class SharedDisableRequest : MonoBehaviour
 	{

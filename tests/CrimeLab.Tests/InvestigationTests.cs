@@ -422,6 +422,13 @@ namespace CrimeLab.Tests
 			Assert.True(toast == null);
 			var marker = m_markers.GetComponentsInChildren<RaisedQuestionIcon>().Single();
 			Assert.InRange((marker.transform.position - m_whoHeld.WorldSpacePoint.position).magnitude, 0f, 0.01f);
+			var wall = AddTarget("Wall", 5.5f, -1.5f);
+			wall.transform.position = m_whoHeld.WorldSpacePoint.position * 0.5f + new Vector3(0f, 0f, -5f);
+			wall.layer = 8;
+			PlayerLoop.Step();
+			Assert.False(marker.collider.enabled, "a marker behind a wall can't be tapped");
+			Object.Destroy(wall);
+			Steps(2);
 
 			Click(marker.gameObject);
 			PlayerLoop.Run(0.6f);
@@ -602,7 +609,16 @@ namespace CrimeLab.Tests
 
 			OpenClueMatcher(m_whoHeld);
 			Assert.Equal(new[] { m_printClue, m_bloodClue }, new[] { SlotOf(0).Clue, SlotOf(1).Clue });
-			Assert.True(Matcher.DeductionMap.DeductionIcons.Single(d => d.Deduction == m_weapon).IsUnveiled);
+			var weapon = Matcher.DeductionMap.DeductionIcons.Single(d => d.Deduction == m_weapon);
+			Assert.True(weapon.IsUnveiled);
+			var matcher = Matcher;
+			Click(weapon.gameObject);
+			PlayerLoop.Run(0.2f);
+			Assert.False(matcher.gameObject.activeSelf);
+			Assert.Equal(new[] { "Question_WhoHeldTheKnife", "Clue_PrintMatch", "Clue_BloodType" },
+				m_continue.transform.parent.GetComponentsInChildren<UILabel>().Select(l => l.text));
+			Click(m_continue);
+			Assert.True(matcher.gameObject.activeSelf);
 			Assert.Empty(Errors);
 		}
 	}

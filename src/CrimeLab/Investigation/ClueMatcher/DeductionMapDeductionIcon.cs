@@ -4,8 +4,7 @@ using UnityEngine;
 namespace CrimeLab.Investigation.ClueMatcher
 {
 	/// <summary>
-	/// A deduction's icon on the deduction map, at its point: locked until the deduction is unveiled (already unveiled for
-	/// deductions made before the map opened), then showing the deduction's screenshot.
+	/// A deduction's icon on the deduction map: locked until the deduction is unveiled, then showing its screenshot.
 	/// </summary>
 	public class DeductionMapDeductionIcon : MonoBehaviour
 	{

@@ -5,8 +5,7 @@ using UnityEngine;
 namespace CrimeLab.Investigation.ClueMatcher
 {
 	/// <summary>
-	/// A question's icon on the deduction map, where its point was: shows whether the question is unraised, raised or
-	/// answered, and is highlighted while selected.
+	/// A question's icon on the deduction map: shows whether it is unraised, raised or answered, and whether it is selected.
 	/// </summary>
 	public class DeductionMapQuestionIcon : MonoBehaviour
 	{

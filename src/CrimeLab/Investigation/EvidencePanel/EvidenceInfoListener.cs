@@ -1,9 +1,11 @@
-// SKELETON(investigation): creates the evidence info panel for an item and raises PanelCreated with it; m_ignoreLayerInVisibilityTest is the layer the panel visibility raycasts ignore.
 using System;
 using UnityEngine;
 
 namespace CrimeLab.Investigation.EvidencePanel
 {
+	/// <summary>
+	/// The source of the items' evidence info panels: PanelCreated tells of each; their visibility tests ignore m_ignoreLayerInVisibilityTest.
+	/// </summary>
 	public class EvidenceInfoListener : MonoBehaviour
 	{
 		public LayerMask m_ignoreLayerInVisibilityTest;

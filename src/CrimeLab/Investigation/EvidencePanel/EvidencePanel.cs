@@ -1,8 +1,10 @@
-// SKELETON(investigation): the evidence info panel of an item in the scene (name, description, its evidence icons); probably what calls ItemHoldingEvidence.MarkDiscovered (no member is used yet).
 using UnityEngine;
 
 namespace CrimeLab.Investigation.EvidencePanel
 {
+	/// <summary>
+	/// The evidence info panel of an item in the scene.
+	/// </summary>
 	public class EvidencePanel : MonoBehaviour
 	{
 	}

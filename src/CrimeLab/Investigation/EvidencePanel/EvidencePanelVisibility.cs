@@ -4,8 +4,7 @@ using UnityEngine;
 namespace CrimeLab.Investigation.EvidencePanel
 {
 	/// <summary>
-	/// Works out each frame whether a world point is in the camera's view and whether something on the occluding layers
-	/// (less the ignored ones) stands between them, and tells when either changes.
+	/// Tells when a world point comes into or leaves the camera's view, or becomes or stops being occluded.
 	/// </summary>
 	public class EvidencePanelVisibility : MonoBehaviour
 	{
