@@ -37,7 +37,7 @@ namespace CrimeLab
 		protected bool m_isLocked = false;
 
 
-		public event Action<CameraPoint, bool> RequestActivation;
+		public Action<CameraPoint, bool> RequestActivation;
 
 		public System.Action m_OnArrive;
 		public System.Action m_OnLeave;

@@ -1,8 +1,10 @@
-// SKELETON(camera): the in-game HUD root that GameSpecificGlobals.m_ingameUI points at (no member is used yet).
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// The in-game HUD root that GameSpecificGlobals.m_ingameUI points at.
+	/// </summary>
 	public class InGameUI : MonoBehaviour
 	{
 	}

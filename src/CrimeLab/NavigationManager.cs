@@ -387,6 +387,10 @@ namespace CrimeLab
 							return;
 					
 						SetOnPath(cmp, lastHit.point);
+
+						CameraPoint unreachable = cmp.GetComponent<CameraPoint>();
+						if (setPath == null && unreachable && unreachable.CantAccess != null)
+							unreachable.CantAccess();
 					}
 				}
 		}
@@ -418,6 +422,9 @@ namespace CrimeLab
 		{
 			if(m_disableRequests > 0) return;
 
+			CameraPoint requested = cmp.GetComponent<CameraPoint>();
+			if (requested && requested.RequestActivation != null)
+				requested.RequestActivation(requested, pinchOut);
 
 			// if we are not pinching out 
 			if(!pinchOut )
@@ -448,9 +455,9 @@ namespace CrimeLab
 			SetCurrentCameraPoint(cmp, pinchOut);
 
 			if ( m_previousCameraPoint && m_previousCameraPoint != cmp ) 
-				m_previousCameraPoint.OnLeave();
+				m_previousCameraPoint.SendMessage("OnLeave");
 
-			cmp.OnTravel();
+			cmp.SendMessage("OnTravel");
 
 			if(OnTransition != null)
 				OnTransition(pinchOut, cmp);
