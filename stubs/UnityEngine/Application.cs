@@ -109,6 +109,9 @@ namespace UnityEngine
 
         /// <summary>Host setting.</summary>
         public static int height { get; set; } = 768;
+
+        /// <summary>Host setting: the screen's pixels per inch, 0 when the device doesn't say.</summary>
+        public static float dpi { get; set; } = 160f;
     }
 
     public static class Resources

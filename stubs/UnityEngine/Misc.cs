@@ -61,9 +61,11 @@ namespace UnityEngine
 
     public static class Profiler
     {
+        // Textures as uncompressed RGBA32; other objects count nothing.
         public static int GetRuntimeMemorySize(Object o)
         {
-            return 0;
+            var texture = o as Texture;
+            return texture != null ? texture.width * texture.height * 4 : 0;
         }
     }
 }

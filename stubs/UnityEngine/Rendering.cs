@@ -417,9 +417,11 @@ namespace UnityEngine
         public static LightProbes lightProbes { get; set; }
     }
 
-    // Immediate-mode GUI: state is kept, nothing is drawn, buttons are never pressed.
+    // Immediate-mode GUI: state is kept, nothing is drawn, buttons are never pressed; the host can read the labels drawn this frame.
     public static class GUI
     {
+        private static readonly List<KeyValuePair<string, Color>> s_labels = new List<KeyValuePair<string, Color>>();
+        private static int s_labelsFrame = -1;
         private static Color s_color = new Color(1f, 1f, 1f, 1f);
         private static Color s_contentColor = new Color(1f, 1f, 1f, 1f);
         private static Color s_backgroundColor = new Color(1f, 1f, 1f, 1f);
@@ -444,8 +446,23 @@ namespace UnityEngine
 
         public static int depth { get; set; }
 
+        /// <summary>Host view: the labels drawn this frame, in order, each with the content colour it was drawn in.</summary>
+        public static List<KeyValuePair<string, Color>> labels
+        {
+            get
+            {
+                if (s_labelsFrame != Time.frameCount)
+                {
+                    s_labels.Clear();
+                    s_labelsFrame = Time.frameCount;
+                }
+                return s_labels;
+            }
+        }
+
         public static void Label(Rect position, string text)
         {
+            labels.Add(new KeyValuePair<string, Color>(text, s_contentColor));
         }
 
         public static void Box(Rect position, string text)
