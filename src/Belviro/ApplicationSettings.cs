@@ -7,6 +7,14 @@ namespace Belviro
 	{
 		public string bundleVersion;
 		public ProfileFriendlyName friendlyProfileName;
+		public ProfileType profileType;
+		public Resolution resolution;
+		public AndroidSettings Android;
 		public float splashMinimumWaitTimeInSeconds;
+
+		public class AndroidSettings
+		{
+			public string AndroidBuildSubtarget;
+		}
 	}
 }

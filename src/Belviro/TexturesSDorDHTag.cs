@@ -6,6 +6,10 @@ namespace Belviro {
     private string m_displayString = string.Empty;
 
     private void Start() {
+      ApplicationSettingsBehaviour appSettings = SingletonManager.Get<ApplicationSettingsBehaviour>();
+      if (appSettings != null && appSettings.ApplicationSettings != null) {
+        m_displayString = "Textures " + appSettings.ApplicationSettings.resolution;
+      }
     }
 
     override protected string GetLabelText() {
