@@ -36,6 +36,8 @@ public static class Scenes
 		new GameObject("Localisation").AddComponent<LocalisationBehaviour>();
 		new GameObject("ResolutionManager").AddComponent<ResolutionManager>();
 		new GameObject("Telemetry").AddComponent<TelemetryManager>();
+		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
+		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
 
 		var splash = new GameObject("Splash");
 		var version = new GameObject("Version").AddComponent<UILabel>();
