@@ -157,12 +157,12 @@ namespace CrimeLab.Tests
 		[Fact]
 		public void TappingAPointThatCannotBeReachedShowsItsHint()
 		{
-			// HintTree shows the hint through ShowDialogReaction (the labchat area's skeleton): this passes once it is written.
 			var hint = new CrimeLab.Dialog.Dialog();
 			int shown = 0;
 			hint.Viewing += () => shown++;
 			LoadLevel(() =>
 			{
+				Add<CrimeLab.Dialog.DialogView>("Dialog").SetField("m_panel", new GameObject("Dialog panel"));
 				var hints = Add<HintTree>("Hints");
 				hints.m_hintsTree = new List<Hint> { new Hint { m_cameraPointForTrigger = m_d.GetComponent<CameraPoint>(), m_message = hint } };
 			});
