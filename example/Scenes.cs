@@ -38,6 +38,11 @@ public static class Scenes
 		new GameObject("Telemetry").AddComponent<TelemetryManager>();
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
+		var gestures = new GameObject("Gestures");
+		gestures.AddComponent<TapRecognizer>();
+		gestures.AddComponent<DragRecognizer>();
+		gestures.AddComponent<PinchRecognizer>();
+		gestures.AddComponent<GestureManager>();
 
 		var splash = new GameObject("Splash");
 		var version = new GameObject("Version").AddComponent<UILabel>();

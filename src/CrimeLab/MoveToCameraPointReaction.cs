@@ -15,6 +15,7 @@ namespace CrimeLab
 
 		protected void Start()
 		{
+			base.Start();
 			if (m_newCameraPoint != null)
 			{
 				m_newCameraPoint.WhenResolved((GameObject go) =>

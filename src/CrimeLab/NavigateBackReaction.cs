@@ -10,6 +10,7 @@ namespace CrimeLab
 		
 		void Start()
 		{
+			base.Start();
 			m_navManager = GameSpecificGlobals.GameGlobals.m_navigationManager;
 		}
 		
