@@ -16,7 +16,6 @@ namespace CrimeLab.Tests
 	/// A small level with a case: a knife (prints, blood) and a glass (lipstick, saliva) holding evidence, three clues made
 	/// from them, two questions that share the blood clue, a deduction for each, and the investigation's UI (toasts,
 	/// question markers, the clue matcher button and the clue matcher with its deduction map, clue menu and clue slots).
-	/// Tests that go through analysis need the lab chat area's BackButton (ClueMatcher pushes a Back handler meanwhile).
 	/// </summary>
 	public class InvestigationTests : GameTest
 	{
@@ -111,7 +110,7 @@ namespace CrimeLab.Tests
 		private void BuildLevel()
 		{
 			var camera = AddCamera();
-			UICamera.genericEventHandler = camera.gameObject;
+			camera.gameObject.AddComponent<GenericEventHandler>();
 			m_prefabs = new GameObject("Prefabs").transform;
 			m_prefabs.gameObject.SetActive(false);
 			var ui = new GameObject("UI").transform;
