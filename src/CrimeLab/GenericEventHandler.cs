@@ -4,8 +4,8 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// NGUI's generic event handler (UICamera.genericEventHandler), which gets a copy of every event: raises onClick for a
-	/// click and onDoubleClick for a double click, which the navigation manager turns into moves.
+	/// NGUI's generic event handler (UICamera.genericEventHandler), which gets a copy of every event: a click dismisses the
+	/// toasts and monologues on screen and raises onClick, a double click onDoubleClick; the navigation manager turns them into moves.
 	/// </summary>
 	public class GenericEventHandler : MonoBehaviour
 	{
@@ -20,6 +20,7 @@ namespace CrimeLab
 
 		void OnClick()
 		{
+			Investigation.Events.DismissToastsAndMonologues.Raise();
 			if (onClick != null)
 				onClick();
 		}

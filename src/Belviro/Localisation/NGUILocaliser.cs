@@ -18,6 +18,11 @@ namespace Belviro.Localisation
 			return localiser != null ? localiser : label.gameObject.AddComponent<NGUILocaliser>();
 		}
 
+		private void Start()
+		{
+			Apply();
+		}
+
 		public void SetNamedTextKey(string key)
 		{
 			m_key = key;
