@@ -1,8 +1,10 @@
-// SKELETON(postprocess): a camera's post-process stage: holds the source render texture and blits it through a material pass at a downsampled size (the pre-render stage, which renders the scene into _InputTex and reports OnStageUpdated, is still to write).
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// A camera's post-process stage: it holds the image the effects work on and blits it through a material's passes.
+	/// </summary>
 	public abstract class PostProcessStage : MonoBehaviour
 	{
 		public PostProcessManager PostProcessor { get; set; }
@@ -10,11 +12,15 @@ namespace CrimeLab
 		public RenderTexture Source { get; set; }
 
 		/// <summary>
-		/// Blits Source through the material's pass at 1/downsample of its size; 0 goes back to full size.
+		/// Blits Source through the material's pass into a texture 1/downsample of the screen's size (0: full size), which becomes the Source.
 		/// </summary>
 		public void PerformPass(int downsample, Material material, int pass)
 		{
-			throw new System.NotImplementedException("skeleton");
+			int scale = Mathf.Max(1, downsample);
+			RenderTexture destination = new RenderTexture(Screen.width / scale, Screen.height / scale, 0);
+
+			Graphics.Blit(Source, destination, material, pass);
+			Source = destination;
 		}
 	}
 }

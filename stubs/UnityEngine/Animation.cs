@@ -22,22 +22,21 @@ namespace UnityEngine
     public sealed class AnimationClip : Object
     {
         private float m_frameRate = 60f;
-        internal readonly List<KeyValuePair<string, AnimationCurve>> m_curves = new List<KeyValuePair<string, AnimationCurve>>();
+        internal readonly List<(string path, Type type, string property, AnimationCurve curve)> m_curves = new List<(string, Type, string, AnimationCurve)>();
 
-        /// <summary>Animates a Transform property ("localPosition.x" ... "localScale.z") of the object at the path.</summary>
+        /// <summary>Animates a Transform property ("localPosition.x" ... "localScale.z") or a float field of a component of that type, on the object at the path.</summary>
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
-            m_curves.Add(new KeyValuePair<string, AnimationCurve>(relativePath + ":" + propertyName, curve));
+            m_curves.Add((relativePath, type, propertyName, curve));
         }
 
-        /// <summary>Poses the object's transforms as the clip has them at that time.</summary>
+        /// <summary>Poses the object's transforms and sets the animated fields as the clip has them at that time.</summary>
         internal void Sample(GameObject go, float time)
         {
             foreach (var binding in m_curves)
             {
-                string[] parts = binding.Key.Split(':');
                 var target = go.transform;
-                foreach (string name in parts[0].Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string name in binding.path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     target = target == null ? null : target.FindChild(name);
                 }
@@ -45,10 +44,19 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                float value = binding.Value.Evaluate(time);
-                bool position = parts[1].StartsWith("localPosition.");
+                float value = binding.curve.Evaluate(time);
+                if (binding.type != typeof(Transform))
+                {
+                    Component component = target.gameObject.m_components.Find(c => binding.type.IsInstanceOfType(c) && !c.m_destroyed);
+                    if (component != null)
+                    {
+                        component.SetField(binding.property, value);
+                    }
+                    continue;
+                }
+                bool position = binding.property.StartsWith("localPosition.");
                 var vector = position ? target.localPosition : target.localScale;
-                switch (parts[1][parts[1].Length - 1])
+                switch (binding.property[binding.property.Length - 1])
                 {
                     case 'x': vector.x = value; break;
                     case 'y': vector.y = value; break;
@@ -336,10 +344,12 @@ namespace UnityEngine
             float deltaTime = Time.deltaTime;
             foreach (AnimationState state in m_states.ToArray())
             {
+                bool playing = state.enabled;
                 state.Advance(deltaTime);
-                if (state.enabled && state.clip != null)
+                if (playing && state.clip != null)
                 {
-                    state.clip.Sample(gameObject, state.time);
+                    // A clip that has just run out leaves its end pose.
+                    state.clip.Sample(gameObject, state.enabled ? state.time : (state.speed < 0f ? 0f : state.length));
                 }
             }
         }

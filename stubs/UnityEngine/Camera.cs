@@ -63,6 +63,9 @@ namespace UnityEngine
             set { m_depth = value; }
         }
 
+        // The texture the camera renders into instead of the screen (null: the screen).
+        public RenderTexture targetTexture { get; set; }
+
         public int cullingMask
         {
             get { return m_cullingMask; }

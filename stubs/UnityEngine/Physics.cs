@@ -1,4 +1,4 @@
-// Part of the .NET stand-in for Unity's UnityEngine: ray casts against box and sphere colliders.
+// Part of the .NET stand-in for Unity's UnityEngine: ray casts against box and sphere colliders, and trigger messages.
 using System;
 using System.Collections.Generic;
 
@@ -43,6 +43,67 @@ namespace UnityEngine
 
     public static class Physics
     {
+        private static readonly HashSet<KeyValuePair<Collider, Collider>> s_touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+        /// <summary>
+        /// After each physics step: OnTriggerEnter/OnTriggerExit(other) to both objects when a collider on a Rigidbody starts or
+        /// stops overlapping (world bounds) a trigger collider, or a trigger on a Rigidbody another collider.
+        /// </summary>
+        internal static void SendTriggerMessages()
+        {
+            var colliders = new List<Collider>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+            {
+                if (c.enabled)
+                {
+                    colliders.Add(c);
+                }
+            }
+            var touching = new HashSet<KeyValuePair<Collider, Collider>>();
+            foreach (Collider body in colliders)
+            {
+                if (body.GetComponentInParent<Rigidbody>() == null)
+                {
+                    continue;
+                }
+                foreach (Collider other in colliders)
+                {
+                    if (other != body && (body.isTrigger || other.isTrigger) && !touching.Contains(new KeyValuePair<Collider, Collider>(other, body))
+                        && body.bounds.Intersects(other.bounds))
+                    {
+                        touching.Add(new KeyValuePair<Collider, Collider>(body, other));
+                    }
+                }
+            }
+            foreach (var pair in touching)
+            {
+                if (!s_touching.Remove(pair) && !s_touching.Remove(new KeyValuePair<Collider, Collider>(pair.Value, pair.Key)))
+                {
+                    SendTrigger(pair, "OnTriggerEnter");
+                }
+            }
+            foreach (var pair in s_touching)
+            {
+                if (pair.Key != null && pair.Value != null && pair.Key.gameObject.activeInHierarchy && pair.Value.gameObject.activeInHierarchy)
+                {
+                    SendTrigger(pair, "OnTriggerExit");
+                }
+            }
+            s_touching.Clear();
+            s_touching.UnionWith(touching);
+        }
+
+        private static void SendTrigger(KeyValuePair<Collider, Collider> pair, string message)
+        {
+            Runtime.SendToObject(pair.Key.gameObject, message, pair.Value);
+            Runtime.SendToObject(pair.Value.gameObject, message, pair.Key);
+        }
+
+        internal static void ResetTriggers()
+        {
+            s_touching.Clear();
+        }
+
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = ~0;
@@ -105,10 +166,17 @@ namespace UnityEngine
         }
     }
 
+    // Only marks the object as a moving body: colliders on it (or its children) get trigger messages.
+    public sealed class Rigidbody : Component
+    {
+    }
+
     // Unity 4: a Collider is a Component with its own enabled flag, not a Behaviour.
     public class Collider : Component
     {
         private bool m_enabled = true;
+
+        public bool isTrigger { get; set; }
 
         public bool enabled
         {

@@ -379,6 +379,15 @@ namespace UnityEngine
         }
     }
 
+    // Nothing is drawn: a blit records its source on the material as _MainTex, as Unity hands it to the shader.
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
+        {
+            mat.SetTexture("_MainTex", source);
+        }
+    }
+
     public sealed class Cubemap : Texture
     {
     }

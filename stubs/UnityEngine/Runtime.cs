@@ -531,6 +531,36 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Each live camera in depth order: OnPreRender on its object, OnWillRenderObject on the renderers it sees, OnPostRender.</summary>
+        private static void Render()
+        {
+            foreach (var camera in s_components.OfType<Camera>().Where(c => !c.m_destroyed && c.enabled && c.m_gameObject.activeInHierarchy)
+                .OrderBy(c => c.depth).ToArray())
+            {
+                SendToObject(camera.m_gameObject, "OnPreRender", null);
+                foreach (var renderer in s_components.OfType<Renderer>().ToArray())
+                {
+                    if (!renderer.m_destroyed && renderer.isVisible && (camera.cullingMask & (1 << renderer.m_gameObject.layer)) != 0)
+                    {
+                        SendToObject(renderer.m_gameObject, "OnWillRenderObject", null);
+                    }
+                }
+                SendToObject(camera.m_gameObject, "OnPostRender", null);
+            }
+        }
+
+        /// <summary>Calls the message on every started, enabled behaviour of the object that has it.</summary>
+        internal static void SendToObject(GameObject go, string message, object value)
+        {
+            foreach (var b in go.m_components.OfType<MonoBehaviour>().ToArray())
+            {
+                if (!b.m_destroyed && b.m_enabled && b.m_started && go.activeInHierarchy)
+                {
+                    SendMessage(b, message, value);
+                }
+            }
+        }
+
         internal static void Frame(float deltaTime)
         {
             Time.frameCount++;
@@ -543,11 +573,13 @@ namespace UnityEngine
             {
                 s_fixedTime -= Time.fixedDeltaTime;
                 ForEachBehaviour("FixedUpdate", true);
+                Physics.SendTriggerMessages();
             }
             ForEachBehaviour("Update", true);
             RunCoroutines(false);
             RunInvokes();
             ForEachBehaviour("LateUpdate", true);
+            Render();
             ForEachBehaviour("OnGUI", true);
             RunCoroutines(true);
             DestroyPending();
@@ -631,6 +663,7 @@ namespace UnityEngine
             s_tracked.Clear();
             s_pendingLoad = null;
             s_fixedTime = 0f;
+            Physics.ResetTriggers();
             Input.Reset();
             Time.frameCount = 0;
             Time.time = 0f;

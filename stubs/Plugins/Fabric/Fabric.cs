@@ -29,15 +29,19 @@ namespace Fabric
         }
     }
 
-    // Added for FabricPrefabLoaderReaction (skeleton stage): Fabric's manager, which loads audio prefabs into its
-    // hierarchy and unloads them. With no sound device here, loading and unloading are only logged.
+    // Fabric's manager, kept across scene loads: it loads audio prefabs from the resources into its hierarchy, where each is
+    // named "<hierarchy location>_<prefab name>", and unloads them by that name. With no sound device here, it only keeps
+    // and logs the names.
     public class FabricManager : MonoBehaviour
     {
+        private readonly List<string> m_loaded = new List<string>();
+
         public static FabricManager Instance { get; private set; }
 
         private void Awake()
         {
             Instance = this;
+            DontDestroyOnLoad(gameObject);
         }
 
         private void OnDestroy()
@@ -50,23 +54,29 @@ namespace Fabric
 
         public bool LoadAsset(string prefabName, string hierarchyLocation)
         {
-            Debug.Log("Fabric: load " + prefabName + " at " + hierarchyLocation);
+            string name = hierarchyLocation + "_" + prefabName.Substring(prefabName.LastIndexOf('/') + 1);
+            m_loaded.Add(name);
+            Debug.Log("Fabric: loaded " + name + " from " + prefabName);
             return true;
         }
 
         public void UnloadAsset(string hierarchyName, bool immediate)
         {
-            Debug.Log("Fabric: unload " + hierarchyName);
+            if (m_loaded.Remove(hierarchyName))
+            {
+                Debug.Log("Fabric: unloaded " + hierarchyName);
+            }
+            else
+            {
+                Debug.LogWarning("Fabric: nothing loaded at " + hierarchyName);
+            }
         }
     }
 
-    // Added for FabricPrefabUnloader (skeleton stage): Fabric's pool of audio sources. Nothing plays here, so no
-    // source is ever allocated.
+    // Fabric's pool of audio sources, which live under the FabricManager; a source that is playing has a clip.
     public class AudioSourcePool
     {
         private static readonly AudioSourcePool s_instance = new AudioSourcePool();
-
-        private readonly List<AudioSource> m_allocated = new List<AudioSource>();
 
         public static AudioSourcePool Instance
         {
@@ -75,7 +85,7 @@ namespace Fabric
 
         public IEnumerable<AudioSource> AllocatedList
         {
-            get { return m_allocated; }
+            get { return FabricManager.Instance != null ? FabricManager.Instance.GetComponentsInChildren<AudioSource>() : new AudioSource[0]; }
         }
     }
 }

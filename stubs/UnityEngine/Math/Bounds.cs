@@ -45,6 +45,14 @@ namespace UnityEngine
                 && point.z >= lo.z && point.z <= hi.z;
         }
 
+        // Touching boxes count as intersecting.
+        public bool Intersects(Bounds bounds)
+        {
+            return min.x <= bounds.max.x && max.x >= bounds.min.x
+                && min.y <= bounds.max.y && max.y >= bounds.min.y
+                && min.z <= bounds.max.z && max.z >= bounds.min.z;
+        }
+
         public bool IntersectRay(Ray ray)
         {
             float distance;
