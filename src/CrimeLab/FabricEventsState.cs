@@ -41,6 +41,7 @@ namespace CrimeLab
 
 		void Start()
 		{
+			base.Start();
 			foreach (State element in m_StateGroup)
 			{
 				if (element.Trigger)
