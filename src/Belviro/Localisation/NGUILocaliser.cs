@@ -8,6 +8,7 @@ namespace Belviro.Localisation
 	/// </summary>
 	public class NGUILocaliser : MonoBehaviour
 	{
+		[SerializeField]
 		private string m_key;
 		private object[] m_replacements = new object[0];
 
@@ -15,6 +16,11 @@ namespace Belviro.Localisation
 		{
 			var localiser = label.GetComponent<NGUILocaliser>();
 			return localiser != null ? localiser : label.gameObject.AddComponent<NGUILocaliser>();
+		}
+
+		private void Start()
+		{
+			Apply();
 		}
 
 		public void SetNamedTextKey(string key)
