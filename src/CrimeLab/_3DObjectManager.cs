@@ -6,7 +6,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// Shows 3D "monologue" objects on request, each until it is tapped or the monologues are dismissed.
+	/// Shows 3D "monologue" objects on request, each until the toasts and monologues are dismissed (a tap does that).
 	/// </summary>
 	public class _3DObjectManager : MonoBehaviour
 	{
@@ -30,8 +30,6 @@ namespace CrimeLab
 		{
 			bool dismissed = false;
 			Action dismiss = () => dismissed = true;
-			UIEventListener.VoidDelegate tapped = go => dismissed = true;
-			UIEventListener.Get(shown).onClick += tapped;
 			DismissToastsAndMonologues.Dismiss += dismiss;
 
 			shown.SetActive(true);
@@ -46,7 +44,6 @@ namespace CrimeLab
 			}
 
 			DismissToastsAndMonologues.Dismiss -= dismiss;
-			UIEventListener.Get(shown).onClick -= tapped;
 			shown.SetActive(false);
 		}
 	}

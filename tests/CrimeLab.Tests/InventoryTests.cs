@@ -293,7 +293,7 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void AMonologueObjectShowsUntilTappedUnlessItsRequestIsTurnedDown()
+		public void AMonologueObjectShowsUntilATapDismissesItUnlessItsRequestIsTurnedDown()
 		{
 			ManualInteraction trigger = null;
 			GameObject monologue = null;
@@ -301,6 +301,7 @@ namespace CrimeLab.Tests
 			Load("Monologue", () =>
 			{
 				AddCamera();
+				Add<GenericEventHandler>("Events");
 				manager = Add<_3DObjectManager>("3D GUI");
 				Add<GameSpecificGlobals>("Globals").m_3dguiManager = manager;
 				monologue = AddTarget("Monologue", 0f, 0f);
