@@ -38,6 +38,10 @@ public static class Scenes
 		new GameObject("Telemetry").AddComponent<TelemetryManager>();
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
+		var fabric = new GameObject("Fabric");
+		fabric.AddComponent<Fabric.FabricManager>();
+		fabric.AddComponent<Fabric.EventManager>();
+		fabric.AddComponent<FabricPrefabUnloader>();
 		var gestures = new GameObject("Gestures");
 		gestures.AddComponent<TapRecognizer>();
 		gestures.AddComponent<DragRecognizer>();
