@@ -177,6 +177,28 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
+		public void KnowledgeInteractionsFireWhenTheirItemIsAddedOrAllTheirItemsAreAddedInOrder()
+		{
+			var model = LoadLevel(() =>
+			{
+				var both = Add<GainedKnowledgeInteraction>("Knows Both");
+				both.m_itemsInOrder = new List<InventoryItem> { m_key, m_fuse };
+				Print(both.gameObject.AddComponent<PrintToConsoleReaction>(), "knows both").SetField("m_trigger", both);
+				var reversed = Add<GainedKnowledgeInteraction>("Knows Both Reversed");
+				reversed.m_itemsInOrder = new List<InventoryItem> { m_fuse, m_key };
+				Print(reversed.gameObject.AddComponent<PrintToConsoleReaction>(), "knows reversed").SetField("m_trigger", reversed);
+				var fuse = Add<NoKnowledgeInteraction>("Knows Fuse");
+				fuse.m_item = m_fuse;
+				Print(fuse.gameObject.AddComponent<PrintToConsoleReaction>(), "knows fuse").SetField("m_trigger", fuse);
+			}, m_key, m_fuse);
+
+			Click(model);
+			PlayerLoop.Run(0.5f);
+
+			Assert.Equal(new[] { "knows both", "knows fuse" }, LoggedOf("knows both", "knows fuse", "knows reversed").OrderBy(line => line));
+		}
+
+		[Fact]
 		public void APickedUpItemGoesInItsSlotWithItsDescriptionFiresItsClickInteractionAndIsRestoredWithTheLevel()
 		{
 			Action extras = () =>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Belviro.Core;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -134,6 +135,38 @@ namespace CrimeLab.Tests
 			Assert.Equal(9, moved.layer);
 			Assert.Equal(new[] { "LogOnDisabled: OnEnable", "LogOnDisabled: OnDisable" }, Logged.Where(line => line.StartsWith("LogOnDisabled")));
 			Assert.True(faded);
+		}
+
+		[Fact]
+		public void AModalPipeShowsItsWidgetWhileItsReactionRunsThenRunsTheOutReaction()
+		{
+			var modal = new RuntimeIdentity();
+			var inReaction = new RuntimeIdentity();
+			var outReaction = new RuntimeIdentity();
+			ManualInteraction trigger = null;
+			UIWidget widget = null;
+			Load("Modal", () =>
+			{
+				widget = Add<UIWidget>("Modal Blocker");
+				widget.gameObject.AddComponent<ClaimRuntimeIdentity>().SetField("m_runtimeResolved", modal);
+				trigger = Add<ManualInteraction>("Trigger");
+				var wait = trigger.gameObject.AddComponent<TimeoutReaction>().SetField("m_trigger", trigger);
+				wait.m_time = 0.5f;
+				trigger.gameObject.AddComponent<ClaimRuntimeIdentity>().SetField("m_runtimeResolved", inReaction);
+				var done = Print(new GameObject("Done"), null, "modal over");
+				done.gameObject.AddComponent<ClaimRuntimeIdentity>().SetField("m_runtimeResolved", outReaction);
+				Add<ModalReactionPipe>("Pipe").SetField("m_modalIser", modal).SetField("m_inReaction", inReaction)
+					.SetField("m_outReaction", outReaction).SetField("m_outStopModalMoment", Reaction.Moment.COMPLETION);
+			});
+			Assert.False(widget.gameObject.activeSelf);
+
+			trigger.Fire();
+			PlayerLoop.Run(0.2f);
+			Assert.True(widget.gameObject.activeSelf);
+			PlayerLoop.Run(0.5f);
+
+			Assert.False(widget.gameObject.activeSelf);
+			Assert.Contains("modal over", Logged);
 		}
 	}
 }
