@@ -47,6 +47,8 @@ namespace CrimeLab.Tutorial
       }
       else
       {
+        if ((UnityEngine.Object) this.m_start != (UnityEngine.Object) null)
+          this.m_start.Started -= new Action(this.StartSet);
         this.m_tutorials[this.m_currentTutorial].AllFragmentsComplete += (Action) (() =>
         {
           ++this.m_currentTutorial;

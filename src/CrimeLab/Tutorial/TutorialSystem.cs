@@ -1,10 +1,12 @@
-// SKELETON(tutorial): shows a ScriptedMessage's TutorialMessage prefab at a viewport position with NEXT/DONE per its ContinuationMode, and calls onDone when the player dismisses it; Camera is the world camera the listeners project through.
 using System;
 using Belviro.Core;
 using UnityEngine;
 
 namespace CrimeLab.Tutorial
 {
+	/// <summary>
+	/// Shows the tutorial listeners' messages, each in its own message box placed in the UI over a point of the world camera's view.
+	/// </summary>
 	public class TutorialSystem : MonoBehaviour
 	{
 		[Serializable]
@@ -14,14 +16,30 @@ namespace CrimeLab.Tutorial
 			public ScriptedMessage m_message;
 		}
 
+		[SerializeField]
+		private Camera m_camera;
+
+		/// <summary>
+		/// The world camera the message locations are seen through.
+		/// </summary>
 		public Camera Camera
 		{
-			get { throw new System.NotImplementedException("skeleton"); }
+			get { return m_camera; }
 		}
 
+		/// <summary>
+		/// Shows the message's box under this object at the viewport point, as the UI camera sees it; onDone is called when
+		/// the player dismisses it.
+		/// </summary>
 		public void ShowMessage(ScriptedMessage message, Vector2 viewportPosition, Action onDone)
 		{
-			throw new System.NotImplementedException("skeleton");
+			message.Start();
+			var box = Instantiate(message.Prefab) as TutorialMessage;
+			box.transform.parent = transform;
+			box.transform.position = UICamera.mainCamera.ViewportToWorldPoint(viewportPosition);
+			box.transform.localPosition = new Vector3(box.transform.localPosition.x, box.transform.localPosition.y, 0f);
+			box.transform.localScale = Vector3.one;
+			box.Show(message, onDone);
 		}
 	}
 }
