@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Belviro.Core;
 using CrimeLab.Tutorial;
 using UnityEngine;
@@ -200,6 +201,68 @@ namespace CrimeLab.Tests
 			Fire(m_finish);
 			Assert.Equal(Vector3.zero, marker.localPosition);
 			Assert.Contains("second done", Logged);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void EachFragmentHoldsItsRestrictionOrGuideWhileTheTutorialRunsAndLetsGoWhenItCompletes()
+		{
+			ManualInteraction save = null;
+			ScannableArea area = null;
+			BoxCollider uv = null;
+			Transform symbolParent = null;
+			GameObject pulse = null;
+			LoadLevel(() =>
+			{
+				m_b.SetField("m_isLocked", true);
+				var tutorial = Tutorial("Guide", m_finishId);
+				Fragment<LimitCameraPointsTutorialFragment>(tutorial, m_nav).SetField("m_cameraPoint", Claim(m_b));
+				Fragment<StopPinchNavigationTutorialFragment>(tutorial, m_nav);
+				Fragment<MoveForwardTutorialFragment>(tutorial, null).SetField("m_cameraPoint", Claim(m_c));
+				Fragment<DisableSavingTutorialFragment>(tutorial, null);
+				var item = new GameObject("Item");
+				area = new GameObject("Area").AddComponent<ScannableArea>();
+				area.transform.parent = item.transform;
+				Fragment<DisableScanAreasTutorialFragment>(tutorial, item.transform);
+				uv = Add<BoxCollider>("UV button");
+				Fragment<UVButtonTutorialFragment>(tutorial, uv);
+				symbolParent = new GameObject("Symbol spot").transform;
+				Fragment<ShowSymbolTutorialFragment>(tutorial, null).SetField("m_tutorialPrefab", new GameObject("Arrow"))
+					.SetField("m_tutorialParent", Claim(symbolParent));
+				var pulsing = new GameObject("Pulsing");
+				pulse = new GameObject("Pulse");
+				pulse.transform.parent = pulsing.transform;
+				pulse.AddComponent<InteractiveTutorialFragment>();
+				pulse.SetActive(false);
+				Fragment<PulseSpriteTutorialFragment>(tutorial, pulsing.transform);
+				Set(m_beginId, tutorial);
+				save = Add<ManualInteraction>("Save");
+				save.gameObject.AddComponent<SaveCaptureReaction>().SetField("m_trigger", save);
+			});
+			var slot = SingletonManager.Get<GameDataStoreManager>().CurrentSlot;
+
+			Fire(m_begin);
+			Tap(m_c);
+			Assert.Same(m_a, m_nav.CurrentCameraPoint);
+			Tap(m_b);
+			Assert.Same(m_b, m_nav.CurrentCameraPoint);
+			Assert.False(m_nav.CanPinch);
+			Fire(save);
+			Assert.False(slot.Data.m_sceneCaptures.ContainsKey("Level"));
+			Assert.False(area.enabled);
+			Assert.False(uv.enabled);
+			Assert.Equal("Arrow(Clone)", symbolParent.Cast<Transform>().Single().name);
+			Assert.True(pulse.activeSelf);
+
+			Fire(m_finish);
+			Tap(m_c);
+			Assert.Same(m_c, m_nav.CurrentCameraPoint);
+			Assert.True(m_nav.CanPinch);
+			Assert.True(slot.Data.m_sceneCaptures.ContainsKey("Level"));
+			Assert.True(area.enabled);
+			Assert.False(uv.enabled);
+			Assert.Empty(symbolParent.Cast<Transform>());
+			Assert.False(pulse.activeSelf);
 			Assert.Empty(Errors);
 		}
 	}
