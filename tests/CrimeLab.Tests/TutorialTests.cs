@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using Belviro.Core;
+using Belviro.Localisation;
+using Belviro.Network.Analytics;
 using CrimeLab.Tutorial;
 using UnityEngine;
 using Xunit;
@@ -19,6 +22,8 @@ namespace CrimeLab.Tests
 		private NavigationManager m_nav;
 		private NavigationPointBehaviour m_a, m_b, m_c;
 		private TutorialSystem m_tutorials;
+		private Transform m_uiRoot, m_prefabs;
+		private GameSpecificGlobals m_globals;
 		private ManualInteraction m_begin, m_finish;
 		private RuntimeIdentity m_beginId, m_finishId;
 
@@ -27,6 +32,8 @@ namespace CrimeLab.Tests
 			Load("Boot", () =>
 			{
 				Add<GameDataStoreManager>("GameDataStore");
+				Add<LocalisationBehaviour>("Localisation");
+				Add<TelemetryManager>("Telemetry");
 				var gestures = new GameObject("Gestures");
 				gestures.AddComponent<TapRecognizer>();
 				gestures.AddComponent<DragRecognizer>();
@@ -54,7 +61,8 @@ namespace CrimeLab.Tests
 				m_b.AccessPoints.AddRange(new CameraPointBehaviour[] { m_a, m_c });
 				m_c.AccessPoints.Add(m_b);
 				m_nav.m_startNavigationPoint = m_a;
-				var globals = Add<GameSpecificGlobals>("Globals");
+				m_globals = Add<GameSpecificGlobals>("Globals");
+				var globals = m_globals;
 				globals.m_cameraManager = cameras;
 				globals.m_navigationManager = m_nav;
 
@@ -64,9 +72,12 @@ namespace CrimeLab.Tests
 				m_uiCamera.cullingMask = 1 << c_uiLayer;
 				m_uiCamera.transform.position = new Vector3(1000f, 0f, -10f);
 				m_uiCamera.gameObject.AddComponent<UICamera>();
-				m_tutorials = UI<TutorialSystem>("Tutorials", null, 0f, 0f).SetField("m_camera", m_camera);
-				m_tutorials.transform.position = new Vector3(1000f, 0f, 0f);
-				m_tutorials.transform.localScale = Vector3.one * 0.01f;
+				m_uiRoot = new GameObject("UI Root").transform;
+				m_uiRoot.position = new Vector3(1000f, 0f, 0f);
+				m_uiRoot.localScale = Vector3.one * 0.01f;
+				m_tutorials = UI<TutorialSystem>("Tutorials", m_uiRoot, 0f, 0f).SetField("m_camera", m_camera);
+				m_prefabs = new GameObject("Prefabs").transform;
+				m_prefabs.gameObject.SetActive(false);
 
 				m_beginId = Reacting("Begin", out m_begin);
 				m_finishId = Reacting("Finish", out m_finish);
@@ -141,6 +152,45 @@ namespace CrimeLab.Tests
 		private static InteractiveTutorialSet Set(RuntimeIdentity startWhen, params InteractiveTutorial[] tutorials)
 		{
 			return Add<InteractiveTutorialSet>("Tutorial Set").SetField("m_startWhen", startWhen).SetField("m_tutorials", tutorials);
+		}
+
+		/// <summary>
+		/// A message whose box has its text, a button and the button's label.
+		/// </summary>
+		private ScriptedMessage Message(string text, ScriptedMessage.Continuation continuation)
+		{
+			var box = UI<TutorialMessage>("Message box", m_prefabs, 0f, 0f);
+			box.SetField("m_text", UI<UILabel>("Text", box.transform, 0f, 0f));
+			var button = UI<UIButton>("Button", box.transform, 0f, -50f);
+			button.gameObject.AddComponent<BoxCollider>().size = new Vector3(100f, 40f, 0f);
+			box.SetField("m_button", button)
+				.SetField("m_buttonText", UI<UILabel>("Label", button.transform, 0f, 0f));
+			var message = new ScriptedMessage().SetField("m_text", text).SetField("m_continuation", continuation).SetField("m_prefab", box);
+			message.name = text;
+			return message;
+		}
+
+		private static List<TutorialSystem.MessageAtLocation> Messages(RuntimeIdentity location, params ScriptedMessage[] messages)
+		{
+			return messages.Select(m => new TutorialSystem.MessageAtLocation { m_location = location, m_message = m }).ToList();
+		}
+
+		/// <summary>
+		/// The text and button of the message box showing (null if none), after pressing its button.
+		/// </summary>
+		private string Dismiss()
+		{
+			var box = UnityEngine.Object.FindObjectOfType<TutorialMessage>();
+			if (box == null)
+			{
+				return null;
+			}
+			var labels = box.GetComponentsInChildren<UILabel>();
+			Vector2 button = m_uiCamera.WorldToScreenPoint(box.GetComponentInChildren<UIButton>().transform.position);
+			Mouse(button, true);
+			Mouse(button, false);
+			PlayerLoop.Run(0.2f);
+			return labels[0].text + " " + labels[1].text;
 		}
 
 		private static void Fire(ManualInteraction trigger)
@@ -263,6 +313,85 @@ namespace CrimeLab.Tests
 			Assert.False(uv.enabled);
 			Assert.Empty(symbolParent.Cast<Transform>());
 			Assert.False(pulse.activeSelf);
+			Assert.Empty(Errors);
+		}
+		/// <summary>
+		/// The inventory and its UI under the UI root, with a model in the scene for each item that gives it when clicked.
+		/// </summary>
+		private InventoryStateListener AddInventory(params GameObject[] models)
+		{
+			var prefab = new GameObject("Inventory Item");
+			prefab.transform.parent = m_prefabs;
+			prefab.AddComponent<Animation>();
+			UI<UITexture>("Texture", prefab.transform, 0f, 0f).gameObject.AddComponent<BoxCollider>();
+			var box = UI<InventoryItemDescriptionBox>("Description Box", m_prefabs, 0f, 0f);
+			box.m_icon = UI<UITexture>("Icon", box.transform, 0f, 0f);
+			box.m_description = UI<UILabel>("Description", box.transform, 0f, 0f);
+			var listener = UI<InventoryStateListener>("Inventory UI", m_uiRoot, 0f, 0f);
+			var peek = UI<UIButton>("Peek Button", listener.transform, -300f, 0f);
+			peek.gameObject.AddComponent<Animation>();
+			peek.gameObject.SetActive(false);
+			listener.SetField("m_inventoryPeekButton", peek).SetField("m_inventorySlideAnimation", listener.gameObject.AddComponent<Animation>())
+				.SetField("m_inventoryDestroyed", Add<PrintToConsoleReaction>("Closed").SetField("m_text", "inventory closed"));
+
+			var items = new List<InventoryItem>();
+			m_globals.m_inventoryManager = Add<InventoryManager>("Inventory");
+			m_globals.m_inventoryManager.GetComponent<InventoryItemView>().SetField("m_inventoryItemPrefab", prefab)
+				.SetField("m_inventoryItemSpawnPoint", UI<UIWidget>("Slots", m_uiRoot, 0f, 300f)).SetField("m_descBoxPrefab", box)
+				.SetField("m_itemBoxDescRoot", UI<UIWidget>("Descriptions", m_uiRoot, 0f, -300f).transform);
+			foreach (var model in models)
+			{
+				var item = new InventoryItem { m_itemTexture = new Texture2D(64, 64) };
+				item.name = model.name;
+				items.Add(item);
+				var pickup = model.AddComponent<InventoryObject>().SetField("m_items", new List<InventoryItem>())
+					.SetField("m_objectToPickup", model).SetField("m_timeBeforePickup", 0.1f);
+				pickup.m_item = item;
+				pickup.m_pickupInteraction = model.AddComponent<ClickInteraction>();
+			}
+			m_globals.m_inventoryManager.SetField("m_persistentInvReference", new PersistentInventoryData().SetField("m_items", items));
+			return listener;
+		}
+
+		[Fact]
+		public void TheInventoryTutorialShowsItsMessagesAtTheirPlaceTheFirstTimeTheInventoryOpensWithItemsAndNotAfterAReload()
+		{
+			GameObject key = null, fuse = null, spot = null;
+			Action level = () =>
+			{
+				key = AddTarget("Key", -3f, -3f);
+				key.transform.position = new Vector3(-3f, -3f, 8f);
+				fuse = AddTarget("Fuse", 3f, -3f);
+				fuse.transform.position = new Vector3(3f, -3f, 8f);
+				spot = new GameObject("Spot");
+				spot.transform.position = new Vector3(2f, 1f, 8f);
+				var inventory = AddInventory(key, fuse);
+				m_tutorials.gameObject.AddComponent<InventoryTutorialListener>().SetField("m_evidenceInspectorFactor", Claim(inventory))
+					.SetField("m_tutorialMessages", Messages(Claim(spot.transform),
+						Message("Tutorial_Inventory_Items", ScriptedMessage.Continuation.NEXT), Message("Tutorial_Inventory_Drag", ScriptedMessage.Continuation.DONE)));
+			};
+			LoadLevel(level);
+
+			Click(key);
+			PlayerLoop.Run(0.5f);
+			var box = UnityEngine.Object.FindObjectOfType<TutorialMessage>();
+			Vector2 expected = m_camera.WorldToViewportPoint(spot.transform.position), shown = m_uiCamera.WorldToViewportPoint(box.transform.position);
+			Assert.True((expected - shown).magnitude < 0.001f, "shown at " + shown + ", not " + expected);
+			Tap(m_b);
+			Assert.Same(m_a, m_nav.CurrentCameraPoint);
+			Assert.Single(Logged, "inventory closed");
+			Assert.Equal("Tutorial_Inventory_Items NEXT", Dismiss());
+			Assert.Equal("Tutorial_Inventory_Drag DONE", Dismiss());
+			Assert.Null(Dismiss());
+			Assert.Equal(2, Logged.Count(line => line == "inventory closed"));
+			Tap(m_b);
+			Assert.Same(m_b, m_nav.CurrentCameraPoint);
+
+			LoadLevel(level);
+			Click(fuse);
+			PlayerLoop.Run(0.5f);
+			Assert.Null(Dismiss());
+			Assert.Equal(2, m_globals.m_inventoryManager.InventoryCount);
 			Assert.Empty(Errors);
 		}
 	}
