@@ -4,9 +4,12 @@ using System.Collections.Generic;
 using Belviro.Core;
 using Belviro.Localisation;
 using Belviro.Network.Analytics;
+using CrimeLab.Investigation;
+using CrimeLab.Investigation.ClueMatcher;
 using CrimeLab.Tutorial;
 using UnityEngine;
 using Xunit;
+using CaseFile = CrimeLab.Investigation.Investigation;
 
 namespace CrimeLab.Tests
 {
@@ -392,6 +395,50 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(0.5f);
 			Assert.Null(Dismiss());
 			Assert.Equal(2, m_globals.m_inventoryManager.InventoryCount);
+			Assert.Empty(Errors);
+		}
+		[Fact]
+		public void TheQuestionTutorialShowsWhenAToastFirstBringsAQuestionAndNotAfterAReload()
+		{
+			ManualInteraction raiseFirst = null, raiseSecond = null;
+			Action level = () =>
+			{
+				var investigation = Add<CaseFile>("Investigation");
+				var clues = new GameObject("Clues");
+				var clue = new GameObject("Print").AddComponent<Clue>().SetField("m_spriteName", "Print");
+				clue.transform.parent = clues.transform;
+				var questions = new GameObject("Questions");
+				foreach (var question in new[] { Reacting("Raise first", out raiseFirst), Reacting("Raise second", out raiseSecond) })
+				{
+					new GameObject("Question").AddComponent<Question>().SetField("m_clues", new List<Clue> { clue })
+						.SetField("m_raisedUponRuntime", question).transform.parent = questions.transform;
+				}
+				var atlas = Add<UIAtlas>("Clue icons");
+				atlas.spriteList = new List<UISpriteData> { new UISpriteData { name = "Print" } };
+				investigation.SetField("m_itemsRoot", new GameObject("Items")).SetField("m_cluesRoot", clues).SetField("m_questionsRoot", questions)
+					.SetField("m_deductionsRoot", new GameObject("Deductions")).SetField("m_deductionMapPrefab", new GameObject("Map"))
+					.SetField("m_clueIconAtlas", atlas).SetField("m_crackedItReaction", Add<PrintToConsoleReaction>("Cracked it"));
+
+				var toast = UI<MultiToast>("Toast", m_prefabs, 0f, 0f);
+				toast.gameObject.AddComponent<Animation>();
+				toast.SetField("m_grid", UI<UIGrid>("Grid", toast.transform, 0f, 0f)).SetField("m_title", UI<UILabel>("Title", toast.transform, 0f, 0f))
+					.SetField("m_background", UI<BoxCollider>("Background", toast.transform, 0f, 0f))
+					.SetField("m_questionPrefab", UI<UIWidget>("Question icon", m_prefabs, 0f, 0f));
+				var toasts = Add<ClueDiscoveryToastListener>("Toasts").SetField("m_spawnPoint", UI<UIWidget>("Toast spot", m_uiRoot, 0f, 400f).transform)
+					.SetField("m_multiToastPrefab", toast);
+				m_tutorials.gameObject.AddComponent<QuestionDiscoveryTutorialListener>().SetField("m_evidenceInspectorFactor", Claim(toasts))
+					.SetField("m_tutorialMessages", Messages(Claim(toasts), Message("Tutorial_Questions", ScriptedMessage.Continuation.DONE)));
+			};
+			LoadLevel(level);
+
+			Fire(raiseFirst);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<MultiToast>());
+			Assert.Equal("Tutorial_Questions DONE", Dismiss());
+
+			LoadLevel(level);
+			Fire(raiseSecond);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<MultiToast>());
+			Assert.Null(Dismiss());
 			Assert.Empty(Errors);
 		}
 	}
