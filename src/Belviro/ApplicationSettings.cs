@@ -8,5 +8,23 @@ namespace Belviro
 		public string bundleVersion;
 		public ProfileFriendlyName friendlyProfileName;
 		public float splashMinimumWaitTimeInSeconds;
+		public string productName;
+		public LinkSettings FacebookSettings;
+		public bool useTwitterFriends;
+		public float socialLoginWaitTimeInSeconds;
+		public int googlePlusSharePostRecipientCount;
+		public int googlePlusPageLimit;
+		public int googlePlusPagingSize;
+		public string googlePlusSortingAlgorithm;
+		public bool googlePlusPermitWebPicasaFallback;
+
+		/// <summary>
+		/// The addresses a post on a social network links to.
+		/// </summary>
+		public class LinkSettings
+		{
+			public string LinkUrl;
+			public string ShortLinkUrl;
+		}
 	}
 }

@@ -3,13 +3,14 @@ using System.Collections;
 using System.IO;
 using Belviro.Core;
 using Belviro.Data;
+using Belviro.Social;
 
 namespace Belviro
 {
 	/// <summary>
 	/// The service that reads the build's settings file and hands out its values.
 	/// </summary>
-	public class ApplicationSettingsBehaviour : SingletonBehaviour, ISettingData
+	public class ApplicationSettingsBehaviour : SingletonBehaviour, ISettingData, ISocialSettingData
 	{
 		private const string c_settingsFile = "ApplicationSettings.json";
 
@@ -19,6 +20,14 @@ namespace Belviro
 		{
 			get { return ApplicationSettings.splashMinimumWaitTimeInSeconds; }
 		}
+
+		public bool UseTwitterFriends { get { return ApplicationSettings.useTwitterFriends; } }
+		public float SocialLoginWaitTimeInSeconds { get { return ApplicationSettings.socialLoginWaitTimeInSeconds; } }
+		public int GooglePlus_SharePostRecipientCount { get { return ApplicationSettings.googlePlusSharePostRecipientCount; } }
+		public int GooglePlus_PageLimit { get { return ApplicationSettings.googlePlusPageLimit; } }
+		public int GooglePlus_PagingSize { get { return ApplicationSettings.googlePlusPagingSize; } }
+		public string GooglePlus_SortingAlgorithm { get { return ApplicationSettings.googlePlusSortingAlgorithm; } }
+		public bool GooglePlus_PermitWebPicasaFallback { get { return ApplicationSettings.googlePlusPermitWebPicasaFallback; } }
 
 		public override IEnumerator CoroutineInitialise()
 		{

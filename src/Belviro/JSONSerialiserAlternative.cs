@@ -1,10 +1,12 @@
+using System;
+using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace Belviro
 {
 	/// <summary>
-	/// The game's JSON serialiser: public fields and properties, enums by name, unknown keys ignored.
+	/// The game's JSON serialiser: public fields and properties, enums by name, dates with any offset form, unknown keys ignored.
 	/// </summary>
 	public static class JSONSerialiserAlternative
 	{
@@ -12,7 +14,7 @@ namespace Belviro
 		{
 			IncludeFields = true,
 			IgnoreReadOnlyProperties = true,
-			Converters = { new JsonStringEnumConverter() },
+			Converters = { new JsonStringEnumConverter(), new DateTimeConverter() },
 		};
 
 		/// <summary>
@@ -34,6 +36,22 @@ namespace Belviro
 		public static string AsString<T>(T value)
 		{
 			return JsonSerializer.Serialize(value, s_options);
+		}
+
+		/// <summary>
+		/// Reads dates as the services write them, e.g. Facebook's "2014-01-27T16:12:06+0000", as UTC.
+		/// </summary>
+		private class DateTimeConverter : JsonConverter<DateTime>
+		{
+			public override DateTime Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+			{
+				return DateTime.Parse(reader.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+			}
+
+			public override void Write(Utf8JsonWriter writer, DateTime value, JsonSerializerOptions options)
+			{
+				writer.WriteStringValue(value);
+			}
 		}
 	}
 }

@@ -6,5 +6,6 @@ namespace Belviro.Data
 	public interface ISettingData
 	{
 		float SplashMinimumWaitTimeInSeconds { get; }
+		bool UseTwitterFriends { get; }
 	}
 }

@@ -4,6 +4,8 @@ using UnityEngine;
 
 namespace Belviro.Social.Common
 {
+    using PlayerPrefs = UnityEngine.PlayerPrefs;
+
     /// <summary>
     /// Social provider manager base.
     /// </summary>
@@ -29,7 +31,7 @@ namespace Belviro.Social.Common
         private bool m_connectedToNetworking;
         private bool m_shouldCheckNetworking;
         private float m_waitTimeInSeconds = 10f;
-        private T m_provider;        
+        private T m_provider { get { return GetHighestPriorityProvider() as T; } }
         #endregion
 
         #region Constructor
@@ -168,6 +170,8 @@ namespace Belviro.Social.Common
             bool attemptingAutoLogin = false;
             if(m_provider != null)
             {
+                m_provider.OnUserInfoUpdated += m_provider_OnUserInfoUpdated;
+                m_provider.OnProfilesUpdated += m_provider_OnProfilesUpdated;
                 while (!IsInitialised) { yield return null; }
 
                 if(m_provider.IsLoggedIn)

@@ -1,5 +1,4 @@
 using Belviro.Core;
-using Belviro.Tools;
 using Belviro.Social.Common;
 
 namespace Belviro.Social.Facebook

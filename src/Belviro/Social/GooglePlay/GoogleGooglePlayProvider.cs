@@ -3,13 +3,11 @@ using CoreBehaviour.SharedDllSourceCode.CoreBehaviour;
 
 using System;
 using System.Collections;
-using Belviro.ContentDownload;
 using Belviro.Social.Common;
 using Belviro.Social.GooglePlay.GooglePlusPeopleMe;
 using Belviro.Social.GooglePlay.GooglePlusGetList;
 using System.Collections.Generic;
 using System.Text;
-using Belviro.LocalNotification;
 using Belviro.Social.GooglePlay.UsingWebPicasaService;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ namespace Belviro.Social.GooglePlay
 {
 	public class GoogleNativeProvider : GooglePlayProviderBase
 	{
+		private class GooglePlayManager : AndroidNativePlugin.GooglePlayManager { }
 		protected override string ProviderName { get { return "GoogleNative"; } }
 
 		private int m_connectionAttempts = 0;

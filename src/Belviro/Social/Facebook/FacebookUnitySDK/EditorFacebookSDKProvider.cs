@@ -46,7 +46,7 @@ public class EditorFacebookSDKProvider : FacebookSDKProviderBase {
 		Username = SystemInfo.deviceName;
 	}
 
-	public override void Initialise(SingletonBehaviour.WaitingFor waitingFor) {
+	public override void Initialise(WaitingFor waitingFor) {
 		base.Initialise(waitingFor);
 
 		WaitingFor.SetIsWaitingFor<FacebookSDKProvider>();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Belviro.Social.Common;
 using Belviro.Social.Facebook.FacebookSDKData;
-using Belviro.Social.Extensions;
 using System.Collections;
 using CoreBehaviour.SharedDllSourceCode.CoreBehaviour.SingletonBehaviour;
 using UnityEngine;
@@ -46,7 +45,7 @@ public class FacebookSDKProvider : FacebookSDKProviderBase {
 	#endregion
 
 	#region Event handlers
-	public override void Initialise(SingletonBehaviour.WaitingFor waitingFor) {
+	public override void Initialise(WaitingFor waitingFor) {
 		base.Initialise(waitingFor);
 
 		WaitingFor.SetIsWaitingFor<FacebookSDKProvider>();

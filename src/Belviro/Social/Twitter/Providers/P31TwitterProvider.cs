@@ -73,7 +73,7 @@ namespace Belviro.Social.Twitter.Providers
             }
         }
 
-        public override void Initialise(SingletonBehaviour.WaitingFor waitingFor)
+        public override void Initialise(WaitingFor waitingFor)
         {
             Logging.Log("P31Twitter: Initialise ProviderType=" + this + ", OAuthConsumerKey=" + m_oAuthConsumerKey + ", urlScheme=" + m_urlScheme);
 
