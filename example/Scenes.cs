@@ -2,6 +2,12 @@ using Belviro;
 using Belviro.Core;
 using Belviro.Localisation;
 using Belviro.Network.Analytics;
+using Belviro.Social.Facebook;
+using Belviro.Social.Facebook.Providers;
+using Belviro.Social.GameCenter;
+using Belviro.Social.GooglePlay;
+using Belviro.Social.Twitter;
+using Belviro.Social.Twitter.Providers;
 using CrimeLab;
 using UnityEngine;
 
@@ -36,6 +42,11 @@ public static class Scenes
 		new GameObject("Localisation").AddComponent<LocalisationBehaviour>();
 		new GameObject("ResolutionManager").AddComponent<ResolutionManager>();
 		new GameObject("Telemetry").AddComponent<TelemetryManager>();
+		new GameObject("Networking").AddComponent<SetupNetworking>();
+		AddSocialManager<RSFacebookManager, P31FacebookProvider>("Facebook", RuntimePlatform.Android);
+		AddSocialManager<RSTwitterManager, P31TwitterProvider>("Twitter", RuntimePlatform.Android);
+		AddSocialManager<GooglePlayManager, GoogleNativeProvider>("GooglePlay", RuntimePlatform.Android);
+		AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
 
 		var splash = new GameObject("Splash");
 		var version = new GameObject("Version").AddComponent<UILabel>();
@@ -46,5 +57,15 @@ public static class Scenes
 			.SetField("m_versionText", version)
 			.SetField("m_progressBar", progress);
 		splash.AddComponent<LoadSceneReaction>().SetField("m_trigger", wait);
+	}
+
+	/// <summary>
+	/// A social network's service, with its provider for the platform it is made for.
+	/// </summary>
+	private static void AddSocialManager<TManager, TProvider>(string name, RuntimePlatform platform) where TManager : Component where TProvider : Component
+	{
+		var manager = new GameObject(name);
+		manager.AddComponent<TManager>();
+		manager.AddComponent<TProvider>().SetField("m_platforms", new[] { platform });
 	}
 }

@@ -39,13 +39,14 @@ namespace Belviro
 		}
 
 		/// <summary>
-		/// Reads dates as the services write them, e.g. Facebook's "2014-01-27T16:12:06+0000", as UTC.
+		/// Reads dates in ISO 8601 and also as some services write them, e.g. Facebook's "2014-01-27T16:12:06+0000" (as UTC).
 		/// </summary>
 		private class DateTimeConverter : JsonConverter<DateTime>
 		{
 			public override DateTime Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
 			{
-				return DateTime.Parse(reader.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+				DateTime value;
+				return reader.TryGetDateTime(out value) ? value : DateTime.Parse(reader.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
 			}
 
 			public override void Write(Utf8JsonWriter writer, DateTime value, JsonSerializerOptions options)
