@@ -47,6 +47,17 @@ public static class Scenes
 		AddSocialManager<RSTwitterManager, P31TwitterProvider>("Twitter", RuntimePlatform.Android);
 		AddSocialManager<GooglePlayManager, GoogleNativeProvider>("GooglePlay", RuntimePlatform.Android);
 		AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
+		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
+		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
+		var fabric = new GameObject("Fabric");
+		fabric.AddComponent<Fabric.FabricManager>();
+		fabric.AddComponent<Fabric.EventManager>();
+		fabric.AddComponent<FabricPrefabUnloader>();
+		var gestures = new GameObject("Gestures");
+		gestures.AddComponent<TapRecognizer>();
+		gestures.AddComponent<DragRecognizer>();
+		gestures.AddComponent<PinchRecognizer>();
+		gestures.AddComponent<GestureManager>();
 
 		var splash = new GameObject("Splash");
 		var version = new GameObject("Version").AddComponent<UILabel>();

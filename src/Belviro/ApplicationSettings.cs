@@ -7,6 +7,9 @@ namespace Belviro
 	{
 		public string bundleVersion;
 		public ProfileFriendlyName friendlyProfileName;
+		public ProfileType profileType;
+		public Resolution resolution;
+		public AndroidSettings Android;
 		public float splashMinimumWaitTimeInSeconds;
 		public string productName;
 		public LinkSettings FacebookSettings;
@@ -25,6 +28,11 @@ namespace Belviro
 		{
 			public string LinkUrl;
 			public string ShortLinkUrl;
+		}
+
+		public class AndroidSettings
+		{
+			public string AndroidBuildSubtarget;
 		}
 	}
 }
