@@ -1,4 +1,3 @@
-// SKELETON(inspector): a scene object the player can inspect: Start takes the EvidenceInspector from GameSpecificGlobals; HookInteractionTrigger makes its trigger interaction raise EvidencePanelRequested and ask the inspector to show it; it links to its inspector-side EvidenceInspectorObject and the point its info panel hangs at; SwitchLogicTo switches scene/inspection behaviour (overridden by SceneInspectionObject).
 using System;
 using CrimeLab.Investigation;
 using CrimeLab.SceneReaction;
@@ -6,35 +5,56 @@ using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// A scene object the player can inspect: it links to its inspector-side EvidenceInspectorObject and to the point its info
+	/// panel hangs at, and its trigger interaction requests the info panel.
+	/// </summary>
 	public abstract class InspectionObject : MonoBehaviour
 	{
+		[SerializeField]
+		private EvidenceInspectorObject m_evidenceInspectorObject;
+
+		[SerializeField]
+		private Transform m_panelPoint;
+
+		[SerializeField]
+		private Interaction m_trigger;
+
 		protected EvidenceInspector m_evidenceInspector;
 
 		public event Action EvidencePanelRequested;
 
 		public EvidenceInspectorObject EvidenceInspectorObject
 		{
-			get { throw new System.NotImplementedException("skeleton"); }
+			get { return m_evidenceInspectorObject; }
 		}
 
 		public Transform PanelPoint
 		{
-			get { throw new System.NotImplementedException("skeleton"); }
+			get { return m_panelPoint; }
 		}
 
 		protected virtual void Start()
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_evidenceInspector = GameSpecificGlobals.GameGlobals.m_evidenceInspector;
 		}
 
 		protected void HookInteractionTrigger()
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_trigger.Interacted += () =>
+			{
+				if (EvidencePanelRequested != null)
+				{
+					EvidencePanelRequested();
+				}
+			};
 		}
 
+		/// <summary>
+		/// Switches the object between its scene behaviour and its inspection behaviour; only an object inspected in place has both.
+		/// </summary>
 		public virtual void SwitchLogicTo(LogicState state)
 		{
-			throw new System.NotImplementedException("skeleton");
 		}
 	}
 }

@@ -1,12 +1,24 @@
-// SKELETON(inspector): an area of an inspected item the player holds on to scan: after scanDelay it raises Scanning (the evidence found there or null, and whether that evidence is incomplete) and StoppedScan on an early release.
 using System;
+using System.Collections;
 using CrimeLab.Investigation;
 using UnityEngine;
 
 namespace CrimeLab
 {
+	/// <summary>
+	/// An area of an inspected item the player holds on to scan: once the press has lasted scanDelay it raises Scanning with the
+	/// evidence found there (or null), and StoppedScan when the press ends after that.
+	/// </summary>
 	public class ScannableArea : MonoBehaviour
 	{
+		[SerializeField]
+		private Evidence m_evidence;
+
+		[SerializeField]
+		private bool m_inCompleteEvidence;
+
+		private bool m_scanning;
+
 		public event Action<Evidence, bool> Scanning;
 
 		public event Action StoppedScan;
@@ -14,10 +26,37 @@ namespace CrimeLab
 		/// <summary>
 		/// Seconds a press must last before a scan starts; a tutorial sets it to 0.
 		/// </summary>
-		public static float scanDelay
+		public static float scanDelay = 0.3f;
+
+		private void OnPress(bool pressed)
 		{
-			get { throw new System.NotImplementedException("skeleton"); }
-			set { throw new System.NotImplementedException("skeleton"); }
+			if (!enabled)
+			{
+				return;
+			}
+			StopCoroutine("Scan");
+			if (pressed)
+			{
+				StartCoroutine("Scan");
+			}
+			else if (m_scanning)
+			{
+				m_scanning = false;
+				if (StoppedScan != null)
+				{
+					StoppedScan();
+				}
+			}
+		}
+
+		private IEnumerator Scan()
+		{
+			yield return new WaitForSeconds(scanDelay);
+			m_scanning = true;
+			if (Scanning != null)
+			{
+				Scanning(m_evidence, m_inCompleteEvidence);
+			}
 		}
 	}
 }

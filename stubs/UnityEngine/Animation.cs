@@ -19,10 +19,35 @@ namespace UnityEngine
     {
     }
 
+    /// <summary>A call a clip makes, by name, to the scripts on the animated object when its playback passes the time.</summary>
+    public sealed class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
     public sealed class AnimationClip : Object
     {
         private float m_frameRate = 60f;
         internal readonly List<(string path, Type type, string property, AnimationCurve curve)> m_curves = new List<(string, Type, string, AnimationCurve)>();
+        private readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            m_events.Add(evt);
+        }
+
+        /// <summary>Sends the events whose time the playback passed, from (exclusive) to (inclusive).</summary>
+        internal void SendEvents(GameObject go, float from, float to)
+        {
+            foreach (AnimationEvent evt in m_events.ToArray())
+            {
+                if (evt.time > from && evt.time <= to)
+                {
+                    go.SendMessage(evt.functionName, null, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
 
         /// <summary>Animates a Transform property ("localPosition.x" ... "localScale.z") or a float field of a component of that type, on the object at the path.</summary>
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
@@ -345,11 +370,14 @@ namespace UnityEngine
             foreach (AnimationState state in m_states.ToArray())
             {
                 bool playing = state.enabled;
+                float before = state.time;
                 state.Advance(deltaTime);
                 if (playing && state.clip != null)
                 {
                     // A clip that has just run out leaves its end pose.
-                    state.clip.Sample(gameObject, state.enabled ? state.time : (state.speed < 0f ? 0f : state.length));
+                    float now = state.enabled ? state.time : (state.speed < 0f ? 0f : state.length);
+                    state.clip.Sample(gameObject, now);
+                    state.clip.SendEvents(gameObject, before, now);
                 }
             }
         }

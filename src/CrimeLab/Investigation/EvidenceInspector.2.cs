@@ -227,12 +227,12 @@ namespace CrimeLab.Investigation
             GameObject symbol2 = Instantiate(m_pinchPrefab) as GameObject;
 
             symbol1.transform.parent = m_pinchParent1;
-            symbol1.transform.position = Vector3.zero;
+            symbol1.transform.localPosition = Vector3.zero;
             symbol1.transform.localRotation = Quaternion.identity;
             symbol1.transform.localScale = Vector3.one;
 
             symbol2.transform.parent = m_pinchParent2;
-            symbol2.transform.position = Vector3.zero;
+            symbol2.transform.localPosition = Vector3.zero;
             symbol2.transform.localRotation = Quaternion.identity;
             symbol2.transform.localScale = Vector3.one;
 
@@ -388,7 +388,7 @@ namespace CrimeLab.Investigation
                 e.Discover();
             }
 
-            if (m_currentEvidencePoint <= inspectorObject.HowManyLeftToDiscover())
+            if (m_currentEvidencePoint <= inspectorObject.HowManyCurrentlyDiscovered())
                 CreateEvidenceBulletPoint(e, ++m_currentEvidencePoint, localisation, false);
             if (inspectorObject.FoundAllEvidences())
             {

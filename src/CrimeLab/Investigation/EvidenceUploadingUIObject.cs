@@ -1,12 +1,36 @@
-// SKELETON(inspector): the scan / "uploading to lab" progress widget: animates progress 0..1 (Progress), raises ScanCompleted(e) at 1, shows the result message the caller picks (already found, all found, none, complete) and then raises ReadyToDestroy(e); CancelUpload ends the same way.
 using System;
+using System.Collections;
 using Belviro.Localisation;
 using UnityEngine;
 
 namespace CrimeLab.Investigation
 {
+	/// <summary>
+	/// The scan ("uploading to the lab") progress widget at the finger: fills over the scan time, raises ScanCompleted, shows
+	/// the result its owner picks for a while and then raises ReadyToDestroy; a cancelled upload is ready at once.
+	/// </summary>
 	public class EvidenceUploadingUIObject : MonoBehaviour
 	{
+		[SerializeField]
+		private UIProgressBar m_progressBar;
+
+		[SerializeField]
+		private UILabel m_message;
+
+		[SerializeField]
+		private float m_scanTime = 2f;
+
+		[SerializeField]
+		private float m_messageTime = 1.5f;
+
+		[SerializeField]
+		private string m_completeKey = "Inspector_Upload_Complete", m_inCompleteKey = "Inspector_Upload_Incomplete",
+			m_alreadyFoundKey = "Inspector_Upload_AlreadyFound", m_allFoundKey = "Inspector_Upload_AllFound",
+			m_noEvidenceKey = "Inspector_Upload_NoEvidence";
+
+		private Evidence m_evidence;
+		private LocalisationBehaviour m_localisation;
+
 		public event Action<float> Progress;
 
 		public event Action<Evidence> ScanCompleted;
@@ -15,37 +39,87 @@ namespace CrimeLab.Investigation
 
 		public void SetUp(Evidence evidence, UICamera uiCamera, Transform parent, LocalisationBehaviour localisation, bool inCompleteEvidence)
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_evidence = evidence;
+			m_localisation = localisation;
+			if (inCompleteEvidence)
+			{
+				m_completeKey = m_inCompleteKey;
+			}
+			transform.parent = parent;
+			transform.position = uiCamera.camera.ScreenToWorldPoint(UICamera.currentTouch.pos);
+			StartCoroutine("Upload");
 		}
 
 		public void SetCompleteMessage(string key)
 		{
-			throw new System.NotImplementedException("skeleton");
+			m_completeKey = key;
 		}
 
 		public void EvidenceAlreadyFound()
 		{
-			throw new System.NotImplementedException("skeleton");
+			ShowResult(m_alreadyFoundKey);
 		}
 
 		public void AllEvidenceFound()
 		{
-			throw new System.NotImplementedException("skeleton");
+			ShowResult(m_allFoundKey);
 		}
 
 		public void NoEvidence()
 		{
-			throw new System.NotImplementedException("skeleton");
+			ShowResult(m_noEvidenceKey);
 		}
 
 		public void CompleteUpload()
 		{
-			throw new System.NotImplementedException("skeleton");
+			ShowResult(m_completeKey);
 		}
 
 		public void CancelUpload()
 		{
-			throw new System.NotImplementedException("skeleton");
+			StopCoroutine("Upload");
+			if (ReadyToDestroy != null)
+			{
+				ReadyToDestroy(m_evidence);
+			}
+		}
+
+		private IEnumerator Upload()
+		{
+			for (float time = 0f; time < m_scanTime; time += Time.deltaTime)
+			{
+				ReportProgress(time / m_scanTime);
+				yield return null;
+			}
+			ReportProgress(1f);
+			if (ScanCompleted != null)
+			{
+				ScanCompleted(m_evidence);
+			}
+		}
+
+		private void ReportProgress(float progress)
+		{
+			m_progressBar.value = progress;
+			if (Progress != null)
+			{
+				Progress(progress);
+			}
+		}
+
+		private void ShowResult(string key)
+		{
+			m_message.text = m_localisation.GetText(key);
+			StartCoroutine(ReadyAfterMessage());
+		}
+
+		private IEnumerator ReadyAfterMessage()
+		{
+			yield return new WaitForSeconds(m_messageTime);
+			if (ReadyToDestroy != null)
+			{
+				ReadyToDestroy(m_evidence);
+			}
 		}
 	}
 }

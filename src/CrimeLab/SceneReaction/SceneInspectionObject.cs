@@ -1,11 +1,29 @@
-// SKELETON(inspector): the inspect-in-place variant of InspectionObject: SwitchLogicTo switches the real scene object between its scene behaviour and its inspection behaviour.
+using UnityEngine;
+
 namespace CrimeLab.SceneReaction
 {
+	/// <summary>
+	/// An object inspected in place, through the scene camera: inspecting it turns on its inspection behaviour (its
+	/// EvidenceInspectorObject) and turns off what it does in the scene.
+	/// </summary>
 	public class SceneInspectionObject : InspectionObject
 	{
+		[SerializeField]
+		private GameObject[] m_sceneLogic;
+
+		protected override void Start()
+		{
+			base.Start();
+			HookInteractionTrigger();
+		}
+
 		public override void SwitchLogicTo(LogicState state)
 		{
-			throw new System.NotImplementedException("skeleton");
+			EvidenceInspectorObject.gameObject.SetActive(state == LogicState.Inspection);
+			foreach (GameObject logic in m_sceneLogic)
+			{
+				logic.SetActive(state == LogicState.Scene);
+			}
 		}
 	}
 }
