@@ -441,5 +441,88 @@ namespace CrimeLab.Tests
 				string.Join(" ", Logged.Where(line => line.StartsWith("Fabric: ")).Select(line => line.Substring(8))));
 			Assert.Empty(Errors);
 		}
+
+		[Fact]
+		public void UVModeLightsTheItemShowingEvidenceOnlyUVRevealsAndOffPutsTheLightsBack()
+		{
+			LoadLevel();
+			Inspect(m_knife);
+			var uvOn = Through(m_uiCamera, OpenUI.transform.FindChild("UV on").gameObject);
+
+			Hold(Through(m_objectCamera, m_tip), 3f);
+			Assert.False(m_fibres.IsDiscovered);
+			Tap(uvOn);
+			Assert.True(m_uvOverlay.activeSelf && m_uvLight.activeSelf);
+			Assert.Equal(1 << c_evidence | 1 << c_uv, m_objectCamera.cullingMask);
+			Hold(Through(m_objectCamera, m_blade), 3f);
+			Hold(Through(m_objectCamera, m_tip), 3f);
+			Assert.True(m_fibres.IsDiscovered);
+			Assert.False(m_blood.IsDiscovered);
+			PlayerLoop.Run(2f);
+			Tap(uvOn);
+
+			Assert.False(m_uvOverlay.activeSelf || m_uvLight.activeSelf);
+			Assert.Equal(1 << c_evidence, m_objectCamera.cullingMask);
+			Hold(Through(m_objectCamera, m_blade), 3f);
+			Assert.True(m_blood.IsDiscovered);
+			Assert.Equal(new[] { "UV on", "UV off" }, Logged.FindAll(line => line.StartsWith("UV ")));
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheInspectorsStatesReachTheTutorialHooksThePinchHintAndTheMonologuesCloseButton()
+		{
+			ManualInteraction allowHint = null, stopHint = null, monologue = null;
+			LoadLevel(() =>
+			{
+				m_knifeEvidence.isHand = true;
+				var allow = new Belviro.Core.RuntimeIdentity();
+				var stop = new Belviro.Core.RuntimeIdentity();
+				m_listener.SetField("m_allowAutoPinchHintReactions", new List<RuntimeIDReaction> { new RuntimeIDReaction { m_reaction = allow } })
+					.SetField("m_stopAutoPinchHintReactions", new List<RuntimeIDReaction> { new RuntimeIDReaction { m_reaction = stop } });
+				allowHint = Add<ManualInteraction>("Allow hint");
+				Print("hint allowed").SetField("m_trigger", allowHint).gameObject.AddComponent<Belviro.Core.ClaimRuntimeIdentity>().SetField("m_runtimeResolved", allow);
+				stopHint = Add<ManualInteraction>("Stop hint");
+				Print("hint stopped").SetField("m_trigger", stopHint).gameObject.AddComponent<Belviro.Core.ClaimRuntimeIdentity>().SetField("m_runtimeResolved", stop);
+				monologue = Add<ManualInteraction>("Monologue");
+				Add<Show3DObjectReaction>("Show monologue").SetField("m_trigger", monologue).SetField("m_object", Node("Monologue", null));
+			});
+			int hands = 0;
+			m_listener.InspectorCreated += ui =>
+			{
+				ui.TutorialIsOverriding = true;
+				ui.LookingAtHand += seen => hands++;
+			};
+			m_prints.Discover();
+			m_blood.Discover();
+			m_fibres.Discover();
+
+			Inspect(m_knife);
+			var left = OpenUI.transform.FindChild("Pinch left");
+			PlayerLoop.Run(3f);
+			Assert.Equal(1, hands);
+			Assert.Equal("Fingerprints found: 3 of 3", OpenUI.transform.FindChild("Discovered").GetComponent<UILabel>().text);
+			Assert.Empty(left);
+			OpenUI.TutorialIsOverriding = false;
+			allowHint.Fire();
+			PlayerLoop.Run(1f);
+			stopHint.Fire();
+			PlayerLoop.Run(2f);
+			Assert.Empty(left);
+			allowHint.Fire();
+			PlayerLoop.Run(3f);
+			Assert.Equal(left.position, left.Cast<Transform>().Single().position);
+			Assert.Single(OpenUI.transform.FindChild("Pinch right").Cast<Transform>());
+
+			var closeButton = OpenUI.CloseButton.gameObject;
+			monologue.Fire();
+			PlayerLoop.Step();
+			Assert.False(closeButton.activeSelf);
+			Tap(new Vector2(100f, 100f));
+			Assert.True(closeButton.activeSelf);
+			Tap(Through(m_uiCamera, closeButton));
+			Assert.False(m_inspector.isOpen);
+			Assert.Empty(Errors);
+		}
 	}
 }
