@@ -6,8 +6,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// A scene object the player can inspect: it links to its inspector-side EvidenceInspectorObject and to the point its info
-	/// panel hangs at, and its trigger interaction requests the info panel.
+	/// A scene object the player can inspect, with its inspector-side object and info panel point; its trigger requests the panel.
 	/// </summary>
 	public abstract class InspectionObject : MonoBehaviour
 	{

@@ -6,8 +6,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// An area of an inspected item the player holds on to scan: once the press has lasted scanDelay it raises Scanning with the
-	/// evidence found there (or null), and StoppedScan when the press ends after that.
+	/// An area of an inspected item the player holds on to scan: Scanning once the press lasts scanDelay, StoppedScan at its end.
 	/// </summary>
 	public class ScannableArea : MonoBehaviour
 	{

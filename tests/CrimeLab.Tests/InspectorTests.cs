@@ -383,6 +383,9 @@ namespace CrimeLab.Tests
 			Assert.False(m_drawerHotspot.activeSelf || m_knifeModel.activeSelf || m_light.activeSelf);
 			Assert.Equal(1 << c_evidence, (int)events.eventReceiverMask);
 			Assert.Equal(m_camera.transform.position, m_objectCamera.transform.position);
+			Hold(ScreenPointOf(m_drawerArea), 3f);
+			Assert.True(m_scratch.IsDiscovered);
+			PlayerLoop.Run(2f);
 
 			PinchOut();
 

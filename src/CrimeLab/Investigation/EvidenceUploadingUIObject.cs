@@ -6,8 +6,7 @@ using UnityEngine;
 namespace CrimeLab.Investigation
 {
 	/// <summary>
-	/// The scan ("uploading to the lab") progress widget at the finger: fills over the scan time, raises ScanCompleted, shows
-	/// the result its owner picks for a while and then raises ReadyToDestroy; a cancelled upload is ready at once.
+	/// The scan progress widget at the finger: fills, completes, shows the result its owner picks, then is ready to destroy.
 	/// </summary>
 	public class EvidenceUploadingUIObject : MonoBehaviour
 	{

@@ -3,8 +3,7 @@ using UnityEngine;
 namespace CrimeLab.SceneReaction
 {
 	/// <summary>
-	/// An object inspected in place, through the scene camera: inspecting it turns on its inspection behaviour (its
-	/// EvidenceInspectorObject) and turns off what it does in the scene.
+	/// An object inspected in place: inspecting it turns on its EvidenceInspectorObject and turns off its scene behaviour.
 	/// </summary>
 	public class SceneInspectionObject : InspectionObject
 	{
