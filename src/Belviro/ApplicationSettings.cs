@@ -8,5 +8,23 @@ namespace Belviro
 		public string bundleVersion;
 		public ProfileFriendlyName friendlyProfileName;
 		public float splashMinimumWaitTimeInSeconds;
+		public string applicationURL;
+		public AndroidSettings Android;
+		public LinkSettings TwitterSettings;
+		public LinkSettings FacebookSettings;
+
+		public class AndroidSettings
+		{
+			public int androidVersionCode;
+			public string AndroidBuildSubtarget;
+		}
+
+		/// <summary>
+		/// The links the game shares on a social network.
+		/// </summary>
+		public class LinkSettings
+		{
+			public string ShortLinkUrl;
+		}
 	}
 }

@@ -74,6 +74,12 @@ namespace UnityEngine
         }
     }
 
+    public sealed class AudioListener : Behaviour
+    {
+        /// <summary>The volume of all the game's sound, 0..1.</summary>
+        public static float volume { get; set; } = 1f;
+    }
+
     public enum AudioReverbPreset
     {
         Off = 0,

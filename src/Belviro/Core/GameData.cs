@@ -4,10 +4,14 @@ using Belviro.SceneCapture;
 namespace Belviro.Core
 {
 	/// <summary>
-	/// What one save slot holds: the scenes completed and the captured state of each scene.
+	/// What one save slot holds: whether the game is new or completed, the scenes completed, the captured state of each scene,
+	/// and the volume set in the options.
 	/// </summary>
 	public class GameData
 	{
+		public bool m_isNew = true;
+		public bool m_isCompleted;
+		public float m_volume = 1f;
 		public List<string> m_completedScenes = new List<string>();
 		public Dictionary<string, Dictionary<string, ObjectCapture>> m_sceneCaptures = new Dictionary<string, Dictionary<string, ObjectCapture>>();
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 
@@ -14,6 +15,14 @@ namespace Belviro.Core
 
 		public GameData Data { get; private set; }
 
+		/// <summary>
+		/// When the slot was last saved (UTC).
+		/// </summary>
+		public DateTime LastModified
+		{
+			get { return File.GetLastWriteTimeUtc(m_path); }
+		}
+
 		public GameDataStore(int slot)
 		{
 			Slot = slot;
@@ -25,6 +34,15 @@ namespace Belviro.Core
 		{
 			Directory.CreateDirectory(Path.GetDirectoryName(m_path));
 			File.WriteAllText(m_path, JSONSerialiserAlternative.AsString(Data));
+		}
+
+		/// <summary>
+		/// Empties the slot: its file goes and it holds a new game.
+		/// </summary>
+		public void Delete()
+		{
+			File.Delete(m_path);
+			Data = new GameData();
 		}
 	}
 }

@@ -1,19 +1,41 @@
 using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
 
 namespace Belviro.Core
 {
 	/// <summary>
-	/// The service that holds the current save slot, writes it when a scene loads, and restores the scene's captured state.
+	/// The service that holds the save slots and the current one (the first until the player chooses), writes the current slot
+	/// when a scene loads, and restores the scene's captured state.
 	/// </summary>
 	public class GameDataStoreManager : SingletonBehaviour
 	{
+		[SerializeField]
+		private int m_slotCount = 3;
+
+		public List<GameDataStore> Slots { get; private set; }
+
 		public GameDataStore CurrentSlot { get; private set; }
 
 		public override IEnumerator CoroutineInitialise()
 		{
-			CurrentSlot = new GameDataStore(0);
+			Slots = new List<GameDataStore>();
+			for (int slot = 0; slot < m_slotCount; ++slot)
+			{
+				Slots.Add(new GameDataStore(slot));
+			}
+			CurrentSlot = Slots[0];
 			IsReady = true;
 			yield break;
+		}
+
+		/// <summary>
+		/// Makes the slot the current one: the game played from now on is kept in it.
+		/// </summary>
+		public void SelectSlot(GameDataStore slot)
+		{
+			CurrentSlot = slot;
+			slot.Data.m_isNew = false;
 		}
 
 		private void OnLevelWasLoaded(int level)

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Belviro;
 using Belviro.Core;
-using Belviro.Audio;
-using Belviro.Assets;
 using Belviro.Localisation;
 
 namespace CrimeLab.LevelComplete {

@@ -2,8 +2,6 @@ using System.Collections;
 using UnityEngine;
 using Belviro;
 using Belviro.Core;
-using Belviro.Audio;
-using Belviro.Assets;
 using Belviro.Localisation;
 
 namespace CrimeLab.LevelComplete {
