@@ -7,9 +7,11 @@ namespace Belviro
 	{
 		public string bundleVersion;
 		public ProfileFriendlyName friendlyProfileName;
+		public ProfileType profileType;
+		public Resolution resolution;
+		public AndroidSettings Android;
 		public float splashMinimumWaitTimeInSeconds;
 		public string applicationURL;
-		public AndroidSettings Android;
 		public LinkSettings TwitterSettings;
 		public LinkSettings FacebookSettings;
 
