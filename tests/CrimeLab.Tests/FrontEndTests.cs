@@ -1,0 +1,273 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Belviro.Core;
+using Belviro.Network.Security;
+using CrimeLab.FrontEnd;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace CrimeLab.Tests
+{
+	public class FrontEndTests : GameTest
+	{
+		/// <summary>
+		/// Starts the game as the program does and runs until the front end has started.
+		/// </summary>
+		private static GameDataStoreManager StartGame()
+		{
+			Scenes.Register();
+			Application.LoadLevel(Scenes.LoadSystem);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd));
+			PlayerLoop.Run(0.1f);
+			return SingletonManager.Get<GameDataStoreManager>();
+		}
+
+		/// <summary>
+		/// The active object at the end of that path of names, e.g. "OptionsMenu/Credits".
+		/// </summary>
+		private static GameObject Find(string path)
+		{
+			string[] names = path.Split('/');
+			foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			{
+				Transform at = t;
+				int i = names.Length - 1;
+				while (i >= 0 && at != null && at.name == names[i])
+				{
+					at = at.parent;
+					--i;
+				}
+				if (i < 0)
+				{
+					return t.gameObject;
+				}
+			}
+			return null;
+		}
+
+		private static string Text(string path)
+		{
+			return Find(path).GetComponent<UILabel>().text;
+		}
+
+		private static void Press(string path)
+		{
+			Click(Find(path));
+			PlayerLoop.Step();
+		}
+
+		private string OpenedUrl()
+		{
+			return Logged.Last(line => line.StartsWith("Application.OpenURL: ")).Substring("Application.OpenURL: ".Length);
+		}
+
+		[Fact]
+		public void TheSlotsShowTheirProgressChoosingOneMakesItCurrentAndDeletingOneEmptiesIt()
+		{
+			var played = new GameDataStore(1);
+			played.Data.m_isNew = false;
+			played.Save();
+			File.SetLastWriteTime(Path.Combine(Application.persistentDataPath, "slot1.json"), new DateTime(2015, 3, 14, 9, 5, 0, DateTimeKind.Local));
+			var completed = new GameDataStore(2);
+			completed.Data.m_isNew = false;
+			completed.Data.m_isCompleted = true;
+			completed.Save();
+
+			var slots = StartGame();
+
+			Assert.Equal("Game 1", Text("SaveSlotView for slot 0/Name"));
+			Assert.Equal("New game", Text("SaveSlotView for slot 0/Time"));
+			Assert.Null(Find("SaveSlotView for slot 0/Delete"));
+			Assert.Equal("14 March 2015, 09:05", Text("SaveSlotView for slot 1/Time"));
+			Assert.Equal("Game complete", Text("SaveSlotView for slot 2/Time"));
+
+			Press("SaveSlotView for slot 2/Delete");
+			Assert.Equal("New game", Text("SaveSlotView for slot 2/Time"));
+			Assert.Null(Find("SaveSlotView for slot 2/Delete"));
+			Assert.False(new GameDataStore(2).Data.m_isCompleted);
+
+			Press("SaveSlotView for slot 1/Name");
+			Assert.Same(slots.Slots[1], slots.CurrentSlot);
+			Assert.NotNull(Object.FindObjectOfType<LevelSelectScreen>());
+			Assert.Null(Object.FindObjectOfType<SelectGameScreen>());
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void MenuScreensOpenSubScreensOverThemselvesAndClosingGoesBackAndSavesTheSlot()
+		{
+			StartGame();
+			Press("SaveSlotView for slot 0/Name");
+
+			Press("LevelSelectScreen(Clone)/Options");
+			Assert.Null(Object.FindObjectOfType<LevelSelectScreen>());
+			Press("MainOptionsScreen(Clone)/ResetGame");
+			Assert.Equal("Reset game", Text("ResetGameScreen(Clone)/Heading"));
+			Assert.Null(Object.FindObjectOfType<MainOptionsScreen>());
+
+			Press("ResetGameScreen(Clone)/Close");
+			Assert.Null(Find("ResetGameScreen(Clone)"));
+			Press("MainOptionsScreen(Clone)/Close");
+			Assert.Null(Object.FindObjectOfType<MainOptionsScreen>());
+			Assert.False(new GameDataStore(0).Data.m_isNew, "closing saved the chosen slot");
+			Press("LevelSelectScreen(Clone)/Close");
+			Assert.NotNull(Object.FindObjectOfType<SelectGameScreen>());
+			Assert.NotEqual("New game", Text("SaveSlotView for slot 0/Time"));
+			Assert.Empty(Errors);
+		}
+	
+		[Fact]
+		public void TheLevelSelectListsTheLevelsAndLoadsTheChosenOne()
+		{
+			Application.Scenes["Level2"] = () => { };
+			StartGame();
+			Press("SaveSlotView for slot 0/Name");
+
+			var levels = Object.FindObjectsOfType<DisplayLevelData>();
+			Assert.Equal(new[] { "The Locked Room", "The Last Train" }, levels.Select(level => level.transform.FindChild("Title").GetComponent<UILabel>().text));
+			Assert.Equal("A passenger vanishes between two stations.", levels[1].transform.FindChild("Synopsis").GetComponent<UILabel>().text);
+			Assert.Equal("Level2Preview", levels[1].transform.FindChild("Preview").GetComponent<UITexture>().mainTexture.name);
+			Assert.True(levels[0].transform.position.y > levels[1].transform.position.y, "the grid lays the levels out");
+
+			Click(levels[1].gameObject);
+
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level2", 5f));
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheVolumeAndLanguageChosenInTheOptionsAreAppliedAndKept()
+		{
+			StartGame();
+			var slider = Find("VolumeSpawnPoint/Volume(Clone)/Slider");
+			Mouse((Vector2)ScreenPointOf(slider) + new Vector2(75f, 0f), true);
+			Mouse((Vector2)ScreenPointOf(slider) + new Vector2(75f, 0f), false);
+			Assert.Equal(0.75f, AudioListener.volume, 3);
+
+			Press("OptionsMenu/fr");
+			Assert.Equal("Choisissez une partie", Text("SelectGameScreen/Heading"));
+			Assert.Equal("Partie 1", Text("SaveSlotView for slot 0/Name"));
+			Assert.Equal("Crédits", Text("OptionsMenu/Credits"));
+
+			PlayerLoop.Reset();
+			AudioListener.volume = 1f;
+			StartGame();
+
+			Assert.Equal(0.75f, Find("Volume(Clone)/Slider").GetComponent<UISlider>().value, 3);
+			Assert.Equal(0.75f, AudioListener.volume, 3);
+			Assert.Equal("Partie 1", Text("SaveSlotView for slot 0/Name"));
+			Press("OptionsMenu/en");
+			Assert.Equal("Select a game", Text("SelectGameScreen/Heading"));
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheOptionsOpenTheCreditsAndTheSupportAndRatingLinksAndHideWhatIsNotAvailable()
+		{
+			var slots = StartGame();
+
+			Assert.Null(Find("OptionsMenu/LevelSelect"));
+			Assert.Null(Find("Extra/Twitter"));
+			Assert.Null(Find("Extra/GooglePlay"));
+
+			Press("OptionsMenu/Credits");
+			Assert.Equal("Credits", Text("CreditsScreen(Clone)/Heading"));
+			Assert.Null(Object.FindObjectOfType<SelectGameScreen>());
+			Press("CreditsScreen(Clone)/Close");
+			Assert.NotNull(Object.FindObjectOfType<SelectGameScreen>());
+
+			Press("OptionsMenu/RateThisGame");
+			Assert.Equal("market://details?id=com.studio.crimelab", OpenedUrl());
+			Assert.Contains("Telemetry: RateUsResult (Result=Like, Context=OptionsMenu)", Logged);
+
+			Press("OptionsMenu/EmailSupport");
+			string url = OpenedUrl();
+			Assert.StartsWith("mailto:support@studio.example?subject=Crime%20Lab%20support&body=Please%20tell%20us%20what%20happened:%0A%0ASupportTracker%3A", url);
+			string tracker = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf("%3A") + 3)));
+			Assert.Equal("Device: " + DeviceIdManager.DeviceId + ", v1.0.0 (1 ETC), 1, 2015-03-14, 09:05, main, q=5, 1024x768, DM=samsung GT-I9300, Mem=2048", tracker);
+			Assert.Empty(Errors);
+		}
+	
+		/// <summary>
+		/// From the start: a game chosen, the first level played to its end, and its level-complete screen started.
+		/// </summary>
+		private void CompleteLevel1()
+		{
+			Application.Scenes["Level1"] = () => { };
+			Application.Scenes["Level2"] = () => { };
+			StartGame();
+			Press("SaveSlotView for slot 0/Name");
+			Click(Object.FindObjectsOfType<DisplayLevelData>()[0].gameObject);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level1", 5f));
+			GameAreaManager.Exit(null);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level1Complete", 5f));
+			PlayerLoop.Run(0.1f);
+		}
+
+		[Fact]
+		public void TheLevelCompleteScreenShowsTheLevelAndItsButtonsShareOrQuit()
+		{
+			CompleteLevel1();
+
+			Assert.Equal("Case closed: The Locked Room", Text("LevelCompleteScreen(Clone)/Title"));
+			Assert.Equal("The lock was never what it seemed.", Text("LevelCompleteScreen(Clone)/Description"));
+			Assert.Equal("Level1CompleteBackground", Find("LevelCompleteScreen(Clone)/Background").GetComponent<UITexture>().mainTexture.name);
+			Press("LevelCompleteScreen(Clone)/Twitter");
+			Assert.Equal("https://studio.example/crimelab/twitter", OpenedUrl());
+			Press("LevelCompleteScreen(Clone)/Facebook");
+			Assert.Equal("https://studio.example/crimelab/facebook", OpenedUrl());
+
+			Press("LevelCompleteScreen(Clone)/Quit");
+
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 5f));
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void ContinueAsksForARatingOnceAndLikingItOpensTheStorePageThenGoesOn()
+		{
+			CompleteLevel1();
+
+			Press("LevelCompleteScreen(Clone)/Continue");
+			Assert.Contains("Telemetry: RateUsShown", Logged);
+			Assert.Equal("Level1Complete", Application.loadedLevelName);
+			Press("RatingPopup(Clone)/Like");
+			Assert.Equal("market://details?id=com.studio.crimelab", OpenedUrl());
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level2", 5f));
+
+			GameAreaManager.Exit(null);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level2Complete", 5f));
+			PlayerLoop.Run(0.1f);
+			Logged.Clear();
+			Press("LevelCompleteScreen(Clone)/Continue");
+
+			Assert.Null(Find("RatingPopup(Clone)"));
+			Assert.DoesNotContain("Telemetry: RateUsShown", Logged);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.EndCredits, 5f));
+		}
+
+		[Fact]
+		public void ClosingTheRatingPopupLetsItAskAgainAndDislikingOpensTheSupportMail()
+		{
+			CompleteLevel1();
+			Press("LevelCompleteScreen(Clone)/Continue");
+			Press("RatingPopup(Clone)/Close");
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level2", 5f));
+			GameAreaManager.Exit(null);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level2Complete", 5f));
+			PlayerLoop.Run(0.1f);
+
+			Press("LevelCompleteScreen(Clone)/Continue");
+			Press("RatingPopup(Clone)/NotLike");
+
+			string url = OpenedUrl();
+			Assert.StartsWith("mailto:support@studio.example?subject=Crime%20Lab%20support&body=", url);
+			Assert.StartsWith("Device: " + DeviceIdManager.DeviceId + ", v1.0.0", Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf("%3A") + 3))));
+			Assert.Contains("Telemetry: RateUsResult (Result=NotLike, Context=RateUsDialog)", Logged);
+			Assert.False(RatingPopup.ShouldShowRatingPopup());
+		}
+	}
+}
