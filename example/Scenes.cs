@@ -3,6 +3,12 @@ using Belviro.Core;
 using Belviro.Localisation;
 using Belviro.Network.Analytics;
 using Belviro.Network.Security;
+using Belviro.Social.Facebook;
+using Belviro.Social.Facebook.Providers;
+using Belviro.Social.GameCenter;
+using Belviro.Social.GooglePlay;
+using Belviro.Social.Twitter;
+using Belviro.Social.Twitter.Providers;
 using CrimeLab;
 using CrimeLab.Frontend;
 using CrimeLab.FrontEnd;
@@ -69,8 +75,17 @@ public static class Scenes
 		new GameObject("ResolutionManager").AddComponent<ResolutionManager>();
 		new GameObject("Telemetry").AddComponent<TelemetryManager>();
 		new GameObject("DeviceId").AddComponent<DeviceIdManager>();
+		new GameObject("Networking").AddComponent<SetupNetworking>();
+		AddSocialManager<RSFacebookManager, P31FacebookProvider>("Facebook", RuntimePlatform.Android);
+		AddSocialManager<RSTwitterManager, P31TwitterProvider>("Twitter", RuntimePlatform.Android);
+		AddSocialManager<GooglePlayManager, GoogleNativeProvider>("GooglePlay", RuntimePlatform.Android);
+		AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
+		var fabric = new GameObject("Fabric");
+		fabric.AddComponent<Fabric.FabricManager>();
+		fabric.AddComponent<Fabric.EventManager>();
+		fabric.AddComponent<FabricPrefabUnloader>();
 		var gestures = new GameObject("Gestures");
 		gestures.AddComponent<TapRecognizer>();
 		gestures.AddComponent<DragRecognizer>();
@@ -277,5 +292,15 @@ public static class Scenes
 	private static object OptionsOf(MenuScreenLogic screen, string field)
 	{
 		return screen.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
+	}
+
+	/// <summary>
+	/// A social network's service, with its provider for the platform it is made for.
+	/// </summary>
+	private static void AddSocialManager<TManager, TProvider>(string name, RuntimePlatform platform) where TManager : Component where TProvider : Component
+	{
+		var manager = new GameObject(name);
+		manager.AddComponent<TManager>();
+		manager.AddComponent<TProvider>().SetField("m_platforms", new[] { platform });
 	}
 }

@@ -11,22 +11,31 @@ namespace Belviro
 		public Resolution resolution;
 		public AndroidSettings Android;
 		public float splashMinimumWaitTimeInSeconds;
+		public string productName;
 		public string applicationURL;
 		public LinkSettings TwitterSettings;
 		public LinkSettings FacebookSettings;
+		public bool useTwitterFriends;
+		public float socialLoginWaitTimeInSeconds;
+		public int googlePlusSharePostRecipientCount;
+		public int googlePlusPageLimit;
+		public int googlePlusPagingSize;
+		public string googlePlusSortingAlgorithm;
+		public bool googlePlusPermitWebPicasaFallback;
+
+		/// <summary>
+		/// The addresses a post on a social network links to.
+		/// </summary>
+		public class LinkSettings
+		{
+			public string LinkUrl;
+			public string ShortLinkUrl;
+		}
 
 		public class AndroidSettings
 		{
 			public int androidVersionCode;
 			public string AndroidBuildSubtarget;
-		}
-
-		/// <summary>
-		/// The links the game shares on a social network.
-		/// </summary>
-		public class LinkSettings
-		{
-			public string ShortLinkUrl;
 		}
 	}
 }

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
-namespace Belviro.Network.Analytics
+namespace Belviro.Core
 {
 	/// <summary>
-	/// The analytics service as the social code finds it (SingletonManager.GetFromInterface): events with their values.
+	/// The analytics service as the providers that send plain key/value events see it.
 	/// </summary>
 	public interface ITelemetryManager
 	{
