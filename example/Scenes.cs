@@ -51,6 +51,7 @@ public static class Scenes
 		Application.Scenes[FrontEnd] = () => BuildFrontEnd(new[] { level1, level2 }, build);
 		Application.Scenes[level1Complete.Name] = () => BuildLevelComplete("Level1", frontEnd, build);
 		Application.Scenes[level2Complete.Name] = () => BuildLevelComplete("Level2", frontEnd, build);
+		Application.Scenes[EndCredits] = BuildEndCredits;
 	}
 
 	private static GameLevelArea Level(string name, GameArea next)
@@ -158,14 +159,13 @@ public static class Scenes
 			.SetField("m_volumeSliderPrefab", volume)
 			.SetField("m_buildInformation", build)
 			.SetField("m_extraGrid", extra);
-		var networks = new[] { "Twitter", "RSTwitterManager", "Facebook", "RSFacebookManager", "GameCenter", "GameCenterManager",
-			"GameCircle", "AmazonGameCircleManager", "GooglePlay", "GooglePlayManager" };
-		for (int i = 0; i < networks.Length; i += 2)
+		foreach (OptionMenuSocialButtonLogic.Network network in System.Enum.GetValues(typeof(OptionMenuSocialButtonLogic.Network)))
 		{
-			var button = Child(extra.transform, networks[i], 0f, 0f);
-			button.AddComponent<OptionMenuSocialButtonLogic>().SetField("m_managerName", networks[i + 1]);
-			options.SetField("m_" + char.ToLower(networks[i][0]) + networks[i].Substring(1),
-				Button(button.transform, "Button", 0f, 0f, "FrontEnd_Options_" + networks[i]));
+			var button = Child(extra.transform, network.ToString(), 0f, 0f);
+			button.AddComponent<OptionMenuSocialButtonLogic>().SetField("m_network", network)
+				.SetField("m_stateLabel", Label(button.transform, "State", 150f, 0f, null));
+			options.SetField("m_" + char.ToLower(network.ToString()[0]) + network.ToString().Substring(1),
+				Button(button.transform, "Button", 0f, 0f, "FrontEnd_Options_" + network));
 		}
 		foreach (Locale locale in new[] { Locale.en, Locale.fr })
 		{
@@ -214,6 +214,18 @@ public static class Scenes
 			.SetField("m_backgroundTexture", new Texture2D(1024, 768) { name = level + "CompleteBackground" })
 			.SetField("m_screenPrefab", screen)
 			.SetField("m_screenPrefabParent", root);
+	}
+
+	/// <summary>
+	/// The end credits, left with the back button.
+	/// </summary>
+	private static void BuildEndCredits()
+	{
+		var credits = Child(UIRoot(), "Credits", 0f, 0f).AddComponent<Credits>();
+		credits.gameObject.AddComponent<BackButton>();
+		Label(credits.transform, "Heading", 0f, 330f, "FrontEnd_Credits_Heading");
+		Label(credits.transform, "Text", 0f, 0f, "FrontEnd_Credits_Text");
+		new GameObject("EndCreditsScreen").AddComponent<EndCreditsScreen>().SetField("m_credits", credits);
 	}
 
 	/// <summary>

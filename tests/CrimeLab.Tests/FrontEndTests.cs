@@ -4,15 +4,26 @@ using System.Linq;
 using System.Text;
 using Belviro.Core;
 using Belviro.Network.Security;
+using Belviro.Social.Twitter;
 using CrimeLab.FrontEnd;
+using Prime31;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
 namespace CrimeLab.Tests
 {
-	public class FrontEndTests : GameTest
+	public class FrontEndTests : GameTest, IDisposable
 	{
+		/// <summary>
+		/// The sign-in service forgets the player.
+		/// </summary>
+		public new void Dispose()
+		{
+			TwitterAndroid.logout();
+			base.Dispose();
+		}
+
 		/// <summary>
 		/// Starts the game as the program does and runs until the front end has started.
 		/// </summary>
@@ -165,13 +176,13 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void TheOptionsOpenTheCreditsAndTheSupportAndRatingLinksAndHideWhatIsNotAvailable()
+		public void TheOptionsOpenTheCreditsAndTheSupportAndRatingLinksAndTheSocialLogInsThatWorkHere()
 		{
 			var slots = StartGame();
 
 			Assert.Null(Find("OptionsMenu/LevelSelect"));
-			Assert.Null(Find("Extra/Twitter"));
-			Assert.Null(Find("Extra/GooglePlay"));
+			Assert.Null(Find("Extra/GameCenter"));
+			Assert.Null(Find("Extra/GameCircle"));
 
 			Press("OptionsMenu/Credits");
 			Assert.Equal("Credits", Text("CreditsScreen(Clone)/Heading"));
@@ -189,6 +200,15 @@ namespace CrimeLab.Tests
 			string tracker = Encoding.UTF8.GetString(Convert.FromBase64String(url.Substring(url.IndexOf("%3A") + 3)));
 			Assert.Equal("Device: " + DeviceIdManager.DeviceId + ", v1.0.0 (1 ETC), 1, 2015-03-14, 09:05, main, q=5, 1024x768, DM=samsung GT-I9300, Mem=2048", tracker);
 			Assert.Empty(Errors);
+
+			// Twitter works on this device (Game Center and GameCircle don't): its button logs in and out.
+			Assert.Equal("Log in", Text("Twitter/State"));
+			Press("Twitter/Button");
+			Assert.True(PlayerLoop.RunUntil(() => Text("Twitter/State") == "Log out", 5f));
+			Assert.True(SingletonManager.Get<RSTwitterManager>().IsLoggedIn);
+			Press("Twitter/Button");
+			Assert.False(SingletonManager.Get<RSTwitterManager>().IsLoggedIn);
+			Assert.Equal("Log in", Text("Twitter/State"));
 		}
 	
 		/// <summary>
@@ -216,9 +236,9 @@ namespace CrimeLab.Tests
 			Assert.Equal("The lock was never what it seemed.", Text("LevelCompleteScreen(Clone)/Description"));
 			Assert.Equal("Level1CompleteBackground", Find("LevelCompleteScreen(Clone)/Background").GetComponent<UITexture>().mainTexture.name);
 			Press("LevelCompleteScreen(Clone)/Twitter");
-			Assert.Equal("https://studio.example/crimelab/twitter", OpenedUrl());
+			Assert.Equal("https://crimelab.example/t", OpenedUrl());
 			Press("LevelCompleteScreen(Clone)/Facebook");
-			Assert.Equal("https://studio.example/crimelab/facebook", OpenedUrl());
+			Assert.Equal("https://crimelab.example/p", OpenedUrl());
 
 			Press("LevelCompleteScreen(Clone)/Quit");
 
@@ -227,7 +247,7 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void ContinueAsksForARatingOnceAndLikingItOpensTheStorePageThenGoesOn()
+		public void ContinueAsksForARatingOnceLikingItOpensTheStorePageAndTheGameGoesOnToTheEndCreditsAndBack()
 		{
 			CompleteLevel1();
 
@@ -247,6 +267,15 @@ namespace CrimeLab.Tests
 			Assert.Null(Find("RatingPopup(Clone)"));
 			Assert.DoesNotContain("Telemetry: RateUsShown", Logged);
 			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.EndCredits, 5f));
+			PlayerLoop.Run(0.1f);
+			Assert.Equal("Made by the studio's crime lab team.", Text("Credits/Text"));
+
+			Input.SetKey(KeyCode.Escape, true);
+			PlayerLoop.Step();
+			Input.SetKey(KeyCode.Escape, false);
+
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 5f));
+			Assert.Empty(Errors);
 		}
 
 		[Fact]

@@ -8,15 +8,16 @@ using UnityEngine;
 namespace Belviro.Localisation
 {
 	/// <summary>
-	/// The localisation service: the string table of the current locale, shipped beside the game as Localisation/Strings.{locale}.json.
-	/// The locale the player chooses is kept in the player prefs.
+	/// The localisation service: the string table of the current locale, shipped beside the game as Localisation/Strings.{locale}.json,
+	/// over the default locale's table for the texts not translated yet. The locale the player chooses is kept in the player prefs.
 	/// </summary>
 	public class LocalisationBehaviour : SingletonBehaviour
 	{
 		private const string c_localeKey = "Locale";
+		private const string c_defaultLocale = "en";
 
 		[SerializeField]
-		private string m_locale = "en";
+		private string m_locale = c_defaultLocale;
 
 		private Dictionary<string, string> m_strings = new Dictionary<string, string>();
 
@@ -51,10 +52,19 @@ namespace Belviro.Localisation
 
 		private void Load(string locale)
 		{
-			string path = Path.Combine(AppContext.BaseDirectory, "Localisation", "Strings." + locale + ".json");
-			m_strings = JSONSerialiserAlternative.Parse<Dictionary<string, string>>(File.ReadAllText(path));
+			m_strings = Table(c_defaultLocale);
+			foreach (var text in Table(locale))
+			{
+				m_strings[text.Key] = text.Value;
+			}
 			m_locale = locale;
 			Logging.Log("LocalisationBehaviour: " + m_strings.Count + " strings for " + locale);
+		}
+
+		private static Dictionary<string, string> Table(string locale)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, "Localisation", "Strings." + locale + ".json");
+			return JSONSerialiserAlternative.Parse<Dictionary<string, string>>(File.ReadAllText(path));
 		}
 
 		/// <summary>
