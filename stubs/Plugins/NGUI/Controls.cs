@@ -116,14 +116,45 @@ public class UIProgressBar : MonoBehaviour
 {
     [SerializeField] protected float mValue = 1f;
 
+    /// <summary>Run when the value changes.</summary>
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
     /// <summary>Progress 0..1 (clamped).</summary>
     public float value
     {
         get { return mValue; }
-        set { mValue = Mathf.Clamp01(value); }
+        set
+        {
+            float v = Mathf.Clamp01(value);
+            if (v != mValue)
+            {
+                mValue = v;
+                EventDelegate.Execute(onChange);
+            }
+        }
     }
 }
 
+/// <summary>A press or drag on the slider's BoxCollider sets the value to the pointer's place along the collider's width.</summary>
 public class UISlider : UIProgressBar
 {
+    private void OnPress(bool pressed)
+    {
+        if (pressed)
+        {
+            SetFromPointer();
+        }
+    }
+
+    private void OnDrag(Vector2 delta)
+    {
+        SetFromPointer();
+    }
+
+    private void SetFromPointer()
+    {
+        BoxCollider box = GetComponent<BoxCollider>();
+        Vector3 local = transform.InverseTransformPoint(UICamera.lastHit.point) - box.center;
+        value = local.x / box.size.x + 0.5f;
+    }
 }
