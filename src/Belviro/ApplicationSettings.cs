@@ -12,6 +12,8 @@ namespace Belviro
 		public AndroidSettings Android;
 		public float splashMinimumWaitTimeInSeconds;
 		public string productName;
+		public string applicationURL;
+		public LinkSettings TwitterSettings;
 		public LinkSettings FacebookSettings;
 		public bool useTwitterFriends;
 		public float socialLoginWaitTimeInSeconds;
@@ -32,6 +34,7 @@ namespace Belviro
 
 		public class AndroidSettings
 		{
+			public int androidVersionCode;
 			public string AndroidBuildSubtarget;
 		}
 	}
