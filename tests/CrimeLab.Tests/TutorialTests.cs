@@ -6,6 +6,7 @@ using Belviro.Localisation;
 using Belviro.Network.Analytics;
 using CrimeLab.Investigation;
 using CrimeLab.Investigation.ClueMatcher;
+using CrimeLab.Investigation.EvidencePanel;
 using CrimeLab.Tutorial;
 using UnityEngine;
 using Xunit;
@@ -57,9 +58,9 @@ namespace CrimeLab.Tests
 				cameras.m_mainCamera = m_camera;
 				cameras.CameraControlScreenMask = -1;
 				m_nav = Add<NavigationManager>("Navigation");
-				m_a = AddPoint("A", new Vector3(0f, 0f, 0f));
-				m_b = AddPoint("B", new Vector3(-3f, 0f, 10f));
-				m_c = AddPoint("C", new Vector3(1f, 0f, 20f));
+				m_a = AddPoint<NavigationPointBehaviour>("A", m_nav.transform, new Vector3(0f, 0f, 0f), 1f);
+				m_b = AddPoint<NavigationPointBehaviour>("B", m_nav.transform, new Vector3(-3f, 0f, 10f), 1f);
+				m_c = AddPoint<NavigationPointBehaviour>("C", m_nav.transform, new Vector3(1f, 0f, 20f), 1f);
 				m_a.AccessPoints.Add(m_b);
 				m_b.AccessPoints.AddRange(new CameraPointBehaviour[] { m_a, m_c });
 				m_c.AccessPoints.Add(m_b);
@@ -78,7 +79,7 @@ namespace CrimeLab.Tests
 				m_uiRoot = new GameObject("UI Root").transform;
 				m_uiRoot.position = new Vector3(1000f, 0f, 0f);
 				m_uiRoot.localScale = Vector3.one * 0.01f;
-				m_tutorials = UI<TutorialSystem>("Tutorials", m_uiRoot, 0f, 0f).SetField("m_camera", m_camera);
+				m_tutorials = UI<TutorialSystem>("Tutorials", m_uiRoot, 0f, 0f).SetField("m_camera", m_camera).SetField("m_uiCamera", m_uiCamera);
 				m_prefabs = new GameObject("Prefabs").transform;
 				m_prefabs.gameObject.SetActive(false);
 
@@ -89,13 +90,13 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(1f);
 		}
 
-		private NavigationPointBehaviour AddPoint(string name, Vector3 zone)
+		private static T AddPoint<T>(string name, Transform parent, Vector3 zone, float viewOffset) where T : CameraPointBehaviour
 		{
 			var go = AddTarget(name, zone.x, zone.y);
 			go.transform.position = zone;
-			go.transform.parent = m_nav.transform;
+			go.transform.parent = parent;
 			var view = new GameObject(name + " view");
-			view.transform.position = zone + new Vector3(0f, 0f, 1f);
+			view.transform.position = zone + new Vector3(0f, 0f, viewOffset);
 			view.transform.parent = go.transform;
 			var shape = go.AddComponent<ClickableCircleShape>();
 			shape.m_position = zone;
@@ -104,7 +105,7 @@ namespace CrimeLab.Tests
 			shape.m_upperY = 1f;
 			go.AddComponent<ClickableArea>();
 			go.AddComponent<CameraPoint>();
-			return go.AddComponent<NavigationPointBehaviour>().SetField("m_cameraTransformPoint", view);
+			return go.AddComponent<T>().SetField("m_cameraTransformPoint", view);
 		}
 
 		private static T UI<T>(string name, Transform parent, float x, float y) where T : Component
@@ -273,6 +274,7 @@ namespace CrimeLab.Tests
 				Fragment<StopPinchNavigationTutorialFragment>(tutorial, m_nav);
 				Fragment<MoveForwardTutorialFragment>(tutorial, null).SetField("m_cameraPoint", Claim(m_c));
 				Fragment<DisableSavingTutorialFragment>(tutorial, null);
+				Fragment<DisableScanningDelayTutorialFragment>(tutorial, null);
 				var item = new GameObject("Item");
 				area = new GameObject("Area").AddComponent<ScannableArea>();
 				area.transform.parent = item.transform;
@@ -303,6 +305,7 @@ namespace CrimeLab.Tests
 			Fire(save);
 			Assert.False(slot.Data.m_sceneCaptures.ContainsKey("Level"));
 			Assert.False(area.enabled);
+			Assert.Equal(0f, ScannableArea.scanDelay);
 			Assert.False(uv.enabled);
 			Assert.Equal("Arrow(Clone)", symbolParent.Cast<Transform>().Single().name);
 			Assert.True(pulse.activeSelf);
@@ -313,6 +316,7 @@ namespace CrimeLab.Tests
 			Assert.True(m_nav.CanPinch);
 			Assert.True(slot.Data.m_sceneCaptures.ContainsKey("Level"));
 			Assert.True(area.enabled);
+			Assert.Equal(0.3f, ScannableArea.scanDelay);
 			Assert.False(uv.enabled);
 			Assert.Empty(symbolParent.Cast<Transform>());
 			Assert.False(pulse.activeSelf);
@@ -438,6 +442,87 @@ namespace CrimeLab.Tests
 			LoadLevel(level);
 			Fire(raiseSecond);
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<MultiToast>());
+			Assert.Null(Dismiss());
+			Assert.Empty(Errors);
+		}
+		/// <summary>
+		/// A knife (or a hand) on a point under A, inspected as a model in front of its own camera, and the evidence inspector.
+		/// </summary>
+		private EvidenceInspectorStateListener AddInspector(GameObject item, bool isHand)
+		{
+			var point = AddPoint<EvidenceInspectionPointBehaviour>("Item point", m_a.transform, new Vector3(4f, 0f, 10f), -3f);
+			point.SetField("m_focusPoint", point.transform);
+			point.AccessPoints.Add(m_a);
+			m_a.AccessPoints.Add(point);
+			Add<EvidenceInfoListener>("Evidence info");
+			var evidence = Add<ItemHoldingEvidence>("Evidence");
+			evidence.isHand = isHand;
+			new GameObject("Prints").AddComponent<Evidence>().SetField("m_foundKey", "Found_Prints").transform.parent = evidence.transform;
+			var objectCamera = Add<Camera>("Object camera");
+			objectCamera.transform.position = new Vector3(100f, 0f, -5f);
+			objectCamera.depth = 2f;
+			objectCamera.cullingMask = 0;
+			objectCamera.gameObject.AddComponent<UICamera>();
+			var model = new GameObject("Model");
+			model.transform.position = new Vector3(100f, 0f, 0f);
+			model.SetActive(false);
+			model.AddComponent<EvidenceInspectorObject>().SetField("m_itemWithEvidence", evidence).SetField("m_scannableAreasOnObject", new List<ScannableArea>());
+			point.SetField("m_evidenceObject", Add<EvidenceInspectionObject>("Inspection").SetField("m_evidenceInspectorObject", model.GetComponent<EvidenceInspectorObject>())
+				.SetField("m_panelPoint", item.transform).SetField("m_trigger", item.AddComponent<ClickInteraction>()).SetField("m_objectToDisableFromScene", item));
+
+			var ui = UI<EvidenceInspectorUI>("Inspector UI", m_prefabs, 0f, 0f);
+			var open = new AnimationClip { name = "Open", length = 0.2f };
+			ui.gameObject.AddComponent<Animation>().AddClip(open, open.name);
+			ui.SetField("m_examineEvidenceString", "Inspector_Examine").SetField("m_examineEvidenceFingerprintString", "Inspector_ExamineFingerprint")
+				.SetField("m_open", open).SetField("m_uvOn", UI<UIButton>("UV on", ui.transform, 0f, 0f)).SetField("m_uvOff", UI<UIButton>("UV off", ui.transform, 0f, 0f))
+				.SetField("m_evidenceDiscoveredText", UI<UILabel>("Discovered", ui.transform, 0f, 0f));
+			var listener = Add<EvidenceInspectorStateListener>("Inspector state").SetField("m_inspectorUIRoot", m_uiRoot);
+			listener.m_evidenceInspectorUIPrefab = ui;
+			m_globals.m_evidenceInspector = Add<EvidenceInspector>("Evidence inspector").SetField("m_inspectorStateListener", listener)
+				.SetField("m_inspectorControlArea", UI<UISprite>("Control area", m_uiRoot, 0f, 0f)).SetField("m_scanProgress", Add<ScalarProperty>("Scan progress"))
+				.SetField("m_evidenceViewCamera", objectCamera.gameObject).SetField("m_objectInspectionCamera", objectCamera)
+				.SetField("m_mainUICamera", m_uiCamera.GetComponent<UICamera>());
+			m_globals.m_evidenceInspector.m_lights = new GameObject[0];
+			return listener;
+		}
+
+		[Fact]
+		public void TheInspectorTutorialShowsOnTheFirstInspectionHoldingThePinchHintAndTheFingerprintOneOnTheFirstHandEachOnlyOnce()
+		{
+			GameObject item = null;
+			EvidenceInspectorStateListener inspector = null;
+			Action<bool> level = isHand => LoadLevel(() =>
+			{
+				item = AddTarget("Item", 4f, 0.5f);
+				item.transform.position = new Vector3(4f, 0.5f, 12f);
+				inspector = AddInspector(item, isHand);
+				var spot = Claim(item.transform);
+				m_tutorials.gameObject.AddComponent<EvidenceInspectorTutorialListener>().SetField("m_evidenceInspectorFactor", Claim(inspector))
+					.SetField("m_tutorialMessages", Messages(spot, Message("Tutorial_Inspector", ScriptedMessage.Continuation.DONE)));
+				m_tutorials.gameObject.AddComponent<EvidenceInspectorFingerprintTutorialListener>().SetField("m_evidenceInspectorFactor", Claim(inspector))
+					.SetField("m_tutorialMessages", Messages(spot, Message("Tutorial_Fingerprint", ScriptedMessage.Continuation.DONE)));
+			});
+			Action inspect = () =>
+			{
+				Tap(item.transform);
+				Tap(item.transform);
+				Assert.NotNull(inspector.InspectorUI);
+			};
+
+			level(false);
+			inspect();
+			Assert.True(inspector.InspectorUI.TutorialIsOverriding);
+			Assert.Equal("Tutorial_Inspector DONE", Dismiss());
+			Assert.False(inspector.InspectorUI.TutorialIsOverriding);
+			Assert.Null(Dismiss());
+
+			level(true);
+			inspect();
+			Assert.Equal("Tutorial_Fingerprint DONE", Dismiss());
+			Assert.Null(Dismiss());
+
+			level(true);
+			inspect();
 			Assert.Null(Dismiss());
 			Assert.Empty(Errors);
 		}

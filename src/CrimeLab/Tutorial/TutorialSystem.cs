@@ -18,6 +18,8 @@ namespace CrimeLab.Tutorial
 
 		[SerializeField]
 		private Camera m_camera;
+		[SerializeField]
+		private Camera m_uiCamera;
 
 		/// <summary>
 		/// The world camera the message locations are seen through.
@@ -28,15 +30,15 @@ namespace CrimeLab.Tutorial
 		}
 
 		/// <summary>
-		/// Shows the message's box under this object at the viewport point, as the UI camera sees it; onDone is called when
-		/// the player dismisses it.
+		/// Shows the message's box under this object at the viewport point of the UI camera; onDone is called when the player
+		/// dismisses it.
 		/// </summary>
 		public void ShowMessage(ScriptedMessage message, Vector2 viewportPosition, Action onDone)
 		{
 			message.Start();
 			var box = Instantiate(message.Prefab) as TutorialMessage;
 			box.transform.parent = transform;
-			box.transform.position = UICamera.mainCamera.ViewportToWorldPoint(viewportPosition);
+			box.transform.position = m_uiCamera.ViewportToWorldPoint(viewportPosition);
 			box.transform.localPosition = new Vector3(box.transform.localPosition.x, box.transform.localPosition.y, 0f);
 			box.transform.localScale = Vector3.one;
 			box.Show(message, onDone);
