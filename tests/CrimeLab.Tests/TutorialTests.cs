@@ -66,9 +66,8 @@ namespace CrimeLab.Tests
 				m_c.AccessPoints.Add(m_b);
 				m_nav.m_startNavigationPoint = m_a;
 				m_globals = Add<GameSpecificGlobals>("Globals");
-				var globals = m_globals;
-				globals.m_cameraManager = cameras;
-				globals.m_navigationManager = m_nav;
+				m_globals.m_cameraManager = cameras;
+				m_globals.m_navigationManager = m_nav;
 
 				m_uiCamera = Add<Camera>("UI Camera");
 				m_uiCamera.orthographic = true;
