@@ -168,10 +168,10 @@ namespace CrimeLab.Tests
 				m_a.AccessPoints.Add(point);
 			}
 			m_nav.m_startNavigationPoint = m_a;
-			Add<EvidenceInfoListener>("Evidence info");
 			var monologues = Add<_3DObjectManager>("3D GUI");
 			m_prefabs = new GameObject("Prefabs").transform;
 			m_prefabs.gameObject.SetActive(false);
+			Add<EvidenceInfoListener>("Evidence info").SetField("m_panelPrefab", Node("Evidence panel", m_prefabs).AddComponent<EvidencePanel>());
 
 			// The evidence: the knife's and the drawer's
 			m_knifeEvidence = Add<ItemHoldingEvidence>("Knife evidence");

@@ -30,6 +30,7 @@ namespace CrimeLab.Tests
 		private GameSpecificGlobals m_globals;
 		private ManualInteraction m_begin, m_finish;
 		private RuntimeIdentity m_beginId, m_finishId;
+		private EvidenceInfoListener m_evidenceInfo;
 
 		public TutorialTests()
 		{
@@ -453,7 +454,7 @@ namespace CrimeLab.Tests
 			point.SetField("m_focusPoint", point.transform);
 			point.AccessPoints.Add(m_a);
 			m_a.AccessPoints.Add(point);
-			Add<EvidenceInfoListener>("Evidence info");
+			m_evidenceInfo = Add<EvidenceInfoListener>("Evidence info").SetField("m_panelPrefab", UI<EvidencePanel>("Evidence panel", m_prefabs, 0f, 0f));
 			var evidence = Add<ItemHoldingEvidence>("Evidence");
 			evidence.isHand = isHand;
 			new GameObject("Prints").AddComponent<Evidence>().SetField("m_foundKey", "Found_Prints").transform.parent = evidence.transform;
@@ -522,6 +523,31 @@ namespace CrimeLab.Tests
 
 			level(true);
 			inspect();
+			Assert.Null(Dismiss());
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void TheEvidencePanelTutorialShowsWhenTheFirstPanelOpensAndNotOnceSavedAndReloaded()
+		{
+			GameObject item = null;
+			Action level = () => LoadLevel(() =>
+			{
+				item = AddTarget("Item", 4f, 0.5f);
+				item.transform.position = new Vector3(4f, 0.5f, 12f);
+				AddInspector(item, false);
+				m_tutorials.gameObject.AddComponent<EvidencePanelTutorialListener>().SetField("m_evidenceInspectorFactor", Claim(m_evidenceInfo))
+					.SetField("m_tutorialMessages", Messages(Claim(item.transform), Message("Tutorial_Panel", ScriptedMessage.Continuation.DONE)));
+			});
+
+			level();
+			Tap(item.transform);
+			Assert.NotNull(item.GetComponentInChildren<EvidencePanel>());
+			Assert.Equal("Tutorial_Panel DONE", Dismiss());
+			Belviro.SceneCapture.SceneCapture.SaveScene();
+
+			level();
+			Tap(item.transform);
 			Assert.Null(Dismiss());
 			Assert.Empty(Errors);
 		}
