@@ -1,7 +1,11 @@
 using Belviro;
 using Belviro.Core;
 using Belviro.Localisation;
+using Belviro.Network;
 using Belviro.Network.Analytics;
+using Belviro.Network.Security;
+using Belviro.PlayerPrefs;
+using Belviro.PlayerPrefs.Providers;
 using Belviro.Social.Facebook;
 using Belviro.Social.Facebook.Providers;
 using Belviro.Social.GameCenter;
@@ -42,11 +46,16 @@ public static class Scenes
 		new GameObject("Localisation").AddComponent<LocalisationBehaviour>();
 		new GameObject("ResolutionManager").AddComponent<ResolutionManager>();
 		new GameObject("Telemetry").AddComponent<TelemetryManager>();
+		new GameObject("DeviceId").AddComponent<DeviceIdManager>();
 		new GameObject("Networking").AddComponent<SetupNetworking>();
 		AddSocialManager<RSFacebookManager, P31FacebookProvider>("Facebook", RuntimePlatform.Android);
 		AddSocialManager<RSTwitterManager, P31TwitterProvider>("Twitter", RuntimePlatform.Android);
 		AddSocialManager<GooglePlayManager, GoogleNativeProvider>("GooglePlay", RuntimePlatform.Android);
 		AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
+		var prefs = new GameObject("PlayerPrefs");
+		prefs.AddComponent<PlayerPrefsManager>();
+		prefs.AddComponent<AzureCloudPlayerPrefsProvider>().SetField("m_server", Servers.Impala);
+		prefs.AddComponent<Prime31CloudPlayerPrefs>().SetField("m_platforms", new[] { RuntimePlatform.IPhonePlayer });
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
 		var fabric = new GameObject("Fabric");

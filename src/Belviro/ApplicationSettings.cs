@@ -1,3 +1,5 @@
+using Belviro.Network;
+
 namespace Belviro
 {
 	/// <summary>
@@ -20,6 +22,9 @@ namespace Belviro
 		public int googlePlusPagingSize;
 		public string googlePlusSortingAlgorithm;
 		public bool googlePlusPermitWebPicasaFallback;
+		public ServerSettings[] servers;
+		public float saveWaitIntervalBetweenSyncInSeconds;
+		public bool isCloudSaveEnabled;
 
 		/// <summary>
 		/// The addresses a post on a social network links to.
@@ -28,6 +33,17 @@ namespace Belviro
 		{
 			public string LinkUrl;
 			public string ShortLinkUrl;
+		}
+
+		/// <summary>
+		/// Where one of the game's servers is.
+		/// </summary>
+		public class ServerSettings
+		{
+			public Servers server;
+			public Protocol protocol;
+			public string serverName;
+			public string apiVersion;
 		}
 
 		public class AndroidSettings

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using Belviro.Core;
 using Belviro.Data;
+using Belviro.PlayerPrefs;
 using Belviro.Social;
 
 namespace Belviro
@@ -10,7 +11,7 @@ namespace Belviro
 	/// <summary>
 	/// The service that reads the build's settings file and hands out its values.
 	/// </summary>
-	public class ApplicationSettingsBehaviour : SingletonBehaviour, ISettingData, ISocialSettingData
+	public class ApplicationSettingsBehaviour : SingletonBehaviour, ISettingData, ISocialSettingData, IPlayerPrefsSettingData
 	{
 		private const string c_settingsFile = "ApplicationSettings.json";
 
@@ -28,6 +29,8 @@ namespace Belviro
 		public int GooglePlus_PagingSize { get { return ApplicationSettings.googlePlusPagingSize; } }
 		public string GooglePlus_SortingAlgorithm { get { return ApplicationSettings.googlePlusSortingAlgorithm; } }
 		public bool GooglePlus_PermitWebPicasaFallback { get { return ApplicationSettings.googlePlusPermitWebPicasaFallback; } }
+		public float SaveWaitIntervalBetweenSyncInSeconds { get { return ApplicationSettings.saveWaitIntervalBetweenSyncInSeconds; } }
+		public bool IsCloudSaveEnabled { get { return ApplicationSettings.isCloudSaveEnabled; } }
 
 		public override IEnumerator CoroutineInitialise()
 		{

@@ -36,5 +36,10 @@ namespace Belviro
 		{
 			Debug.LogError(message, context);
 		}
+
+		public static void LogException(System.Exception exception)
+		{
+			Debug.LogException(exception);
+		}
 	}
 }

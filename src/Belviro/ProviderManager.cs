@@ -31,5 +31,13 @@ namespace Belviro
 		{
 			return m_providers.FirstOrDefault();
 		}
+
+		/// <summary>
+		/// The providers in use that are of that type, highest priority first.
+		/// </summary>
+		protected IEnumerable<T> AllProviders<T>() where T : ProviderBase
+		{
+			return m_providers.OfType<T>();
+		}
 	}
 }

@@ -55,8 +55,8 @@ namespace UnityEngine
             lock (s_lock)
             {
                 Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+                Application.Logged(text, "", type);
             }
-            Application.Logged(text, "", type);
         }
     }
 }

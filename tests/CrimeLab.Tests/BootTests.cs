@@ -10,16 +10,17 @@ namespace CrimeLab.Tests
 		[Fact]
 		public void TheSplashWaitsForTheServicesAndTheSettingsTimeThenLoadsTheFrontEnd()
 		{
+			using var services = new Services.GameServer();
 			Scenes.Register();
 			Application.LoadLevel(Scenes.LoadSystem);
 			PlayerLoop.Step();
 			var version = Object.FindObjectsOfType<UILabel>().Single(label => label.name == "Version");
 
-			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd));
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 600f));
 
 			Assert.True(Time.time >= 3f, "left the splash before the settings' minimum time");
 			Assert.Equal("v1.0.0", version.text);
-			Assert.Equal(15, SingletonManager.GetTotalNumberOfServices());
+			Assert.Equal(17, SingletonManager.GetTotalNumberOfServices());
 			Assert.True(SingletonManager.AllServicesReady());
 			Assert.Empty(Errors);
 		}

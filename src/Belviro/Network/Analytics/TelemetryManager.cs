@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using Belviro.Core;
+using Belviro.Network.Security;
 
 namespace Belviro.Network.Analytics
 {
@@ -9,6 +11,21 @@ namespace Belviro.Network.Analytics
 	/// </summary>
 	public class TelemetryManager : SingletonBehaviour, ITelemetryManager
 	{
+		private static readonly string s_sessionId = Guid.NewGuid().ToString();
+
+		/// <summary>
+		/// This run of the game.
+		/// </summary>
+		public static string SessionId
+		{
+			get { return s_sessionId; }
+		}
+
+		public static string DeviceId
+		{
+			get { return DeviceIdManager.DeviceId; }
+		}
+
 		public void LogEvent(string name)
 		{
 			Logging.Log("Telemetry: " + name);
@@ -22,6 +39,11 @@ namespace Belviro.Network.Analytics
 		public void LogEvent(string name, Dictionary<string, string> parameters)
 		{
 			Logging.Log("Telemetry: " + name + " (" + string.Join(", ", parameters) + ")");
+		}
+
+		public void LogError(string source, string error)
+		{
+			Logging.Log("Telemetry: error " + error + " from " + source);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Belviro;
 using Belviro.Core;
-using Belviro.Enum;
 using Belviro.PlayerPrefs;
 using Belviro.PlayerPrefs.Providers;
 using UnityEngine;

@@ -1,0 +1,63 @@
+// Stand-in for the maker's game servers, which can't be had: one small HTTP server on this machine, at the address the build's
+// settings (ApplicationSettings.json, "servers") name for them. Each service answers its own routes (CloudSaves.cs: Impala)
+// and keeps what it stores in memory while the server runs.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace Services
+{
+    public sealed partial class GameServer : IDisposable
+    {
+        /// <summary>The address the settings name for the game's servers.</summary>
+        public const string Address = "http://127.0.0.1:47613/";
+
+        private readonly HttpListener m_listener = new HttpListener();
+        private readonly object m_lock = new object();
+
+        public GameServer()
+        {
+            m_listener.Prefixes.Add(Address);
+            m_listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            m_listener.Close();
+        }
+
+        private void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = m_listener.GetContext();
+                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    string reply;
+                    lock (m_lock)
+                    {
+                        reply = AnswerCloudSaves(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body);
+                    }
+                    if (reply == null)
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+                    else
+                    {
+                        context.Response.ContentType = "application/json";
+                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(reply));
+                    }
+                    context.Response.Close();
+                }
+            }
+            catch (Exception)
+            {
+                // The server was closed.
+            }
+        }
+    }
+}
