@@ -42,16 +42,11 @@ namespace Services
                     {
                         reply = AnswerCloudSaves(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body);
                     }
-                    if (reply == null)
-                    {
-                        context.Response.StatusCode = 404;
-                    }
-                    else
-                    {
-                        context.Response.ContentType = "application/json";
-                        context.Response.OutputStream.Write(Encoding.UTF8.GetBytes(reply));
-                    }
-                    context.Response.Close();
+                    byte[] bytes = Encoding.UTF8.GetBytes(reply ?? string.Empty);
+                    context.Response.StatusCode = reply == null ? 404 : 200;
+                    context.Response.ContentType = "application/json";
+                    context.Response.KeepAlive = false;
+                    context.Response.Close(bytes, false);
                 }
             }
             catch (Exception)
