@@ -14,6 +14,8 @@ namespace Belviro
 		public AndroidSettings Android;
 		public float splashMinimumWaitTimeInSeconds;
 		public string productName;
+		public string applicationURL;
+		public LinkSettings TwitterSettings;
 		public LinkSettings FacebookSettings;
 		public bool useTwitterFriends;
 		public float socialLoginWaitTimeInSeconds;
@@ -48,6 +50,7 @@ namespace Belviro
 
 		public class AndroidSettings
 		{
+			public int androidVersionCode;
 			public string AndroidBuildSubtarget;
 		}
 	}
