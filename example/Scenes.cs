@@ -1,8 +1,11 @@
 using Belviro;
 using Belviro.Core;
 using Belviro.Localisation;
+using Belviro.Network;
 using Belviro.Network.Analytics;
 using Belviro.Network.Security;
+using Belviro.PlayerPrefs;
+using Belviro.PlayerPrefs.Providers;
 using Belviro.Social.Facebook;
 using Belviro.Social.Facebook.Providers;
 using Belviro.Social.GameCenter;
@@ -81,6 +84,10 @@ public static class Scenes
 		AddSocialManager<RSTwitterManager, P31TwitterProvider>("Twitter", RuntimePlatform.Android);
 		AddSocialManager<GooglePlayManager, GoogleNativeProvider>("GooglePlay", RuntimePlatform.Android);
 		AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
+		var prefs = new GameObject("PlayerPrefs");
+		prefs.AddComponent<PlayerPrefsManager>();
+		prefs.AddComponent<AzureCloudPlayerPrefsProvider>().SetField("m_server", Servers.Impala);
+		prefs.AddComponent<Prime31CloudPlayerPrefs>().SetField("m_platforms", new[] { RuntimePlatform.IPhonePlayer });
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
 		var fabric = new GameObject("Fabric");

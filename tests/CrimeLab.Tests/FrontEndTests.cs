@@ -21,17 +21,21 @@ namespace CrimeLab.Tests
 		public new void Dispose()
 		{
 			TwitterAndroid.logout();
+			m_services?.Dispose();
 			base.Dispose();
 		}
+
+		private Services.GameServer m_services;
 
 		/// <summary>
 		/// Starts the game as the program does and runs until the front end has started.
 		/// </summary>
-		private static GameDataStoreManager StartGame()
+		private GameDataStoreManager StartGame()
 		{
+			m_services ??= new Services.GameServer();
 			Scenes.Register();
 			Application.LoadLevel(Scenes.LoadSystem);
-			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd));
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 600f));
 			PlayerLoop.Run(0.1f);
 			return SingletonManager.Get<GameDataStoreManager>();
 		}

@@ -7,6 +7,8 @@ using UnityEngine;
 
 namespace Belviro.Localisation
 {
+	using PlayerPrefs = UnityEngine.PlayerPrefs;
+
 	/// <summary>
 	/// The localisation service: the string table of the current locale, shipped beside the game as Localisation/Strings.{locale}.json,
 	/// over the default locale's table for the texts not translated yet. The locale the player chooses is kept in the player prefs.
