@@ -10,6 +10,7 @@ using Belviro.Social.Facebook;
 using Belviro.Social.Facebook.Providers;
 using Belviro.Social.GameCenter;
 using Belviro.Social.GooglePlay;
+using Belviro.Social.Requests;
 using Belviro.Social.Twitter;
 using Belviro.Social.Twitter.Providers;
 using CrimeLab;
@@ -88,6 +89,7 @@ public static class Scenes
 		prefs.AddComponent<PlayerPrefsManager>();
 		prefs.AddComponent<AzureCloudPlayerPrefsProvider>().SetField("m_server", Servers.Impala);
 		prefs.AddComponent<Prime31CloudPlayerPrefs>().SetField("m_platforms", new[] { RuntimePlatform.IPhonePlayer });
+		new GameObject("ServerRequests").AddComponent<ServerRequestManager>().SetField("m_server", Servers.Kepler);
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
 		var fabric = new GameObject("Fabric");

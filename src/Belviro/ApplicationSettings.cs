@@ -19,6 +19,7 @@ namespace Belviro
 		public LinkSettings FacebookSettings;
 		public bool useTwitterFriends;
 		public float socialLoginWaitTimeInSeconds;
+		public float socialRequestsWaitTimeoutInSeconds;
 		public int googlePlusSharePostRecipientCount;
 		public int googlePlusPageLimit;
 		public int googlePlusPagingSize;

@@ -24,6 +24,7 @@ namespace Belviro
 
 		public bool UseTwitterFriends { get { return ApplicationSettings.useTwitterFriends; } }
 		public float SocialLoginWaitTimeInSeconds { get { return ApplicationSettings.socialLoginWaitTimeInSeconds; } }
+		public float SocialRequestsWaitTimeoutInSeconds { get { return ApplicationSettings.socialRequestsWaitTimeoutInSeconds; } }
 		public int GooglePlus_SharePostRecipientCount { get { return ApplicationSettings.googlePlusSharePostRecipientCount; } }
 		public int GooglePlus_PageLimit { get { return ApplicationSettings.googlePlusPageLimit; } }
 		public int GooglePlus_PagingSize { get { return ApplicationSettings.googlePlusPagingSize; } }

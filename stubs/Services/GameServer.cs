@@ -1,6 +1,6 @@
 // Stand-in for the maker's game servers, which can't be had: one small HTTP server on this machine, at the address the build's
-// settings (ApplicationSettings.json, "servers") name for them. Each service answers its own routes (CloudSaves.cs: Impala)
-// and keeps what it stores in memory while the server runs.
+// settings (ApplicationSettings.json, "servers") name for them. Each service answers its own routes (CloudSaves.cs: Impala;
+// Messages.cs: Kepler) and keeps what it stores in memory while the server runs.
 using System;
 using System.IO;
 using System.Net;
@@ -40,7 +40,8 @@ namespace Services
                     string reply;
                     lock (m_lock)
                     {
-                        reply = AnswerCloudSaves(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body);
+                        reply = AnswerCloudSaves(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body)
+                            ?? AnswerMessages(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body);
                     }
                     byte[] bytes = Encoding.UTF8.GetBytes(reply ?? string.Empty);
                     context.Response.StatusCode = reply == null ? 404 : 200;

@@ -20,7 +20,7 @@ namespace CrimeLab.Tests
 
 			Assert.True(Time.time >= 3f, "left the splash before the settings' minimum time");
 			Assert.Equal("v1.0.0", version.text);
-			Assert.Equal(17, SingletonManager.GetTotalNumberOfServices());
+			Assert.Equal(18, SingletonManager.GetTotalNumberOfServices());
 			Assert.True(SingletonManager.AllServicesReady());
 			Assert.Empty(Errors);
 		}

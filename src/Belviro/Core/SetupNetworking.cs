@@ -24,6 +24,14 @@ namespace Belviro.Core
 			get { return SingletonManager.IsReady<SetupNetworking>(); }
 		}
 
+		/// <summary>
+		/// The player's country, for the servers' territory rules. No server here locates the player, so it is the device's region.
+		/// </summary>
+		public static string CountryCodeFromServer
+		{
+			get { return RegionInfo.CurrentRegion.TwoLetterISORegionName; }
+		}
+
 		public static string ServerTimeFormattedForHttpHeader
 		{
 			get { return DateTime.UtcNow.ToString("r", CultureInfo.InvariantCulture); }

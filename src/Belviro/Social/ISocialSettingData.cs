@@ -6,6 +6,7 @@ namespace Belviro.Social
 	public interface ISocialSettingData
 	{
 		float SocialLoginWaitTimeInSeconds { get; }
+		float SocialRequestsWaitTimeoutInSeconds { get; }
 		int GooglePlus_SharePostRecipientCount { get; }
 		int GooglePlus_PageLimit { get; }
 		int GooglePlus_PagingSize { get; }
