@@ -31,11 +31,19 @@ namespace Services
 
         private void Serve()
         {
-            try
+            while (true)
             {
-                while (true)
+                HttpListenerContext context;
+                try
                 {
-                    HttpListenerContext context = m_listener.GetContext();
+                    context = m_listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return; // The server was closed.
+                }
+                try
+                {
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                     string reply;
                     lock (m_lock)
@@ -49,10 +57,10 @@ namespace Services
                     context.Response.KeepAlive = false;
                     context.Response.Close(bytes, false);
                 }
-            }
-            catch (Exception)
-            {
-                // The server was closed.
+                catch (Exception)
+                {
+                    // The client went away; serve the next request.
+                }
             }
         }
     }
