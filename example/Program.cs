@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -15,7 +17,15 @@ public static class Program
 		Scenes.Register();
 		Application.LoadLevel(Scenes.LoadSystem);
 
-		bool started = PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 600f);
+		// The player runs its frames in real time.
+		var clock = Stopwatch.StartNew();
+		while (Application.loadedLevelName != Scenes.FrontEnd && Time.time < 60f)
+		{
+			PlayerLoop.Step();
+			Thread.Sleep(Math.Max(0, (int)(Time.time * 1000f - clock.ElapsedMilliseconds)));
+		}
+
+		bool started = Application.loadedLevelName == Scenes.FrontEnd;
 		Console.WriteLine(started
 			? string.Format("Reached {0} after {1:0.0} s of game time.", Scenes.FrontEnd, Time.time)
 			: "The front end was not reached.");
