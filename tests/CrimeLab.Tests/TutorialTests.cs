@@ -90,24 +90,6 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(1f);
 		}
 
-		private static T AddPoint<T>(string name, Transform parent, Vector3 zone, float viewOffset) where T : CameraPointBehaviour
-		{
-			var go = AddTarget(name, zone.x, zone.y);
-			go.transform.position = zone;
-			go.transform.parent = parent;
-			var view = new GameObject(name + " view");
-			view.transform.position = zone + new Vector3(0f, 0f, viewOffset);
-			view.transform.parent = go.transform;
-			var shape = go.AddComponent<ClickableCircleShape>();
-			shape.m_position = zone;
-			shape.m_radius = 2f;
-			shape.m_lowerY = -1f;
-			shape.m_upperY = 1f;
-			go.AddComponent<ClickableArea>();
-			go.AddComponent<CameraPoint>();
-			return go.AddComponent<T>().SetField("m_cameraTransformPoint", view);
-		}
-
 		private static T UI<T>(string name, Transform parent, float x, float y) where T : Component
 		{
 			var ui = Add<T>(name);
