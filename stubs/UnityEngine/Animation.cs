@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         Default = 0,
         Once = 1,
-        Clamp = 1,
         Loop = 2,
         PingPong = 4,
         ClampForever = 8,
@@ -28,7 +27,6 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Object
     {
-        private float m_frameRate = 60f;
         internal readonly List<(string path, Type type, string property, AnimationCurve curve)> m_curves = new List<(string, Type, string, AnimationCurve)>();
         private readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 
@@ -101,13 +99,7 @@ namespace UnityEngine
         // Host data: Unity reads the length from the clip asset; the scene builder sets it here.
         public float length { get; set; }
 
-        public WrapMode wrapMode { get; set; }
-
-        public float frameRate
-        {
-            get { return m_frameRate; }
-            set { m_frameRate = value; }
-        }
+        public WrapMode wrapMode { get; }
     }
 
     public sealed class AnimationState : TrackedReference
@@ -228,7 +220,6 @@ namespace UnityEngine
     {
         private readonly List<AnimationState> m_states = new List<AnimationState>();
         private bool m_playAutomatically = true;
-        private WrapMode m_wrapMode = WrapMode.Default;
 
         // The default clip, played by Play() and on Start when playAutomatically is set.
         public AnimationClip clip { get; set; }
@@ -237,20 +228,6 @@ namespace UnityEngine
         {
             get { return m_playAutomatically; }
             set { m_playAutomatically = value; }
-        }
-
-        // Setting it sets the wrap mode of every state, as in Unity.
-        public WrapMode wrapMode
-        {
-            get { return m_wrapMode; }
-            set
-            {
-                m_wrapMode = value;
-                foreach (AnimationState state in m_states)
-                {
-                    state.wrapMode = value;
-                }
-            }
         }
 
         public bool isPlaying
@@ -285,13 +262,7 @@ namespace UnityEngine
             {
                 m_states.Remove(existing);
             }
-            m_states.Add(new AnimationState(newName, clip, m_wrapMode));
-        }
-
-        public bool IsPlaying(string name)
-        {
-            AnimationState state = FindState(name);
-            return state != null && state.enabled;
+            m_states.Add(new AnimationState(newName, clip, WrapMode.Default));
         }
 
         public bool Play()

@@ -28,50 +28,15 @@ namespace UnityEngine
         {
             m_isPlaying = true;
         }
-
-        public void Stop()
-        {
-            m_isPlaying = false;
-        }
-
-        public void Emit(int count)
-        {
-        }
     }
 
     public sealed class AudioClip : Object
     {
-        // Host data: Unity reads the length from the clip asset.
-        public float length { get; set; }
     }
 
     public sealed class AudioSource : Behaviour
     {
-        private float m_volume = 1f;
-        private bool m_isPlaying;
-
         public AudioClip clip { get; set; }
-
-        public float volume
-        {
-            get { return m_volume; }
-            set { m_volume = value; }
-        }
-
-        public bool isPlaying
-        {
-            get { return m_isPlaying; }
-        }
-
-        public void Play()
-        {
-            m_isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            m_isPlaying = false;
-        }
     }
 
     public sealed class AudioListener : Behaviour

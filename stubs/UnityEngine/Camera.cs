@@ -1,6 +1,5 @@
 // Part of the .NET stand-in for Unity's UnityEngine: the camera and its projections (perspective and orthographic).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -13,8 +12,6 @@ namespace UnityEngine
         private int m_cullingMask = -1;
         private bool m_orthographic;
         private float m_orthographicSize = 5f;
-        private float m_aspect;
-        private bool m_aspectSet;
         private Rect m_rect = new Rect(0f, 0f, 1f, 1f);
 
         // The first enabled camera on an active GameObject tagged "MainCamera".
@@ -85,30 +82,14 @@ namespace UnityEngine
             set { m_orthographicSize = value; }
         }
 
-        // Width / height of the pixel rect unless set explicitly.
+        // Width / height of the pixel rect.
         public float aspect
         {
             get
             {
-                if (m_aspectSet)
-                {
-                    return m_aspect;
-                }
                 Rect pixels = pixelRect;
                 return pixels.height > 0f ? pixels.width / pixels.height : 1f;
             }
-            set
-            {
-                m_aspect = value;
-                m_aspectSet = true;
-            }
-        }
-
-        // Normalized viewport rectangle.
-        public Rect rect
-        {
-            get { return m_rect; }
-            set { m_rect = value; }
         }
 
         public Rect pixelRect
@@ -119,26 +100,6 @@ namespace UnityEngine
                 float h = Screen.height;
                 return new Rect(m_rect.x * w, m_rect.y * h, m_rect.width * w, m_rect.height * h);
             }
-            set
-            {
-                float w = Screen.width;
-                float h = Screen.height;
-                m_rect = new Rect(
-                    w > 0f ? value.x / w : 0f,
-                    h > 0f ? value.y / h : 0f,
-                    w > 0f ? value.width / w : 0f,
-                    h > 0f ? value.height / h : 0f);
-            }
-        }
-
-        public int pixelWidth
-        {
-            get { return (int)pixelRect.width; }
-        }
-
-        public int pixelHeight
-        {
-            get { return (int)pixelRect.height; }
         }
 
         public Matrix4x4 projectionMatrix

@@ -23,7 +23,6 @@ namespace UnityEngine
         public static string deviceName
         {
             get { return s_deviceName; }
-            set { s_deviceName = value; }
         }
 
         public static string deviceUniqueIdentifier
@@ -42,13 +41,11 @@ namespace UnityEngine
         public static int systemMemorySize
         {
             get { return s_systemMemorySize; }
-            set { s_systemMemorySize = value; }
         }
 
         public static string operatingSystem
         {
             get { return s_operatingSystem; }
-            set { s_operatingSystem = value; }
         }
 
         // Stable per machine: derived from the machine name.

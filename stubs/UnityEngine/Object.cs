@@ -1,6 +1,5 @@
 // Part of the stand-in for Unity's UnityEngine: the root of all engine objects. A destroyed object compares equal to null.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine

@@ -106,7 +106,6 @@ namespace UnityEngine
 
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
@@ -127,21 +126,6 @@ namespace UnityEngine
                 }
             }
             return found;
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
-        {
-            List<RaycastHit> hits = new List<RaycastHit>();
-            foreach (Collider collider in CandidateColliders(layerMask))
-            {
-                RaycastHit hit;
-                if (collider.Raycast(ray, out hit, distance))
-                {
-                    hits.Add(hit);
-                }
-            }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return hits.ToArray();
         }
 
         private static IEnumerable<Collider> CandidateColliders(int layerMask)
@@ -351,70 +335,6 @@ namespace UnityEngine
         protected override Bounds ComputeWorldBounds()
         {
             return TransformBounds(transform.localToWorldMatrix, m_center, m_size);
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        private Vector3 m_center = Vector3.zero;
-        private float m_radius = 0.5f;
-
-        public Vector3 center
-        {
-            get { return m_center; }
-            set { m_center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_radius; }
-            set { m_radius = value; }
-        }
-
-        private float WorldRadius
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-                return Math.Abs(m_radius) * scale;
-            }
-        }
-
-        protected override bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
-        {
-            distance = 0f;
-            normal = Vector3.zero;
-            Vector3 c = transform.TransformPoint(m_center);
-            float r = WorldRadius;
-            Vector3 l = origin - c;
-            float b = Vector3.Dot(l, direction);
-            float cc = Vector3.Dot(l, l) - r * r;
-            if (cc <= 0f)
-            {
-                // Origin inside the sphere.
-                return false;
-            }
-            float disc = b * b - cc;
-            if (disc < 0f)
-            {
-                return false;
-            }
-            float t = -b - (float)Math.Sqrt(disc);
-            if (t < 0f)
-            {
-                return false;
-            }
-            distance = t;
-            Vector3 n = origin + direction * t - c;
-            normal = n.sqrMagnitude > 0f ? n.normalized : Vector3.zero;
-            return true;
-        }
-
-        protected override Bounds ComputeWorldBounds()
-        {
-            float r = WorldRadius;
-            return new Bounds(transform.TransformPoint(m_center), new Vector3(r, r, r) * 2f);
         }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         private sealed class Store
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -37,7 +36,7 @@ namespace UnityEngine
 
         public static bool HasKey(string key)
         {
-            return Current.Ints.ContainsKey(key) || Current.Floats.ContainsKey(key) || Current.Strings.ContainsKey(key);
+            return Current.Ints.ContainsKey(key) || Current.Strings.ContainsKey(key);
         }
 
         public static int GetInt(string key, int defaultValue = 0)
@@ -50,18 +49,6 @@ namespace UnityEngine
         {
             DeleteKey(key);
             Current.Ints[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float value;
-            return Current.Floats.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            DeleteKey(key);
-            Current.Floats[key] = value;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -79,13 +66,7 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             Current.Ints.Remove(key);
-            Current.Floats.Remove(key);
             Current.Strings.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            s_store = new Store();
         }
 
         /// <summary>Writes the preferences to disk.</summary>

@@ -1,27 +1,18 @@
 // Part of the .NET stand-in for Unity's UnityEngine: rendering data holders (nothing is drawn).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // Unity 4: a Renderer is a Component with its own enabled flag.
+    // Unity 4: a Renderer is a Component, not a Behaviour.
     public class Renderer : Component
     {
-        private bool m_enabled = true;
         private Material[] m_materials = new Material[0];
         private bool[] m_instanced = new bool[0];
         private int m_lightmapIndex = -1;
-        private bool m_isPartOfStaticBatch;
-
-        public bool enabled
-        {
-            get { return m_enabled; }
-            set { m_enabled = value; }
-        }
 
         public bool isVisible
         {
-            get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; }
+            get { return gameObject != null && gameObject.activeInHierarchy; }
         }
 
         public int lightmapIndex
@@ -30,11 +21,7 @@ namespace UnityEngine
             set { m_lightmapIndex = value; }
         }
 
-        public bool isPartOfStaticBatch
-        {
-            get { return m_isPartOfStaticBatch; }
-            set { m_isPartOfStaticBatch = value; }
-        }
+        public bool isPartOfStaticBatch { get; }
 
         public Material sharedMaterial
         {
@@ -73,14 +60,6 @@ namespace UnityEngine
                 InstanceSlot(0);
                 return m_materials[0];
             }
-            set
-            {
-                sharedMaterial = value;
-                if (m_instanced.Length > 0)
-                {
-                    m_instanced[0] = true;
-                }
-            }
         }
 
         public Material[] materials
@@ -92,14 +71,6 @@ namespace UnityEngine
                     InstanceSlot(i);
                 }
                 return (Material[])m_materials.Clone();
-            }
-            set
-            {
-                sharedMaterials = value;
-                for (int i = 0; i < m_instanced.Length; i++)
-                {
-                    m_instanced[i] = true;
-                }
             }
         }
 
@@ -118,21 +89,6 @@ namespace UnityEngine
             }
             m_instanced[index] = true;
         }
-
-        // World bounds of the mesh on this GameObject's MeshFilter, or an empty box at the position.
-        public Bounds bounds
-        {
-            get
-            {
-                MeshFilter filter = GetComponent<MeshFilter>();
-                Mesh mesh = filter != null ? filter.sharedMesh : null;
-                if (mesh == null)
-                {
-                    return new Bounds(transform.position, Vector3.zero);
-                }
-                return Collider.TransformBounds(transform.localToWorldMatrix, mesh.bounds.center, mesh.bounds.size);
-            }
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -141,45 +97,10 @@ namespace UnityEngine
 
     public sealed class MeshFilter : Component
     {
-        private Mesh m_sharedMesh;
-        private bool m_instanced;
-
-        public Mesh sharedMesh
-        {
-            get { return m_sharedMesh; }
-            set
-            {
-                m_sharedMesh = value;
-                m_instanced = false;
-            }
-        }
-
-        // First access replaces the shared mesh with a per-filter copy, as in Unity.
-        public Mesh mesh
-        {
-            get
-            {
-                if (!m_instanced && m_sharedMesh != null)
-                {
-                    Mesh copy = new Mesh();
-                    copy.name = m_sharedMesh.name + " Instance";
-                    copy.bounds = m_sharedMesh.bounds;
-                    m_sharedMesh = copy;
-                    m_instanced = true;
-                }
-                return m_sharedMesh;
-            }
-            set
-            {
-                m_sharedMesh = value;
-                m_instanced = true;
-            }
-        }
     }
 
     public sealed class Mesh : Object
     {
-        public Bounds bounds { get; set; }
     }
 
     public class Material : Object
@@ -204,11 +125,6 @@ namespace UnityEngine
                 m_properties[pair.Key] = pair.Value;
             }
             m_keywords.AddRange(source.m_keywords);
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
         }
 
         public Shader shader { get; set; }
@@ -267,24 +183,6 @@ namespace UnityEngine
             m_properties[propertyName] = value;
         }
 
-        public Vector4 GetVector(string propertyName)
-        {
-            object value;
-            if (m_properties.TryGetValue(propertyName, out value))
-            {
-                if (value is Vector4)
-                {
-                    return (Vector4)value;
-                }
-                if (value is Color)
-                {
-                    Color c = (Color)value;
-                    return new Vector4(c.r, c.g, c.b, c.a);
-                }
-            }
-            return new Vector4(0f, 0f, 0f, 0f);
-        }
-
         public void SetTexture(string propertyName, Texture value)
         {
             m_properties[propertyName] = value;
@@ -321,24 +219,7 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
-        private static readonly Dictionary<string, Shader> s_shaders = new Dictionary<string, Shader>();
         private static readonly Dictionary<string, float> s_globalFloats = new Dictionary<string, float>();
-
-        public static Shader Find(string name)
-        {
-            if (name == null)
-            {
-                return null;
-            }
-            Shader shader;
-            if (!s_shaders.TryGetValue(name, out shader) || shader == null)
-            {
-                shader = new Shader();
-                shader.name = name;
-                s_shaders[name] = shader;
-            }
-            return shader;
-        }
 
         public static void SetGlobalFloat(string propertyName, float value)
         {
@@ -355,6 +236,7 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
+        // Instantiate copies a texture through this constructor.
         public Texture2D()
         {
         }
@@ -368,10 +250,6 @@ namespace UnityEngine
 
     public sealed class RenderTexture : Texture
     {
-        public RenderTexture()
-        {
-        }
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
@@ -394,27 +272,6 @@ namespace UnityEngine
 
     public sealed class Light : Behaviour
     {
-        private Color m_color = new Color(1f, 1f, 1f, 1f);
-        private float m_intensity = 1f;
-        private float m_range = 10f;
-
-        public Color color
-        {
-            get { return m_color; }
-            set { m_color = value; }
-        }
-
-        public float intensity
-        {
-            get { return m_intensity; }
-            set { m_intensity = value; }
-        }
-
-        public float range
-        {
-            get { return m_range; }
-            set { m_range = value; }
-        }
     }
 
     public sealed class LightProbes : Object
@@ -433,7 +290,6 @@ namespace UnityEngine
         private static int s_labelsFrame = -1;
         private static Color s_color = new Color(1f, 1f, 1f, 1f);
         private static Color s_contentColor = new Color(1f, 1f, 1f, 1f);
-        private static Color s_backgroundColor = new Color(1f, 1f, 1f, 1f);
 
         public static Color color
         {
@@ -445,12 +301,6 @@ namespace UnityEngine
         {
             get { return s_contentColor; }
             set { s_contentColor = value; }
-        }
-
-        public static Color backgroundColor
-        {
-            get { return s_backgroundColor; }
-            set { s_backgroundColor = value; }
         }
 
         public static int depth { get; set; }
@@ -497,14 +347,6 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        private static Color s_color = new Color(1f, 1f, 1f, 1f);
-
-        public static Color color
-        {
-            get { return s_color; }
-            set { s_color = value; }
-        }
-
         public static void DrawIcon(Vector3 center, string name, bool allowScaling = true)
         {
         }

@@ -105,7 +105,6 @@ namespace UnityEngine.SocialPlatforms
         void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback);
         void LoadAchievements(Action<IAchievement[]> callback);
         void ShowAchievementsUI();
-        void ShowLeaderboardUI();
     }
 
     /// <summary>

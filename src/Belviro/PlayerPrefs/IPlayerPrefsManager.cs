@@ -5,13 +5,5 @@ namespace Belviro.PlayerPrefs
 	/// </summary>
 	public interface IPlayerPrefsManager
 	{
-		void Load();
-		void Save();
-		void DeleteAll();
-		bool HasKey(string key);
-		string GetString(string key);
-		void SetString(string key, string stringValue);
-		int GetInt(string key);
-		void SetInt(string key, int intValue);
 	}
 }

@@ -89,18 +89,6 @@ public class UIButton : MonoBehaviour
             Collider col = collider;
             return enabled && (col == null || col.enabled);
         }
-        set
-        {
-            Collider col = collider;
-            if (col != null)
-            {
-                col.enabled = value;
-            }
-            else
-            {
-                enabled = value;
-            }
-        }
     }
 
     private void OnClick()

@@ -10,7 +10,6 @@ public class UIDragDropItem : MonoBehaviour
         None,
         Horizontal,
         Vertical,
-        PressAndHold,
     }
 
     public Restriction restriction = Restriction.None;

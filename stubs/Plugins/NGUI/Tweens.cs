@@ -48,12 +48,6 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
-
     public void AddOnFinished(EventDelegate del)
     {
         onFinished.Add(del);

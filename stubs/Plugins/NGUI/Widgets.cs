@@ -13,10 +13,6 @@ public abstract class UIRect : MonoBehaviour
         public float relative;
         public int absolute;
 
-        public AnchorPoint()
-        {
-        }
-
         public AnchorPoint(float relative)
         {
             this.relative = relative;
@@ -154,13 +150,11 @@ public class UIWidget : UIRect
     public int width
     {
         get { return mWidth; }
-        set { SetDimensions(value, mHeight); }
     }
 
     public int height
     {
         get { return mHeight; }
-        set { SetDimensions(mWidth, value); }
     }
 
     public int depth
@@ -284,12 +278,6 @@ public class UIPanel : UIRect
     {
         get { return mDepth; }
         set { mDepth = value; }
-    }
-
-    public Vector4 baseClipRegion
-    {
-        get { return mClipRange; }
-        set { mClipRange = value; }
     }
 
     private bool clipped

@@ -18,12 +18,6 @@ namespace UnityEngine
             SetKeys(keys);
         }
 
-        public Keyframe[] keys
-        {
-            get { return m_Keys.ToArray(); }
-            set { SetKeys(value); }
-        }
-
         public int length { get { return m_Keys.Count; } }
 
         public Keyframe this[int index] { get { return m_Keys[index]; } }
@@ -112,17 +106,6 @@ namespace UnityEngine
             return new AnimationCurve(
                 new Keyframe(timeStart, valueStart, 0f, slope),
                 new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
 
         private void SetKeys(Keyframe[] keys)

@@ -9,7 +9,7 @@ namespace UnityEngine
 
         private int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
+        public int value { get { return m_Mask; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
@@ -35,34 +35,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        // Name of a layer, or "" if unnamed or out of range.
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= s_LayerNames.Length)
-            {
-                return string.Empty;
-            }
-            return s_LayerNames[layer];
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            if (layerNames == null)
-            {
-                return mask;
-            }
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
 
         // host setting: stands in for the project's Tags and Layers settings.

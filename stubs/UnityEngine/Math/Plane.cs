@@ -13,13 +13,7 @@ namespace UnityEngine
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
 
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
-
-        public float GetDistanceToPoint(Vector3 inPt)
-        {
-            return Vector3.Dot(m_Normal, inPt) + m_Distance;
-        }
+        public Vector3 normal { get { return m_Normal; } }
 
         // enter is set even when negative (plane behind the ray); 0 when parallel.
         public bool Raycast(Ray ray, out float enter)

@@ -1,6 +1,5 @@
 // Part of the stand-in for Unity's UnityEngine: Quaternion.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -25,7 +24,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return MakePositive(ToEulerRad(this) * Mathf.Rad2Deg); }
-            set { this = Euler(value); }
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -199,11 +197,6 @@ namespace UnityEngine
         public override int GetHashCode()
         {
             return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
 
         private static Quaternion Normalize(Quaternion q)

@@ -34,7 +34,5 @@ namespace Belviro.Social.Common
 	/// </summary>
 	public interface ISocialShareProvider
 	{
-		bool PostShare(string message, string photoUrl, string localImageDataPath, OnSharePostedHandler callback);
-		bool PostShare(string[] userIds, string message, string photoUrl, string localImageDataPath, OnSharePostedHandler callback);
 	}
 }

@@ -7,14 +7,12 @@ namespace Belviro.Social.GooglePlay.GooglePlusGetList
 	/// </summary>
 	public class RootObject
 	{
-		public RootObject() { }
 		public string nextPageToken { get; set; }
 		public List<Person> items { get; set; }
 	}
 
 	public class Person
 	{
-		public Person() { }
 		public string id { get; set; }
 		public string displayName { get; set; }
 		public Image image { get; set; }

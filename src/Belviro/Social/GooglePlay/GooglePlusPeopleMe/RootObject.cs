@@ -5,7 +5,6 @@ namespace Belviro.Social.GooglePlay.GooglePlusPeopleMe
 	/// </summary>
 	public class RootObject
 	{
-		public RootObject() { }
 		public Image image { get; set; }
 	}
 }
