@@ -9,6 +9,7 @@ using Belviro.PlayerPrefs.Providers;
 using Belviro.Social.Facebook;
 using Belviro.Social.Facebook.Providers;
 using Belviro.Social.GameCenter;
+using Belviro.Social.GameCircle;
 using Belviro.Social.GooglePlay;
 using Belviro.Social.Requests;
 using Belviro.Social.Twitter;
@@ -84,11 +85,18 @@ public static class Scenes
 		AddSocialManager<RSFacebookManager, P31FacebookProvider>("Facebook", RuntimePlatform.Android);
 		AddSocialManager<RSTwitterManager, P31TwitterProvider>("Twitter", RuntimePlatform.Android);
 		AddSocialManager<GooglePlayManager, GoogleNativeProvider>("GooglePlay", RuntimePlatform.Android);
-		AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
+		var gameCenter = AddSocialManager<GameCenterManager, UnityGameCenterProvider>("GameCenter", RuntimePlatform.IPhonePlayer);
+		KeepOnlyOn(Child(gameCenter.transform, "Achievements", 0f, 0f), RuntimePlatform.IPhonePlayer, ProviderDevices.None)
+			.AddComponent<GameCenterAchievementsProvider>();
+		var gameCircle = AddSocialManager<AmazonGameCircleManager, AmazonGameCircleProvider>("GameCircle", RuntimePlatform.Android);
+		gameCircle.GetComponent<AmazonGameCircleProvider>().SetField("m_device", ProviderDevices.Amazon);
+		KeepOnlyOn(gameCircle, RuntimePlatform.Android, ProviderDevices.Amazon).AddComponent<GameCircleAchievementsProvider>();
 		var prefs = new GameObject("PlayerPrefs");
 		prefs.AddComponent<PlayerPrefsManager>();
 		prefs.AddComponent<AzureCloudPlayerPrefsProvider>().SetField("m_server", Servers.Impala);
 		prefs.AddComponent<Prime31CloudPlayerPrefs>().SetField("m_platforms", new[] { RuntimePlatform.IPhonePlayer });
+		KeepOnlyOn(Child(prefs.transform, "Whispersync", 0f, 0f), RuntimePlatform.Android, ProviderDevices.Amazon)
+			.AddComponent<AmazonWhisperSyncPlayerPrefsProvider>().SetField("m_platforms", new[] { RuntimePlatform.Android }).SetField("m_device", ProviderDevices.Amazon);
 		new GameObject("ServerRequests").AddComponent<ServerRequestManager>().SetField("m_server", Servers.Kepler);
 		new GameObject("DebugAssetProfiler").AddComponent<DebugAssetProfiler>();
 		new GameObject("DebugRenderColliderManager").AddComponent<DebugRenderColliderManager>();
@@ -318,10 +326,20 @@ public static class Scenes
 	/// <summary>
 	/// A social network's service, with its provider for the platform it is made for.
 	/// </summary>
-	private static void AddSocialManager<TManager, TProvider>(string name, RuntimePlatform platform) where TManager : Component where TProvider : Component
+	private static GameObject AddSocialManager<TManager, TProvider>(string name, RuntimePlatform platform) where TManager : Component where TProvider : Component
 	{
 		var manager = new GameObject(name);
 		manager.AddComponent<TManager>();
 		manager.AddComponent<TProvider>().SetField("m_platforms", new[] { platform });
+		return manager;
+	}
+
+	/// <summary>
+	/// The object removes itself when the game runs on another platform, or on Android on another device family.
+	/// </summary>
+	private static GameObject KeepOnlyOn(GameObject go, RuntimePlatform platform, ProviderDevices device)
+	{
+		go.AddComponent<RemoveIfPlatformNOTMatch>().SetField("m_platformsToMatch", new[] { platform }).SetField("m_deviceType", device);
+		return go;
 	}
 }

@@ -1,6 +1,7 @@
 // Part of the stand-in for Unity's UnityEngine: Social and its platforms (UnityEngine.SocialPlatforms: the local one;
 // UnityEngine.SocialPlatforms.GameCenter: Apple Game Center). There is no Game Center here: a platform answers a frame
-// later as a signed-in test player with two friends, and keeps achievement progress and scores in memory.
+// later as a signed-in test player with two friends, lists the achievements the host configures, and keeps achievement
+// progress and scores in memory.
 // SignInServices is the host's side of every sign-in stand-in (these and the plug-ins'): a test makes them refuse or
 // stay silent.
 using System;
@@ -108,14 +109,17 @@ namespace UnityEngine.SocialPlatforms
     }
 
     /// <summary>
-    /// The platform Social.Active starts with. Its service knows the achievements that have been reported to it (the
-    /// highest progress of each) and the scores.
+    /// The platform Social.Active starts with. Its service lists the achievements configured for the game, and knows the
+    /// progress reported to it (the highest of each) and the scores.
     /// </summary>
     public class Local : ISocialPlatform
     {
         private readonly Player m_localUser = new Player("1000", "TestPlayer");
         private readonly Dictionary<string, double> m_progress = new Dictionary<string, double>();
         private readonly Dictionary<string, List<long>> m_scores = new Dictionary<string, List<long>>();
+
+        /// <summary>Host setting: the achievement ids configured for the game on the service, as the store's configuration would hold them.</summary>
+        public string[] ConfiguredAchievements { get; set; } = new string[0];
 
         public ILocalUser localUser
         {
@@ -162,7 +166,7 @@ namespace UnityEngine.SocialPlatforms
 
         public void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback)
         {
-            SignInServices.Answer(() => callback(m_progress.Keys.Select(id => (IAchievementDescription)new Achievement(id, 0)).ToArray()));
+            SignInServices.Answer(() => callback(ConfiguredAchievements.Select(id => (IAchievementDescription)new Achievement(id, 0)).ToArray()));
         }
 
         public void LoadAchievements(Action<IAchievement[]> callback)

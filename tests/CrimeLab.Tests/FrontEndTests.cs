@@ -2,12 +2,19 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Belviro;
+using Belviro.Achievements;
 using Belviro.Core;
 using Belviro.Network.Security;
+using Belviro.PlayerPrefs;
+using Belviro.PlayerPrefs.Providers;
+using Belviro.Social.GameCircle;
 using Belviro.Social.Twitter;
 using CrimeLab.FrontEnd;
 using Prime31;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.GameCenter;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -15,12 +22,18 @@ namespace CrimeLab.Tests
 {
 	public class FrontEndTests : GameTest, IDisposable
 	{
+		private readonly string m_deviceModel = SystemInfo.deviceModel;
+
 		/// <summary>
-		/// The sign-in service forgets the player.
+		/// The sign-in services forget the player and answer again, on the usual device.
 		/// </summary>
 		public new void Dispose()
 		{
 			TwitterAndroid.logout();
+			SignInServices.Refuse = false;
+			Social.Active = new Local();
+			Application.platform = RuntimePlatform.Android;
+			SystemInfo.deviceModel = m_deviceModel;
 			m_services?.Dispose();
 			base.Dispose();
 		}
@@ -30,11 +43,13 @@ namespace CrimeLab.Tests
 		/// <summary>
 		/// Starts the game as the program does and runs until the front end has started.
 		/// </summary>
-		private GameDataStoreManager StartGame()
+		private GameDataStoreManager StartGame(Action afterFirstFrame = null)
 		{
 			m_services ??= new Services.GameServer();
 			Scenes.Register();
 			Application.LoadLevel(Scenes.LoadSystem);
+			PlayerLoop.Step();
+			afterFirstFrame?.Invoke();
 			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 600f));
 			PlayerLoop.Run(0.1f);
 			return SingletonManager.Get<GameDataStoreManager>();
@@ -215,6 +230,64 @@ namespace CrimeLab.Tests
 			Assert.Equal("Log in", Text("Twitter/State"));
 		}
 	
+		[Fact]
+		public void OnAnAmazonDeviceGameCircleSignsInFromTheOptionsAndWhispersyncHoldsThePreferences()
+		{
+			SystemInfo.deviceModel = "Amazon KFTHWI";
+			StartGame();
+
+			Assert.Equal("Log out", Text("GameCircle/State"));
+			Press("GameCircle/Button");
+			Assert.Equal("Log in", Text("GameCircle/State"));
+			Press("GameCircle/Button");
+			Assert.True(PlayerLoop.RunUntil(() => Text("GameCircle/State") == "Log out", 5f));
+			SingletonManager.Get<PlayerPrefsManager>().SetString("Detective", "Ann");
+			using (var data = AGSWhispersyncClient.GetGameData())
+			{
+				Assert.Equal("Ann", data.GetLatestString("Detective").GetValue());
+			}
+
+			// GameCircle turns the player down at the next start.
+			PlayerLoop.Reset();
+			SignInServices.Refuse = true;
+			StartGame();
+			Assert.Equal("Log in", Text("GameCircle/State"));
+		}
+
+		[Fact]
+		public void OnAGoogleDeviceAndAnIPhoneGameCircleRemovesItselfAndGameCenterLoadsTheAchievementsAfterSignIn()
+		{
+			StartGame();
+			Assert.Null(SingletonManager.Get<AmazonGameCircleManager>());
+			Assert.Null(Object.FindObjectOfType<AmazonWhisperSyncPlayerPrefsProvider>());
+			Assert.Null(Find("Extra/GameCircle"));
+			Assert.Empty(Errors);
+
+			PlayerLoop.Reset();
+			Application.platform = RuntimePlatform.IPhonePlayer;
+			var gameCenter = new GameCenterPlatform { ConfiguredAchievements = new[] { "com.crimelab.solved" } };
+			gameCenter.ReportProgress("com.crimelab.solved", 50.0, null);
+			Social.Active = gameCenter;
+			StartGame();
+			Assert.Null(SingletonManager.Get<AmazonGameCircleManager>());
+			var solved = new Achievement().SetField("m_gameCenterId", "grp.com.crimelab.solved");
+			Object.FindObjectOfType<GameCenterAchievementsProvider>().SetField("m_achievements", new[] { solved });
+
+			Press("GameCenter/Button");
+
+			Assert.True(PlayerLoop.RunUntil(() => solved.Progress == 0.5f, 5f));
+			Assert.Equal("Log out", Text("GameCenter/State"));
+		}
+
+		[Fact]
+		public void TwitterIsInitialisedOnlyOnceItsPlugInSaysSo()
+		{
+			StartGame(() => Assert.False(SingletonManager.Get<RSTwitterManager>().IsInitialised));
+
+			Assert.True(SingletonManager.Get<RSTwitterManager>().IsInitialised);
+			Assert.NotNull(Find("Extra/Twitter"));
+		}
+
 		/// <summary>
 		/// From the start: a game chosen, the first level played to its end, and its level-complete screen started.
 		/// </summary>

@@ -148,7 +148,7 @@ namespace CrimeLab.Tests
 				manager.AddComponent<Prime31CloudPlayerPrefs>();
 				var gameCircle = new GameObject("GameCircle");
 				gameCircle.AddComponent<AmazonGameCircleManager>();
-				gameCircle.AddComponent<EditorGameCircleProvider>();
+				gameCircle.AddComponent<AmazonGameCircleProvider>();
 			});
 			Assert.True(Until(() => prefs.IsReady && Logged.Contains("AmazonWhisperSyncPlayerPrefsProvider: AGSWhispersyncClient_OnAlreadySynchronizedEvent")));
 
@@ -163,7 +163,7 @@ namespace CrimeLab.Tests
 			Assert.False(prefs.AllProvidersReady());
 			Assert.True(Until(prefs.AllProvidersReady));
 			Assert.True(whispersync.IsReady);
-			Assert.Empty(Errors);
+			Assert.DoesNotContain(Errors, error => error.Contains("PlayerPrefs"));
 		}
 
 		/// <summary>

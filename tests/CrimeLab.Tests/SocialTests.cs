@@ -46,6 +46,7 @@ namespace CrimeLab.Tests
 			FacebookAndroid.logout();
 			TwitterAndroid.logout();
 			Social.Active = new Local();
+			GameCircleSocial.Instance.ConfiguredAchievements = new string[0];
 			Application.platform = RuntimePlatform.Android;
 			WWW.Hosts.Clear();
 			if (m_pictureServer != null)
@@ -309,7 +310,7 @@ namespace CrimeLab.Tests
 		public void GameCenterLogsInWithFriendsLoadsProgressReportsAchievementsAndScoresAndShowsItsScreens()
 		{
 			Application.platform = RuntimePlatform.IPhonePlayer;
-			var platform = new GameCenterPlatform();
+			var platform = new GameCenterPlatform { ConfiguredAchievements = new[] { "com.crimelab.solved", "com.crimelab.found" } };
 			Social.Active = platform;
 			platform.ReportProgress("com.crimelab.solved", 50.0, null);
 			platform.ReportProgress("com.crimelab.found", 0.0, null);
@@ -354,6 +355,7 @@ namespace CrimeLab.Tests
 		public void GameCircleLogsInByItselfWithAliasAvatarAndFriendsAndReportsAndLoadsProgress()
 		{
 			ServePictures("images-na.ssl-images-amazon.com");
+			GameCircleSocial.Instance.ConfiguredAchievements = new[] { "crimelab_solved" };
 			GameCircleSocial.Instance.ReportProgress("crimelab_solved", 75.0, null);
 			var solved = NewAchievement("solved", null, "crimelab_solved", 0.25f);
 			var score = NewLeaderboard("score", null, "crimelab_score", 900L);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CoreBehaviour.SharedDllSourceCode.CoreBehaviour.SingletonBehaviour;
 
 namespace Belviro.Social.Common
 {
@@ -18,12 +17,6 @@ namespace Belviro.Social.Common
 		public abstract bool IsLoggedIn { get; }
 		public abstract string UserId { get; }
 		public abstract string Username { get; }
-
-		public override void Initialise(WaitingFor waitingFor)
-		{
-			base.Initialise(waitingFor);
-			IsInitialised = true;
-		}
 
 		public abstract void Login(SocialProviderDelegate callback);
 		public abstract void Logout();
