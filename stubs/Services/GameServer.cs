@@ -17,6 +17,9 @@ namespace Services
         private readonly HttpListener m_listener = new HttpListener();
         private readonly object m_lock = new object();
 
+        /// <summary>Host setting: the server is down for a while; each call is turned away (503) and what it keeps is kept.</summary>
+        public bool Down { get; set; }
+
         public GameServer()
         {
             m_listener.Prefixes.Add(Address);
@@ -46,6 +49,12 @@ namespace Services
                 {
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                     string reply;
+                    if (Down)
+                    {
+                        context.Response.StatusCode = 503;
+                        context.Response.Close();
+                        continue;
+                    }
                     lock (m_lock)
                     {
                         reply = AnswerCloudSaves(context.Request.HttpMethod, context.Request.Url.AbsolutePath, body)

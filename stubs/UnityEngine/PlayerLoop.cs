@@ -38,7 +38,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The player quits: every object is destroyed and the clock restarts.</summary>
+        /// <summary>The player quits: every object is destroyed, the preferences are written and the clock restarts.</summary>
         public static void Reset()
         {
             Runtime.Reset();

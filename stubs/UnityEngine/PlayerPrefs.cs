@@ -1,4 +1,5 @@
-// Part of the stand-in for Unity's UnityEngine: PlayerPrefs, kept in a JSON file under Application.persistentDataPath.
+// Part of the stand-in for Unity's UnityEngine: PlayerPrefs, kept in a JSON file under Application.persistentDataPath, written
+// by Save and when the player quits.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -72,8 +73,22 @@ namespace UnityEngine
         /// <summary>Writes the preferences to disk.</summary>
         public static void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonSerializer.Serialize(Current));
+            Write(FilePath, Current);
+        }
+
+        /// <summary>The player writes the preferences it holds to disk when it quits.</summary>
+        internal static void SaveAtQuit()
+        {
+            if (s_store != null)
+            {
+                Write(s_path, s_store);
+            }
+        }
+
+        private static void Write(string path, Store store)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, JsonSerializer.Serialize(store));
         }
     }
 }

@@ -655,6 +655,7 @@ namespace UnityEngine
                     DestroyNow(go);
                 }
             }
+            PlayerPrefs.SaveAtQuit();
             s_gameObjects.Clear();
             s_components.Clear();
             s_coroutines.Clear();

@@ -63,9 +63,8 @@ namespace CrimeLab.Tests
 			var next = new GameArea { Name = "Next" };
 			var level = new GameArea { Name = "Level", NextArea = next };
 			Application.Scenes["Next"] = () => { };
-			Load("Boot", () =>
+			BootSaveSlots(() =>
 			{
-				Add<GameDataStoreManager>("GameDataStore");
 				Add<GameAreaManager>("GameAreaManager").SetField("m_gameAreas", new[] { level, next });
 			});
 			ManualInteraction finished = null;
@@ -78,7 +77,7 @@ namespace CrimeLab.Tests
 			finished.Fire();
 
 			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Next", 5f));
-			Assert.Contains("Level", new GameDataStore(0).Data.m_completedScenes);
+			Assert.Contains("Level", SingletonManager.Get<GameDataStoreManager>().CurrentSlot.Data.m_completedScenes);
 		}
 
 		[Fact]

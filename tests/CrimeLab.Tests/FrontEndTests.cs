@@ -8,6 +8,7 @@ using Belviro.Core;
 using Belviro.Network.Security;
 using Belviro.PlayerPrefs;
 using Belviro.PlayerPrefs.Providers;
+using Belviro.PlayerPrefs.Providers.Data;
 using Belviro.Social.GameCircle;
 using Belviro.Social.Twitter;
 using CrimeLab.FrontEnd;
@@ -97,16 +98,16 @@ namespace CrimeLab.Tests
 		[Fact]
 		public void TheSlotsShowTheirProgressChoosingOneMakesItCurrentAndDeletingOneEmptiesIt()
 		{
-			var played = new GameDataStore(1);
-			played.Data.m_isNew = false;
-			played.Save();
-			File.SetLastWriteTime(Path.Combine(Application.persistentDataPath, "slot1.json"), new DateTime(2015, 3, 14, 9, 5, 0, DateTimeKind.Local));
-			var completed = new GameDataStore(2);
-			completed.Data.m_isNew = false;
-			completed.Data.m_isCompleted = true;
-			completed.Save();
-
 			var slots = StartGame();
+			slots.Slots[1].Data.m_isNew = false;
+			slots.Slots[1].Save();
+			SingletonManager.Get<PlayerPrefsManager>().SetString("GameData.Slot1.Saved", new DateTime(2015, 3, 14, 9, 5, 0, DateTimeKind.Local).ToUniversalTime().ToString("o"));
+			slots.Slots[2].Data.m_isNew = false;
+			slots.Slots[2].Data.m_isCompleted = true;
+			slots.Slots[2].Save();
+			PlayerLoop.Reset();
+
+			slots = StartGame();
 
 			Assert.Equal("Game 1", Text("SaveSlotView for slot 0/Name"));
 			Assert.Equal("New game", Text("SaveSlotView for slot 0/Time"));
@@ -286,6 +287,81 @@ namespace CrimeLab.Tests
 
 			Assert.True(SingletonManager.Get<RSTwitterManager>().IsInitialised);
 			Assert.NotNull(Find("Extra/Twitter"));
+		}
+
+		/// <summary>
+		/// Level1 as a level of the game: opening something in it is saved with the scene, and finishing it completes it.
+		/// </summary>
+		private void AddLevel1()
+		{
+			Application.Scenes["Level1"] = () =>
+			{
+				m_open = Add<ManualInteraction>("Open");
+				m_opened = Add<PrintToConsoleReaction>("Opened").SetField("m_trigger", m_open).SetField("m_reactOnce", true).SetField("m_text", "opened");
+				Add<SaveCaptureReaction>("Save").SetField("m_triggerReaction", m_opened);
+				m_finished = Add<ManualInteraction>("Finished");
+				m_finished.gameObject.AddComponent<LoadSceneReaction>().SetField("m_trigger", m_finished).SetField("m_completesAchievement", true);
+			};
+		}
+
+		private ManualInteraction m_open, m_finished;
+		private PrintToConsoleReaction m_opened;
+
+		private void EnterLevel1(string slot)
+		{
+			Press("SaveSlotView for slot " + slot + "/Name");
+			Click(Object.FindObjectsOfType<DisplayLevelData>()[0].gameObject);
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level1", 5f));
+			PlayerLoop.Run(0.1f);
+		}
+
+		/// <summary>
+		/// The slot as the stand-in game server holds it in the player's cloud save.
+		/// </summary>
+		private GameData Uploaded(int slot)
+		{
+			var cloud = JSONSerialiserAlternative.Parse<CloudData>(m_services[DeviceIdManager.DeviceId]);
+			return JSONSerialiserAlternative.Parse<GameData>(cloud.DataStore["GameData.Slot" + slot]);
+		}
+
+		[Fact]
+		public void APlayedSlotReachesTheCloudSaveAndComesBackWithItsSceneStateAfterAReinstall()
+		{
+			AddLevel1();
+			StartGame();
+			EnterLevel1("1");
+			m_open.Fire();
+			PlayerLoop.Run(0.5f);
+			m_finished.Fire();
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level1Complete", 5f));
+
+			Assert.True(Until(() => Logged.Contains("AzureCloudPlayerPrefsProvider: SavePlayerPrefsToAzure: Finished")));
+			Assert.Contains("Level1", Uploaded(1).m_completedScenes);
+			Assert.True(Uploaded(1).m_sceneCaptures.ContainsKey("Level1"));
+
+			PlayerLoop.Reset();
+			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "CrimeLab.Tests", Guid.NewGuid().ToString("N"));
+			StartGame();
+			Assert.NotEqual("New game", Text("SaveSlotView for slot 1/Time"));
+			Assert.Equal("New game", Text("SaveSlotView for slot 0/Time"));
+			EnterLevel1("1");
+			Assert.True(m_opened.isCompleted);
+			Assert.Contains("Level1", SingletonManager.Get<GameDataStoreManager>().CurrentSlot.Data.m_completedScenes);
+		}
+
+		[Fact]
+		public void AnUploadThatFailsWhileTheServerIsDownGoesThroughOnceItIsBackWithoutANewSave()
+		{
+			StartGame();
+			Press("SaveSlotView for slot 0/Name");
+			Press("LevelSelectScreen(Clone)/Close");
+			m_services.Down = true;
+
+			Assert.True(Until(() => Errors.Contains("AzureCloudPlayerPrefsProvider: PollSaveCoroutine: Failed to save")));
+			m_services.Down = false;
+
+			Assert.True(Until(() => Logged.Contains("AzureCloudPlayerPrefsProvider: SavePlayerPrefsToAzure: Finished")));
+			Assert.False(Uploaded(0).m_isNew);
 		}
 
 		/// <summary>

@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
+using Belviro.Core;
+using Belviro.Network.Security;
+using Belviro.PlayerPrefs;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +50,42 @@ namespace CrimeLab.Tests
 			Application.LoadLevel(name);
 			PlayerLoop.Step();
 			PlayerLoop.Step();
+		}
+
+		/// <summary>
+		/// Loads a boot scene with the save slots and the services they are kept by (the device id, the preferences with no stores
+		/// here), and what else the builder adds; runs frames until the slots are read, and leaves the boot's messages out of the log.
+		/// </summary>
+		protected void BootSaveSlots(Action build = null)
+		{
+			Load("Boot", () =>
+			{
+				Add<DeviceIdManager>("DeviceId");
+				Add<PlayerPrefsManager>("PlayerPrefs");
+				Add<GameDataStoreManager>("GameDataStore");
+				build?.Invoke();
+			});
+			PlayerLoop.RunUntil(SingletonManager.IsReady<GameDataStoreManager>, 1f);
+			Logged.Clear();
+		}
+
+		/// <summary>
+		/// Runs frames, a little real time apart so that calls to servers can finish, until the condition holds (twenty seconds
+		/// at most).
+		/// </summary>
+		protected static bool Until(Func<bool> condition)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (clock.Elapsed.TotalSeconds > 20)
+				{
+					return false;
+				}
+				Thread.Sleep(1);
+				PlayerLoop.Step();
+			}
+			return true;
 		}
 
 		protected static T Add<T>(string name) where T : Component

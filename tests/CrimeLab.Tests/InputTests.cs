@@ -73,7 +73,7 @@ namespace CrimeLab.Tests
 					.SetField("m_gameObjectsWithInteractions", new[] { door });
 				Add<SaveCaptureReaction>("Save").SetField("m_triggerReaction", toggle);
 			};
-			Load("Boot", () => Add<GameDataStoreManager>("GameDataStore"));
+			BootSaveSlots();
 			Load("Level", build);
 
 			Click(door);

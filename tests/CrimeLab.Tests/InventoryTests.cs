@@ -23,9 +23,8 @@ namespace CrimeLab.Tests
 
 		public InventoryTests()
 		{
-			Load("Boot", () =>
+			BootSaveSlots(() =>
 			{
-				Add<GameDataStoreManager>("GameDataStore");
 				Add<TelemetryManager>("Telemetry");
 			});
 		}

@@ -37,9 +37,8 @@ namespace CrimeLab.Tests
 
 		public InvestigationTests()
 		{
-			Load("Boot", () =>
+			BootSaveSlots(() =>
 			{
-				Add<GameDataStoreManager>("GameDataStore");
 				Add<LocalisationBehaviour>("Localisation");
 			});
 			Load("Level", BuildLevel);

@@ -72,7 +72,7 @@ namespace CrimeLab.Tests
 				save = Add<ManualInteraction>("Save");
 				Add<SaveCaptureReaction>("Saver").SetField("m_trigger", save);
 			};
-			Load("Boot", () => Add<GameDataStoreManager>("GameDataStore"));
+			BootSaveSlots();
 			Load("House", build);
 			PlayerLoop.Step();
 			Assert.True(lamp.enabled);
@@ -180,9 +180,8 @@ namespace CrimeLab.Tests
 				save = Add<ManualInteraction>("Save");
 				Add<SaveCaptureReaction>("Saver").SetField("m_trigger", save);
 			};
-			Load("Boot", () =>
+			BootSaveSlots(() =>
 			{
-				Add<GameDataStoreManager>("GameDataStore");
 				var fabric = Add<FabricManager>("Fabric").gameObject;
 				fabric.AddComponent<FabricPrefabUnloader>();
 				fabric.AddComponent<EventManager>();

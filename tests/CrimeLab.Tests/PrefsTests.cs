@@ -96,16 +96,18 @@ namespace CrimeLab.Tests
 		{
 			using var server = new GameServer();
 			var prefs = BootReady(AddAzure);
-			prefs.SetString("Name", "Local");
-			prefs.Save();
+			Slot0().Data.MarkSceneAsCompleted("Local");
+			Slot0().Save();
 
 			server[DeviceIdManager.DeviceId] = CloudSave("Older", DateTime.UtcNow.AddHours(-1), "1.0.0");
 			Restart();
-			Assert.Equal("Local", BootReady(AddAzure).GetString("Name"));
+			BootReady(AddAzure);
+			Assert.Equal(new[] { "Local" }, Slot0().Data.m_completedScenes);
 
 			server[DeviceIdManager.DeviceId] = CloudSave("Newer", DateTime.UtcNow.AddHours(1), "1.0.0");
 			Restart();
-			Assert.Equal("Newer", BootReady(AddAzure).GetString("Name"));
+			BootReady(AddAzure);
+			Assert.Equal(new[] { "Newer" }, Slot0().Data.m_completedScenes);
 			Assert.Empty(Errors);
 
 			string fromNewerGame = CloudSave("Future", DateTime.UtcNow.AddHours(2), "1.1");
@@ -180,7 +182,7 @@ namespace CrimeLab.Tests
 		}
 
 		/// <summary>
-		/// The boot scene's services and the preferences manager, whose providers the builder adds.
+		/// The boot scene's services, the preferences manager, whose providers the builder adds, and the game's save slots.
 		/// </summary>
 		private static PlayerPrefsManager Boot(Action<GameObject> addProviders)
 		{
@@ -193,6 +195,7 @@ namespace CrimeLab.Tests
 				Add<DeviceIdManager>("DeviceId");
 				prefs = Add<PlayerPrefsManager>("PlayerPrefs");
 				addProviders(prefs.gameObject);
+				Add<GameDataStoreManager>("GameDataStore");
 			});
 			return prefs;
 		}
@@ -225,33 +228,28 @@ namespace CrimeLab.Tests
 			Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "CrimeLab.Tests", Guid.NewGuid().ToString("N"));
 		}
 
-		private static string CloudSave(string name, DateTime lastModified, string gameVersion)
+		/// <summary>
+		/// The first save slot, once the game's save has read the slots from the preferences.
+		/// </summary>
+		private static GameDataStore Slot0()
 		{
-			return JSONSerialiserAlternative.AsString(new CloudData
-			{
-				DataStore = new Dictionary<string, string> { { "Name", name } },
-				LastModifiedUTC = lastModified,
-				GameVersionUsedForSave = gameVersion,
-			});
+			Assert.True(Until(SingletonManager.IsReady<GameDataStoreManager>));
+			return SingletonManager.Get<GameDataStoreManager>().Slots[0];
 		}
 
 		/// <summary>
-		/// Runs frames, a little real time apart so that the provider's calls to the server can finish, until the condition
-		/// holds (twenty seconds at most).
+		/// A cloud save whose first slot has completed the named scene.
 		/// </summary>
-		private static bool Until(Func<bool> condition)
+		private static string CloudSave(string scene, DateTime lastModified, string gameVersion)
 		{
-			var clock = Stopwatch.StartNew();
-			while (!condition())
+			var slot = new GameData();
+			slot.MarkSceneAsCompleted(scene);
+			return JSONSerialiserAlternative.AsString(new CloudData
 			{
-				if (clock.Elapsed.TotalSeconds > 20)
-				{
-					return false;
-				}
-				Thread.Sleep(1);
-				PlayerLoop.Step();
-			}
-			return true;
+				DataStore = new Dictionary<string, string> { { "GameData.Slot0", JSONSerialiserAlternative.AsString(slot) } },
+				LastModifiedUTC = lastModified,
+				GameVersionUsedForSave = gameVersion,
+			});
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace CrimeLab.Tests
 		[Fact]
 		public void BooleanPropertiesAreSetToggledCombinedSavedAndTheirChangesFireInteractions()
 		{
-			Load("Boot", () => Add<GameDataStoreManager>("GameDataStore"));
+			BootSaveSlots();
 			LoadRoom();
 			Assert.False(m_both.Value);
 			Assert.True(m_powered.Value);

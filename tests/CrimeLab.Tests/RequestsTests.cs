@@ -142,7 +142,7 @@ namespace CrimeLab.Tests
 		/// <summary>
 		/// Runs frames as the real time passes, as the calls to the server take it, until the condition holds.
 		/// </summary>
-		private static bool Until(Func<bool> condition)
+		private new static bool Until(Func<bool> condition)
 		{
 			var clock = Stopwatch.StartNew();
 			var last = TimeSpan.Zero;

@@ -26,7 +26,7 @@ namespace CrimeLab.Tests
 
 		public SceneCaptureTests()
 		{
-			Load("Boot", () => Add<GameDataStoreManager>("GameDataStore"));
+			BootSaveSlots();
 		}
 
 		[Fact]
@@ -47,20 +47,6 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(0.5f);
 
 			Assert.Single(Logged.FindAll(line => line == "opened"));
-		}
-
-		[Fact]
-		public void TheSaveIsKeptInTheSlotAcrossARestart()
-		{
-			LoadLevel(null);
-			m_open.Fire();
-			PlayerLoop.Run(0.5f);
-
-			PlayerLoop.Reset();
-			Load("Boot", () => Add<GameDataStoreManager>("GameDataStore"));
-			LoadLevel(null);
-
-			Assert.True(m_opened.isCompleted);
 		}
 
 		[Fact]

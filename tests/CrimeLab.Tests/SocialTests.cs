@@ -134,24 +134,6 @@ namespace CrimeLab.Tests
 			});
 		}
 
-		/// <summary>
-		/// Runs frames, a little real time apart so that downloads can finish, until the condition holds (ten seconds at most).
-		/// </summary>
-		private static bool Until(Func<bool> condition)
-		{
-			var clock = Stopwatch.StartNew();
-			while (!condition())
-			{
-				if (clock.Elapsed.TotalSeconds > 10)
-				{
-					return false;
-				}
-				Thread.Sleep(2);
-				PlayerLoop.Step();
-			}
-			return true;
-		}
-
 		private static bool Result(Action<SocialProviderDelegate> call)
 		{
 			bool? result = null;

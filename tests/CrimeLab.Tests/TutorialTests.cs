@@ -34,9 +34,8 @@ namespace CrimeLab.Tests
 
 		public TutorialTests()
 		{
-			Load("Boot", () =>
+			BootSaveSlots(() =>
 			{
-				Add<GameDataStoreManager>("GameDataStore");
 				Add<LocalisationBehaviour>("Localisation");
 				Add<TelemetryManager>("Telemetry");
 				var gestures = new GameObject("Gestures");

@@ -1,15 +1,16 @@
 using System;
-using System.IO;
-using UnityEngine;
+using System.Globalization;
+using Belviro.PlayerPrefs;
 
 namespace Belviro.Core
 {
 	/// <summary>
-	/// A save slot, kept in a file under the persistent data path.
+	/// A save slot, kept by the player's preferences service, and so by each of its stores (the device, the cloud saves).
 	/// </summary>
 	public class GameDataStore
 	{
-		private readonly string m_path;
+		private readonly PlayerPrefsManager m_prefs;
+		private readonly string m_key;
 
 		public int Slot { get; private set; }
 
@@ -18,31 +19,35 @@ namespace Belviro.Core
 		/// <summary>
 		/// When the slot was last saved (UTC).
 		/// </summary>
-		public DateTime LastModified
-		{
-			get { return File.GetLastWriteTimeUtc(m_path); }
-		}
+		public DateTime LastModified { get; private set; }
 
 		public GameDataStore(int slot)
 		{
 			Slot = slot;
-			m_path = Path.Combine(Application.persistentDataPath, "slot" + slot + ".json");
-			Data = (File.Exists(m_path) ? JSONSerialiserAlternative.Parse<GameData>(File.ReadAllText(m_path)) : null) ?? new GameData();
+			m_prefs = SingletonManager.Get<PlayerPrefsManager>();
+			m_key = "GameData.Slot" + slot;
+			string data = m_prefs.GetString(m_key);
+			Data = (data.Length > 0 ? JSONSerialiserAlternative.Parse<GameData>(data) : null) ?? new GameData();
+			string saved = m_prefs.GetString(m_key + ".Saved");
+			LastModified = saved.Length > 0 ? DateTime.Parse(saved, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) : DateTime.MinValue;
 		}
 
 		public void Save()
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(m_path));
-			File.WriteAllText(m_path, JSONSerialiserAlternative.AsString(Data));
+			LastModified = DateTime.UtcNow;
+			m_prefs.SetString(m_key, JSONSerialiserAlternative.AsString(Data));
+			m_prefs.SetString(m_key + ".Saved", LastModified.ToString("o", CultureInfo.InvariantCulture));
+			m_prefs.Save();
 		}
 
 		/// <summary>
-		/// Empties the slot: its file goes and it holds a new game.
+		/// Empties the slot: it holds a new game.
 		/// </summary>
 		public void Delete()
 		{
-			File.Delete(m_path);
 			Data = new GameData();
+			m_prefs.SetString(m_key, string.Empty);
+			m_prefs.Save();
 		}
 	}
 }

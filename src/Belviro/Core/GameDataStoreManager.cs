@@ -1,12 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
+using Belviro.PlayerPrefs;
 using UnityEngine;
 
 namespace Belviro.Core
 {
 	/// <summary>
-	/// The service that holds the save slots and the current one (the first until the player chooses), writes the current slot
-	/// when a scene loads, and restores the scene's captured state.
+	/// The service that holds the save slots (read once the preferences service is ready) and the current one (the first until
+	/// the player chooses), writes the current slot when a scene loads, and restores the scene's captured state.
 	/// </summary>
 	public class GameDataStoreManager : SingletonBehaviour
 	{
@@ -19,6 +20,12 @@ namespace Belviro.Core
 
 		public override IEnumerator CoroutineInitialise()
 		{
+			WaitingFor.SetIsWaitingFor<PlayerPrefsManager>();
+			while (!SingletonManager.IsReady<PlayerPrefsManager>())
+			{
+				yield return null;
+			}
+
 			Slots = new List<GameDataStore>();
 			for (int slot = 0; slot < m_slotCount; ++slot)
 			{

@@ -702,6 +702,7 @@ namespace Belviro.PlayerPrefs.Providers
                 if (cloudThreadParameter.Succeeded == false)
                 {
                     Logging.LogError("AzureCloudPlayerPrefsProvider: PollSaveCoroutine: Failed to save");
+                    ShouldSave = true;
                 }
             }
         }
