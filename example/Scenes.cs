@@ -136,7 +136,9 @@ public static class Scenes
 			.SetField("m_modificationTime", Label(slot.transform, "Time", 0f, -40f, null))
 			.SetField("m_deleteButton", Button(slot.transform, "Delete", 250f, 0f, "FrontEnd_SelectGameScreen_Delete"));
 
-		var resetGame = MenuScreen<MenuScreenLogic>(prefabs, "ResetGameScreen", "FrontEnd_ResetGame_Heading");
+		var resetGame = MenuScreen<ResetGameScreen>(prefabs, "ResetGameScreen", "FrontEnd_ResetGame_Heading");
+		Label(resetGame.transform, "Text", 0f, 100f, "FrontEnd_ResetGame_Text");
+		resetGame.SetField("m_confirmButton", UIButton(resetGame.transform, "Confirm", 0f, -100f, "FrontEnd_ResetGame_Confirm"));
 		var mainOptions = MenuScreen<MainOptionsScreen>(prefabs, "MainOptionsScreen", "FrontEnd_MainOptions_Heading");
 		OptionsOf(mainOptions, "m_resetGame").SetField("m_button", UIButton(mainOptions.transform, "ResetGame", 0f, 0f, "FrontEnd_ResetGame_Heading"))
 			.SetField("m_screenPrefab", resetGame);

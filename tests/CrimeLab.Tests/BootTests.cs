@@ -16,7 +16,7 @@ namespace CrimeLab.Tests
 			PlayerLoop.Step();
 			var version = Object.FindObjectsOfType<UILabel>().Single(label => label.name == "Version");
 
-			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 600f));
+			Assert.True(Until(() => Application.loadedLevelName == Scenes.FrontEnd));
 
 			Assert.True(Time.time >= 3f, "left the splash before the settings' minimum time");
 			Assert.Equal("v1.0.0", version.text);

@@ -51,7 +51,7 @@ namespace CrimeLab.Tests
 			Application.LoadLevel(Scenes.LoadSystem);
 			PlayerLoop.Step();
 			afterFirstFrame?.Invoke();
-			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 600f));
+			Assert.True(Until(() => Application.loadedLevelName == Scenes.FrontEnd));
 			PlayerLoop.Run(0.1f);
 			return SingletonManager.Get<GameDataStoreManager>();
 		}
@@ -173,6 +173,8 @@ namespace CrimeLab.Tests
 		public void TheVolumeAndLanguageChosenInTheOptionsAreAppliedAndKept()
 		{
 			StartGame();
+			Press("SaveSlotView for slot 2/Name");
+			Press("LevelSelectScreen(Clone)/Close");
 			var slider = Find("VolumeSpawnPoint/Volume(Clone)/Slider");
 			Mouse((Vector2)ScreenPointOf(slider) + new Vector2(75f, 0f), true);
 			Mouse((Vector2)ScreenPointOf(slider) + new Vector2(75f, 0f), false);
@@ -350,6 +352,41 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
+		public void ResetGameConfirmedMakesThePlayedSlotANewGameAndClosingItWithoutConfirmingKeepsIt()
+		{
+			AddLevel1();
+			StartGame();
+			EnterLevel1("0");
+			m_open.Fire();
+			m_finished.Fire();
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Level1Complete", 5f));
+			PlayerLoop.Run(0.1f);
+			Press("LevelCompleteScreen(Clone)/Quit");
+			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 5f));
+			PlayerLoop.Run(0.1f);
+			Press("SaveSlotView for slot 0/Name");
+			Press("LevelSelectScreen(Clone)/Options");
+
+			Press("MainOptionsScreen(Clone)/ResetGame");
+			Assert.Equal("Start this game again from the beginning? Its progress will be lost.", Text("ResetGameScreen(Clone)/Text"));
+			Press("ResetGameScreen(Clone)/Close");
+			Assert.Contains("Level1", new GameDataStore(0).Data.m_completedScenes);
+			Press("MainOptionsScreen(Clone)/ResetGame");
+			Press("ResetGameScreen(Clone)/Confirm");
+			Assert.Null(Find("ResetGameScreen(Clone)"));
+			Press("MainOptionsScreen(Clone)/Close");
+			Press("LevelSelectScreen(Clone)/Close");
+			Assert.Equal("New game", Text("SaveSlotView for slot 0/Time"));
+
+			PlayerLoop.Reset();
+			StartGame();
+			Assert.Equal("New game", Text("SaveSlotView for slot 0/Time"));
+			Assert.Empty(new GameDataStore(0).Data.m_completedScenes);
+			Assert.Empty(new GameDataStore(0).Data.m_sceneCaptures);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void AnUploadThatFailsWhileTheServerIsDownGoesThroughOnceItIsBackWithoutANewSave()
 		{
 			StartGame();
@@ -400,7 +437,7 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void ContinueAsksForARatingOnceLikingItOpensTheStorePageAndTheGameGoesOnToTheEndCreditsAndBack()
+		public void ContinueAsksForARatingOnceLikingItOpensTheStorePageAndTheGameGoesOnToTheEndCreditsAndBackComplete()
 		{
 			CompleteLevel1();
 
@@ -428,7 +465,13 @@ namespace CrimeLab.Tests
 			Input.SetKey(KeyCode.Escape, false);
 
 			Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == Scenes.FrontEnd, 5f));
+			PlayerLoop.Run(0.1f);
+			Assert.Equal("Game complete", Text("SaveSlotView for slot 0/Time"));
 			Assert.Empty(Errors);
+			PlayerLoop.Reset();
+			StartGame();
+			Assert.Equal("Game complete", Text("SaveSlotView for slot 0/Time"));
+			Assert.NotNull(Find("SaveSlotView for slot 0/Delete"));
 		}
 
 		[Fact]

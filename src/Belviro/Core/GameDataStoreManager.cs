@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Belviro.PlayerPrefs;
 using UnityEngine;
 
@@ -11,12 +12,33 @@ namespace Belviro.Core
 	/// </summary>
 	public class GameDataStoreManager : SingletonBehaviour
 	{
+		private const string c_volumeKey = "GameData.Volume";
+
 		[SerializeField]
 		private int m_slotCount = 3;
 
 		public List<GameDataStore> Slots { get; private set; }
 
 		public GameDataStore CurrentSlot { get; private set; }
+
+		/// <summary>
+		/// The volume set in the options, kept for the device whichever slot is played.
+		/// </summary>
+		public float Volume
+		{
+			get
+			{
+				float volume;
+				string kept = SingletonManager.Get<PlayerPrefsManager>().GetString(c_volumeKey);
+				return float.TryParse(kept, NumberStyles.Float, CultureInfo.InvariantCulture, out volume) ? volume : 1f;
+			}
+			set
+			{
+				var prefs = SingletonManager.Get<PlayerPrefsManager>();
+				prefs.SetString(c_volumeKey, value.ToString("R", CultureInfo.InvariantCulture));
+				prefs.Save();
+			}
+		}
 
 		public override IEnumerator CoroutineInitialise()
 		{

@@ -4,7 +4,7 @@ using Belviro.Core;
 namespace CrimeLab.FrontEnd
 {
 	/// <summary>
-	/// The options' volume slider: it shows the volume kept in the current save slot, and moving it sets the game's volume and keeps it.
+	/// The options' volume slider: it shows the volume kept for the device, and moving it sets the game's volume and keeps it.
 	/// </summary>
 	public class VolumeSelect : MonoBehaviour
 	{
@@ -15,7 +15,7 @@ namespace CrimeLab.FrontEnd
 		public void Setup(GameDataStoreManager dataMan)
 		{
 			m_dataManager			= dataMan;
-			m_slider.value			= dataMan.CurrentSlot.Data.m_volume;
+			m_slider.value			= dataMan.Volume;
 			AudioListener.volume	= m_slider.value;
 
 			m_slider.onChange.Add(new EventDelegate(OnVolumeChanged));
@@ -23,10 +23,8 @@ namespace CrimeLab.FrontEnd
 
 		private void OnVolumeChanged()
 		{
-			GameDataStore slot		= m_dataManager.CurrentSlot;
-			slot.Data.m_volume		= m_slider.value;
+			m_dataManager.Volume	= m_slider.value;
 			AudioListener.volume	= m_slider.value;
-			slot.Save();
 		}
 	}
 }

@@ -10,6 +10,10 @@ namespace CrimeLab.LevelComplete {
 		Credits m_credits;
 
 		void Start() {
+			GameDataStore slot = SingletonManager.Get<GameDataStoreManager>().CurrentSlot;
+			slot.Data.m_isCompleted = true;
+			slot.Save();
+
 			m_credits.GetComponent<BackButton>().Clicked += () => {
 				GameAreaManager.Exit(null);
 			};
