@@ -14,9 +14,24 @@ namespace CrimeLab
 		public event Action Changed;
 
 		/// <summary>
-		/// True once the value has been restored from a save.
+		/// True once the scene's saved state is loaded: the value restored from a save, or the scene loaded with nothing saved.
 		/// </summary>
 		protected bool HasLoaded { get; private set; }
+
+		private void OnEnable()
+		{
+			SceneCapture.SceneLoaded += SceneLoaded;
+		}
+
+		private void OnDisable()
+		{
+			SceneCapture.SceneLoaded -= SceneLoaded;
+		}
+
+		private void SceneLoaded()
+		{
+			HasLoaded = true;
+		}
 
 		public bool Value
 		{

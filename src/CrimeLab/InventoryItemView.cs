@@ -263,6 +263,10 @@ namespace CrimeLab {
         }
 
         private void SilentAddToSlot(InventoryItem item){
+            if (m_inventoryManager.InventoryCount == 1) {
+                m_stateListener.HaveFirstItem();
+            }
+
             UpdateItemDimensions();
             AddItem(item);
         }

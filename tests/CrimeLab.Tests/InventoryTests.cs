@@ -229,6 +229,11 @@ namespace CrimeLab.Tests
 			Assert.Same(m_key, m_inventory[0]);
 			Assert.Single(m_inventory.View.itemSlots);
 			Assert.False(model.activeSelf);
+			Assert.True(m_peekButton.activeSelf);
+			bool opened = false;
+			m_peekButton.transform.parent.GetComponent<InventoryStateListener>().Opened += manager => opened = true;
+			Click(m_peekButton);
+			Assert.True(opened);
 			Mouse(SlotPoint(0), true);
 			Mouse(SlotPoint(0), false);
 			PlayerLoop.Step();

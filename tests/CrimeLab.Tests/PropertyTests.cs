@@ -36,7 +36,7 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void BooleanPropertiesAreSetToggledCombinedSavedAndTheirChangesFireInteractions()
+		public void BooleanPropertiesAreSetToggledCombinedAndTheirChangesFireInteractionsAndAreSavedFromTheFirstVisit()
 		{
 			BootSaveSlots();
 			LoadRoom();
@@ -56,8 +56,8 @@ namespace CrimeLab.Tests
 
 			LoadRoom();
 			Assert.True(m_lit.Value);
-			Assert.True(m_powered.Value);
-			Assert.True(m_both.Value);
+			Assert.False(m_powered.Value);
+			Assert.False(m_both.Value);
 		}
 
 		[Fact]

@@ -240,6 +240,39 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
+		public void AStepEndedJustBeforeTheLevelIsLeftResumesAtTheNextStepOnReturn()
+		{
+			UISprite button = null;
+			Transform marker = null, spot = null;
+			ManualInteraction next = null;
+			Action level = () =>
+			{
+				button = Add<UISprite>("Button");
+				button.gameObject.AddComponent<BoxCollider>();
+				marker = new GameObject("Marker").transform;
+				spot = new GameObject("Spot").transform;
+				spot.localPosition = new Vector3(2f, 3f, 0f);
+				var first = Tutorial("First", Reacting("Next", out next));
+				Fragment<DisableSpriteTutorialFragment>(first, button);
+				Fragment<DisableSavingTutorialFragment>(first, null);
+				var second = Tutorial("Second", m_finishId);
+				Fragment<SetPositionTutorialFragment>(second, marker).SetField("m_position", Claim(spot));
+				Set(m_beginId, first, second);
+			};
+			LoadLevel(level);
+			Fire(m_begin);
+			Fire(next);
+
+			LoadLevel(level);
+			Assert.Equal(spot.localPosition, marker.localPosition);
+			Fire(m_begin);
+			Fire(next);
+			Fire(m_finish);
+			Assert.Equal(Vector3.zero, marker.localPosition);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void EachFragmentHoldsItsRestrictionOrGuideWhileTheTutorialRunsAndLetsGoWhenItCompletes()
 		{
 			ManualInteraction save = null;

@@ -24,6 +24,7 @@ namespace Belviro.SceneCapture
 		private static int s_delays;
 		private static bool s_savePending;
 		private static int s_scene;
+		private static bool s_saveDue;
 
 		/// <summary>
 		/// Raised once a loaded scene has started and its saved state, if any, is restored.
@@ -39,6 +40,9 @@ namespace Belviro.SceneCapture
 			}
 		}
 
+		/// <summary>
+		/// Saves the scene as it stands at the end of the frame, once what asked for the save has run its course.
+		/// </summary>
 		public static void SaveScene()
 		{
 			if (s_delays > 0)
@@ -47,13 +51,34 @@ namespace Belviro.SceneCapture
 				return;
 			}
 
-			var slot = CurrentSlot;
-			if (slot == null)
+			var manager = SingletonManager.Get<GameDataStoreManager>();
+			if (manager == null || manager.CurrentSlot == null)
 			{
 				Logging.LogWarning("SceneCapture: no save slot, " + Application.loadedLevelName + " is not saved");
 				return;
 			}
+			if (!s_saveDue)
+			{
+				s_saveDue = true;
+				manager.StartCoroutine(SaveAtEndOfFrame(s_scene));
+			}
+		}
 
+		private static IEnumerator SaveAtEndOfFrame(int loadedScene)
+		{
+			yield return new WaitForEndOfFrame();
+			s_saveDue = false;
+			if (loadedScene != s_scene)
+			{
+				yield break;
+			}
+			if (s_delays > 0)
+			{
+				s_savePending = true;
+				yield break;
+			}
+
+			var slot = CurrentSlot;
 			var scene = new Dictionary<string, ObjectCapture>();
 			foreach (var pair in Captures())
 			{
@@ -100,6 +125,7 @@ namespace Belviro.SceneCapture
 			s_scene++;
 			s_delays = 0;
 			s_savePending = false;
+			s_saveDue = false;
 			yield return null;
 
 			var slot = CurrentSlot;
