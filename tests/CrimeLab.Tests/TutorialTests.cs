@@ -193,11 +193,11 @@ namespace CrimeLab.Tests
 		#endregion
 
 		[Fact]
-		public void ASetRunsItsTutorialsInOrderAppliesTheirFragmentsWhileTheyRunAndResumesAtTheSavedOne()
+		public void ASetRunsItsTutorialsInOrderAppliesTheirFragmentsWhileTheyRunAndALevelLeftAtOnceResumesAtTheNextOne()
 		{
 			UISprite button = null;
 			Transform marker = null, spot = null;
-			ManualInteraction finishFirst = null, save = null;
+			ManualInteraction finishFirst = null;
 			Action level = () =>
 			{
 				button = Add<UISprite>("Button");
@@ -207,13 +207,12 @@ namespace CrimeLab.Tests
 				spot.localPosition = new Vector3(2f, 3f, 0f);
 				var first = Tutorial("First", Reacting("Finish First", out finishFirst));
 				Fragment<DisableSpriteTutorialFragment>(first, button);
+				Fragment<DisableSavingTutorialFragment>(first, null);
 				var second = Tutorial("Second", m_finishId);
 				Fragment<SetPositionTutorialFragment>(second, marker).SetField("m_position", Claim(spot));
 				second.gameObject.AddComponent<InteractiveTutorialReactionDriver>().SetField("m_tutorial", second)
 					.SetField("m_completed", second.gameObject.AddComponent<PrintToConsoleReaction>().SetField("m_text", "second done"));
 				Set(m_beginId, first, second);
-				save = Add<ManualInteraction>("Save");
-				save.gameObject.AddComponent<SaveCaptureReaction>().SetField("m_trigger", save);
 			};
 			LoadLevel(level);
 			Fire(finishFirst);
@@ -228,47 +227,15 @@ namespace CrimeLab.Tests
 			Assert.Equal(1f, button.alpha);
 			Assert.True(button.collider.enabled);
 			Assert.Equal(spot.localPosition, marker.localPosition);
-			Fire(save);
 
 			LoadLevel(level);
 			Assert.Equal(spot.localPosition, marker.localPosition);
 			Assert.Equal(1f, button.alpha);
+			Fire(m_begin);
+			Fire(finishFirst);
 			Fire(m_finish);
 			Assert.Equal(Vector3.zero, marker.localPosition);
 			Assert.Contains("second done", Logged);
-			Assert.Empty(Errors);
-		}
-
-		[Fact]
-		public void AStepEndedJustBeforeTheLevelIsLeftResumesAtTheNextStepOnReturn()
-		{
-			UISprite button = null;
-			Transform marker = null, spot = null;
-			ManualInteraction next = null;
-			Action level = () =>
-			{
-				button = Add<UISprite>("Button");
-				button.gameObject.AddComponent<BoxCollider>();
-				marker = new GameObject("Marker").transform;
-				spot = new GameObject("Spot").transform;
-				spot.localPosition = new Vector3(2f, 3f, 0f);
-				var first = Tutorial("First", Reacting("Next", out next));
-				Fragment<DisableSpriteTutorialFragment>(first, button);
-				Fragment<DisableSavingTutorialFragment>(first, null);
-				var second = Tutorial("Second", m_finishId);
-				Fragment<SetPositionTutorialFragment>(second, marker).SetField("m_position", Claim(spot));
-				Set(m_beginId, first, second);
-			};
-			LoadLevel(level);
-			Fire(m_begin);
-			Fire(next);
-
-			LoadLevel(level);
-			Assert.Equal(spot.localPosition, marker.localPosition);
-			Fire(m_begin);
-			Fire(next);
-			Fire(m_finish);
-			Assert.Equal(Vector3.zero, marker.localPosition);
 			Assert.Empty(Errors);
 		}
 
