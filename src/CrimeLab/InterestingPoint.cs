@@ -48,6 +48,17 @@ namespace CrimeLab
 		// Use this for initialization
 		void Start()
 		{
+			m_interaction = GetComponent<InputInteraction>();
+
+			if (m_interaction == null)
+			{
+				Logging.LogWarning("No interaction on Interesting point " + gameObject.name);
+			}
+			else
+			{
+				m_interaction.CanInteract = false;
+			}
+
 			if (m_viewPoints != null)
 			{
 				foreach (CameraPointBehaviour viewPoint in m_viewPoints)
@@ -65,17 +76,6 @@ namespace CrimeLab
 				{
 					EnableInteraction();
 				}
-			}
-
-			m_interaction = GetComponent<InputInteraction>();
-
-			if (m_interaction == null)
-			{
-				Logging.LogWarning("No interaction on Interesting point " + gameObject.name);
-			}
-			else
-			{
-				m_interaction.CanInteract = false;
 			}
 		}
 

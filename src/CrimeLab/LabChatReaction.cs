@@ -61,19 +61,17 @@ namespace CrimeLab
             broadcaster.FireOpenReactions();
 
             // Instantiate our view
-            var prefab = m_MessageExchangeView;
-            m_MessageExchangeView = Instantiate(m_MessageExchangeView) as LabChatExchangeView;
-            m_MessageExchangeView.Initialise(m_InstantiateLocation);
+            var view = Instantiate(m_MessageExchangeView) as LabChatExchangeView;
+            view.Initialise(m_InstantiateLocation);
 
             // Get this mother.
-            foreach (var action in m_MessageExchangeView.Execute(m_MessageExchange))
+            foreach (var action in view.Execute(m_MessageExchange))
             {
                 yield return action;
             }
 
             // Clean us up, and trigger any cleanup.
-            Destroy(m_MessageExchangeView.gameObject);
-            m_MessageExchangeView = prefab;
+            Destroy(view.gameObject);
             broadcaster.FireCloseReactions();
         }
 

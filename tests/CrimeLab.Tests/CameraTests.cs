@@ -255,9 +255,9 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void ObjectsAnswerOnlyAtTheirPointsAndAHotspotFlashesUntilTheCameraTravelsToItsPoint()
+		public void ObjectsAnswerOnlyAtTheirPointsOrEverywhereWithoutAndAHotspotFlashesUntilTheCameraTravelsToItsPoint()
 		{
-			GameObject detail = null, clue = null;
+			GameObject detail = null, clue = null, sign = null;
 			ManualInteraction flash = null;
 			Renderer hotspot = null;
 			LoadLevel(() =>
@@ -265,6 +265,9 @@ namespace CrimeLab.Tests
 				detail = Logs(AddTarget("Detail", -2f, 1.5f).AddComponent<ClickInteraction>(), "detail").gameObject;
 				detail.transform.position = new Vector3(-2f, 1.5f, 16f);
 				detail.AddComponent<InterestingPoint>().SetField("m_viewPoints", new CameraPointBehaviour[] { m_b });
+				sign = Logs(AddTarget("Sign", 2f, 1.5f).AddComponent<ClickInteraction>(), "sign").gameObject;
+				sign.transform.position = new Vector3(2f, 1.5f, 16f);
+				sign.AddComponent<InterestingPoint>().SetField("m_viewPoints", new CameraPointBehaviour[0]);
 				clue = Logs(AddTarget("Clue", -4f, 1.3f).AddComponent<ClickInteraction>(), "clue").gameObject;
 				clue.transform.position = new Vector3(-4f, 1.3f, 15.5f);
 				m_i.SetField("m_objectsWhichContainInteractions", new List<GameObject> { clue });
@@ -278,6 +281,7 @@ namespace CrimeLab.Tests
 
 			Click(detail);
 			Click(clue);
+			Click(sign);
 			flash.Fire();
 			PlayerLoop.Run(0.5f);
 			Assert.True(hotspot.material.color.g < 0.1f, "flashing red");
@@ -292,8 +296,9 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(2f);
 			AssertCameraAt(m_b);
 			Click(clue);
+			Click(sign);
 
-			Assert.Equal(new List<string> { "detail", "clue" }, Logged.FindAll(line => line == "detail" || line == "clue"));
+			Assert.Equal(new List<string> { "sign", "detail", "clue", "sign" }, Logged.FindAll(line => line == "detail" || line == "clue" || line == "sign"));
 		}
 
 		[Fact]

@@ -26,6 +26,9 @@ namespace CrimeLab.Tests
 			BootSaveSlots(() =>
 			{
 				Add<TelemetryManager>("Telemetry");
+				var gestures = new GameObject("Gestures");
+				gestures.AddComponent<DragRecognizer>();
+				gestures.AddComponent<GestureManager>();
 			});
 		}
 
@@ -287,6 +290,37 @@ namespace CrimeLab.Tests
 			Assert.Equal(printed, LoggedOf(printed));
 			Assert.Contains("Telemetry: InventoryItemUsed (Item=Key, CorrectItem=Key, IsCorrect=True, CanInteract=True, ConditionState=NoCondition, Level=Level)", Logged);
 			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void AnItemDraggedAtALookAroundPointReachesItsTargetWithoutTurningTheCameraAndTheDropMaskLeavesItsLayersOut()
+		{
+			GameObject door = null, painting = null;
+			Transform camera = null;
+			var model = LoadLevel(() =>
+			{
+				door = AddDropTarget("Door", 2f, m_key, "door opened").gameObject;
+				painting = AddDropTarget("Painting", -1f, m_key, "painting opened").gameObject;
+				painting.layer = 9;
+				m_inventory.GetComponent<InventoryItemView>().m_dropLayerMask = 1 << 9;
+				var globals = UnityEngine.Object.FindObjectOfType<GameSpecificGlobals>();
+				globals.m_cameraManager.CameraControlScreenMask = ~(1 << c_uiLayer);
+				camera = globals.m_cameraManager.m_mainCamera.transform;
+				globals.m_navigationManager = Add<NavigationManager>("Look-around Navigation");
+				globals.m_navigationManager.m_startNavigationPoint =
+					AddPoint<NavigationPointBehaviour>("Here", globals.m_navigationManager.transform, new Vector3(0f, 0f, -11f), 1f);
+			}, m_key);
+			Click(model);
+			PlayerLoop.Run(0.5f);
+			var facing = camera.rotation;
+
+			DragItem(0, painting);
+			Assert.Equal(1, m_inventory.InventoryCount);
+			DragItem(0, door);
+
+			Assert.Equal(new List<string> { "door opened" }, LoggedOf("door opened", "painting opened"));
+			Assert.Equal(0, m_inventory.InventoryCount);
+			Assert.Equal(facing, camera.rotation);
 		}
 
 		[Fact]

@@ -501,7 +501,7 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void AnsweredQuestionsMakeTheirDeductionsAndTheLastCompletesTheCaseWhileCluesNoLongerNeededBecomeIrrelevant()
+		public void AnsweredQuestionsMakeTheirDeductionsAndTheLastCompletesTheCaseFromTheMarkerOrTheButtonWhileCluesNoLongerNeededBecomeIrrelevant()
 		{
 			RevealAll();
 			var made = new List<Deduction>();
@@ -526,7 +526,8 @@ namespace CrimeLab.Tests
 			Assert.True(matcher == null);
 			Assert.DoesNotContain("cracked it", Logged);
 
-			OpenClueMatcher(null);
+			Click(m_button.gameObject);
+			PlayerLoop.Run(0.6f);
 			Assert.Same(m_whoHeld, Matcher.QuestionClueSlots.Question);
 			Assert.True(m_bloodClue.IsRelevant, "showing the answered question keeps its clues' relevance");
 			Assert.Equal("Solved", MenuViewOf(m_printClue).GetComponent<UISprite>().spriteName);

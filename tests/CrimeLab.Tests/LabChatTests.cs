@@ -116,7 +116,7 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
-		public void ALabChatCallPlaysItsMessagesOnThePlayersButtonsAndCompletesAndASecondCallDoesToo()
+		public void ALabChatCallPlaysItsMessagesOnThePlayersButtonsAndCompletesAndASecondCallDoesTooEvenDuringAnother()
 		{
 			var results = new RuntimeIdentity();
 			var exchange = new LabChatExchange().SetField("m_direction", LabChatCallDirection.Incoming).SetField("m_callerID", m_lab)
@@ -188,6 +188,20 @@ namespace CrimeLab.Tests
 			Assert.False(done);
 			Press(Object.FindObjectOfType<LabChatButton>());
 			Assert.True(PlayerLoop.RunUntil(() => done, 5f));
+
+			// The phone tapped twice during one call: each call hangs up its own view, and the navigation is given back.
+			chat.SetField("m_deviceInfoPanelData", null);
+			call.Fire();
+			PlayerLoop.Run(0.3f);
+			call.Fire();
+			PlayerLoop.Run(0.3f);
+			foreach (var each in anchor.GetComponentsInChildren<LabChatExchangeView>())
+			{
+				Press(each.m_AdvanceButton);
+				Press(each.m_HangupButton);
+			}
+			var navigation = GameSpecificGlobals.GameGlobals.m_navigationManager;
+			Assert.True(PlayerLoop.RunUntil(() => anchor.GetComponentInChildren<LabChatExchangeView>() == null && navigation.enabled, 5f));
 			Assert.Empty(Errors);
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for FingerGestures 3 (a Unity plug-in that recognizes touch gestures). The recognizers read the host's
 // touches from UnityEngine.Input (the left mouse button counts as one finger when no finger is down), raise OnGesture,
-// and send OnTap/OnDrag/OnPinch by name to their own object and to the object under the fingers.
+// and send OnTap/OnDrag/OnPinch by name to their own object and to the object under the fingers (for a drag, the object
+// it started on). Objects are picked through NGUI's event cameras first, then the main camera.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -60,16 +61,28 @@ public abstract class GestureRecognizer<T> : MonoBehaviour where T : Gesture, ne
             OnGesture(gesture);
         }
         gameObject.SendMessage(EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
-        if (gesture.Selection != null && gesture.Selection != gameObject)
+        var receiver = Receiver(gesture);
+        if (receiver != null && receiver != gameObject)
         {
-            gesture.Selection.SendMessage(EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
+            receiver.SendMessage(EventMessageName, gesture, SendMessageOptions.DontRequireReceiver);
         }
+    }
+
+    /// <summary>The object the gesture's message goes to besides the recognizer's own.</summary>
+    protected virtual GameObject Receiver(T gesture)
+    {
+        return gesture.Selection;
     }
 
     protected static GameObject Pick(Vector2 position)
     {
         var cam = Camera.main;
         RaycastHit hit;
+        Camera ui;
+        if (UICamera.Raycast(position, out hit, out ui))
+        {
+            return hit.collider.gameObject;
+        }
         return cam != null && Physics.Raycast(cam.ScreenPointToRay(position), out hit, Mathf.Infinity) ? hit.collider.gameObject : null;
     }
 
@@ -138,6 +151,11 @@ public class DragRecognizer : GestureRecognizer<DragGesture>
     protected override string EventMessageName
     {
         get { return "OnDrag"; }
+    }
+
+    protected override GameObject Receiver(DragGesture gesture)
+    {
+        return gesture.StartSelection;
     }
 
     private void Update()

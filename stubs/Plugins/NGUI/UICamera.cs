@@ -181,24 +181,37 @@ public class UICamera : MonoBehaviour
     /// <summary>Finds the collider under the screen point, trying the cameras from the highest depth down.</summary>
     private static bool Raycast(Vector2 pos)
     {
+        RaycastHit hit;
+        Camera cam;
+        if (Raycast(pos, out hit, out cam))
+        {
+            lastHit = hit;
+            hoveredObject = hit.collider.gameObject;
+            currentCamera = cam;
+            return true;
+        }
+        hoveredObject = null;
+        currentCamera = mainCamera;
+        return false;
+    }
+
+    /// <summary>The collider under the point through the event cameras, the one drawn last first.</summary>
+    internal static bool Raycast(Vector2 pos, out RaycastHit hit, out Camera cam)
+    {
         foreach (var handler in s_cameras)
         {
-            var cam = handler.camera;
+            cam = handler.camera;
             if (!handler.enabled || cam == null || !cam.enabled || !cam.gameObject.activeInHierarchy)
             {
                 continue;
             }
-            RaycastHit hit;
             if (Physics.Raycast(cam.ScreenPointToRay(pos), out hit, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask & handler.eventReceiverMask))
             {
-                lastHit = hit;
-                hoveredObject = hit.collider.gameObject;
-                currentCamera = cam;
                 return true;
             }
         }
-        hoveredObject = null;
-        currentCamera = mainCamera;
+        hit = new RaycastHit();
+        cam = null;
         return false;
     }
 

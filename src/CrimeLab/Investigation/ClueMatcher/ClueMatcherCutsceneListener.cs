@@ -12,8 +12,8 @@ namespace CrimeLab.Investigation.ClueMatcher
 
 		void Start()
 		{
-			var factory = GetComponent<ClueMatcherFactory>();
-			factory.ClueMatcherCreated += SetupClueMatcher;
+			foreach (var factory in FindObjectsOfType<ClueMatcherFactory>())
+				factory.ClueMatcherCreated += SetupClueMatcher;
 		}
 
 		private void SetupClueMatcher (ClueMatcher cm)
