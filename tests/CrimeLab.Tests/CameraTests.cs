@@ -21,11 +21,7 @@ namespace CrimeLab.Tests
 		{
 			Load("Boot", () =>
 			{
-				var gestures = new GameObject("Gestures");
-				gestures.AddComponent<TapRecognizer>();
-				gestures.AddComponent<DragRecognizer>();
-				gestures.AddComponent<PinchRecognizer>();
-				gestures.AddComponent<GestureManager>();
+				AddGestures();
 			});
 			Load("Level", () =>
 			{

@@ -88,6 +88,19 @@ namespace CrimeLab.Tests
 			return true;
 		}
 
+		/// <summary>
+		/// The boot scene's gesture recognizers and their manager.
+		/// </summary>
+		protected static GameObject AddGestures()
+		{
+			var gestures = new GameObject("Gestures");
+			gestures.AddComponent<TapRecognizer>();
+			gestures.AddComponent<DragRecognizer>();
+			gestures.AddComponent<PinchRecognizer>();
+			gestures.AddComponent<GestureManager>();
+			return gestures;
+		}
+
 		protected static T Add<T>(string name) where T : Component
 		{
 			return new GameObject(name).AddComponent<T>();

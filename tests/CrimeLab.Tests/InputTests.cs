@@ -154,12 +154,7 @@ namespace CrimeLab.Tests
 			Load("Gestures", () =>
 			{
 				AddCamera();
-				var gestures = new GameObject("Gestures");
-				gestures.AddComponent<TapRecognizer>();
-				gestures.AddComponent<DragRecognizer>();
-				gestures.AddComponent<PinchRecognizer>();
-				gestures.AddComponent<GestureManager>();
-				gestures.AddComponent<InvDrag>();
+				AddGestures().AddComponent<InvDrag>();
 			});
 			var manager = SingletonManager.Get<GestureManager>();
 			var deltas = new List<float>();

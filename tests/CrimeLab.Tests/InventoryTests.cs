@@ -26,9 +26,7 @@ namespace CrimeLab.Tests
 			BootSaveSlots(() =>
 			{
 				Add<TelemetryManager>("Telemetry");
-				var gestures = new GameObject("Gestures");
-				gestures.AddComponent<DragRecognizer>();
-				gestures.AddComponent<GestureManager>();
+				AddGestures();
 			});
 		}
 

@@ -38,11 +38,7 @@ namespace CrimeLab.Tests
 			{
 				Add<LocalisationBehaviour>("Localisation");
 				Add<TelemetryManager>("Telemetry");
-				var gestures = new GameObject("Gestures");
-				gestures.AddComponent<TapRecognizer>();
-				gestures.AddComponent<DragRecognizer>();
-				gestures.AddComponent<PinchRecognizer>();
-				gestures.AddComponent<GestureManager>();
+				AddGestures();
 			});
 		}
 

@@ -51,8 +51,7 @@ namespace Belviro.SceneCapture
 				return;
 			}
 
-			var manager = SingletonManager.Get<GameDataStoreManager>();
-			if (manager == null || manager.CurrentSlot == null)
+			if (CurrentSlot == null)
 			{
 				Logging.LogWarning("SceneCapture: no save slot, " + Application.loadedLevelName + " is not saved");
 				return;
@@ -60,7 +59,7 @@ namespace Belviro.SceneCapture
 			if (!s_saveDue)
 			{
 				s_saveDue = true;
-				manager.StartCoroutine(SaveAtEndOfFrame(s_scene));
+				SingletonManager.Get<GameDataStoreManager>().StartCoroutine(SaveAtEndOfFrame(s_scene));
 			}
 		}
 
