@@ -15,9 +15,8 @@ namespace CrimeLab
 
 		// This is here purely so player data (only data thing in INV) can use Dictionary to track items picked up
 		public override bool Equals(object item)
-		{	// "*" character added into inv name in inspector to match add/pickup methods string.constains
-
-			if((item as InventoryItem).name == this.name || (item as InventoryItem).name.Contains("*"))
+		{
+			if((item as InventoryItem) != null && (item as InventoryItem).name == this.name)
 				return true;
 			else
 				return false;

@@ -25,7 +25,10 @@ namespace CrimeLab
 
 		private void OnEnable()
 		{
-		
+			if (m_manager == null)
+				return;
+
+			m_manager.View.m_itemSelected += OnItemClick;
 		}
 
 		private void OnDisable()

@@ -73,7 +73,7 @@ namespace CrimeLab {
             m_inventoryManager.ItemDestroyedEvent += RemoveFromItemSlot;
         }
 
-        void OnDisable() {
+        void OnDestroy() {
             m_inventoryManager.ItemAddedSilentEvent -= SilentAddToSlot;
             m_inventoryManager.ItemAddedEvent -= AddToItemSlot;
             m_inventoryManager.ItemToSceneEvent -= RemoveFromItemSlot;
@@ -92,6 +92,7 @@ namespace CrimeLab {
         public void OverSocket(GameObject socket) {
             if (socket == null) {
                 m_playedActiveSocketSound = false;
+                m_currentLockObject = null;
                 return;
             }
 

@@ -28,6 +28,7 @@ namespace CrimeLab {
 
         [SerializeField]
         private float m_timeBeforePickup = 1.0f;
+        private bool m_pickedUp;
 
         public GameObject ObjectToPickup {
             get {
@@ -60,6 +61,7 @@ namespace CrimeLab {
         }
 
         private void UpdateObjectStates() {
+            m_pickedUp = true;
             if (m_destroyOnPickup) {
                 if (m_objectsToPickup != null) {
                     foreach (GameObject obj in m_objectsToPickup) {
@@ -115,7 +117,7 @@ namespace CrimeLab {
         }
 
         public int OnCaptureSave(CaptureWriter saver) {
-            saver.SaveNative<bool>("AlreadyPickedUp", m_objectToPickup == null);
+            saver.SaveNative<bool>("AlreadyPickedUp", m_pickedUp);
             return 0;
         }
 

@@ -140,10 +140,14 @@ namespace CrimeLab
             
             if(Physics.Raycast( ray, out hitInfo, float.PositiveInfinity))
             {
-                if((((1 << hitInfo.collider.gameObject.layer) & m_invView.m_dropLayerMask.value) == 0) )
+                if((((1 << hitInfo.collider.gameObject.layer) & m_invView.m_dropLayerMask.value) != 0) )
                 {
                     m_currentObject = hitInfo.collider.gameObject;
                     m_invView.OverSocket(m_currentObject);
+                }
+                else
+                {
+                    m_invView.OverSocket(null);
                 }
             }
             else

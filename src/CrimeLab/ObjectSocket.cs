@@ -120,6 +120,7 @@ namespace CrimeLab
 				throw new System.ApplicationException("arghh");
 
 			bool successfullyDropped = loader.LoadNative<bool>("SuccessfullyDropped");
+			SuccessfullyDropped = successfullyDropped;
 
 			if (successfullyDropped)
 				m_objectInLock.SetActive(true);

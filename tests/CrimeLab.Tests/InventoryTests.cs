@@ -16,6 +16,7 @@ namespace CrimeLab.Tests
 		private readonly InventoryItem m_key = Item("Key", "A brass key", true);
 		private readonly InventoryItem m_fuse = Item("Fuse", "A spare fuse", false);
 		private readonly InventoryItem m_spareKey = Item("Spare Key", "Another key", true);
+		private readonly InventoryItem m_page = Item("Torn Page*", "A page torn from the diary", false);
 		private InventoryManager m_inventory;
 		private Camera m_uiCamera;
 		private GameObject m_peekButton;
@@ -99,9 +100,10 @@ namespace CrimeLab.Tests
 				listener.SetField("m_inventorySlideAnimation", listener.gameObject.AddComponent<Animation>());
 
 				m_inventory = Add<InventoryManager>("Inventory")
-					.SetField("m_persistentInvReference", new PersistentInventoryData().SetField("m_items", new List<InventoryItem> { m_key, m_fuse, m_spareKey }));
+					.SetField("m_persistentInvReference", new PersistentInventoryData().SetField("m_items", new List<InventoryItem> { m_key, m_fuse, m_spareKey, m_page }));
 				var view = m_inventory.GetComponent<InventoryItemView>();
 				view.m_inventoryItemPrefab = prefab;
+				view.m_dropLayerMask = 1 << 0;
 				view.SetField("m_inventoryItemSpawnPoint", UI<UIWidget>("Slots", uiRoot, 0f, 300f)).SetField("m_descBoxPrefab", box)
 					.SetField("m_itemBoxDescRoot", m_descriptionRoot);
 				foreach (string sound in new[] { "m_itemTouched", "m_itemOverSocket", "m_itemOverIncorrectSocket", "m_itemReturnedToUI" })
@@ -141,15 +143,19 @@ namespace CrimeLab.Tests
 		}
 
 		/// <summary>
-		/// Holds the item in the slot and drags it in ten frames onto the object in the scene, then lets go.
+		/// Holds the item in the slot and drags it in ten frames onto the object in the scene, on to any further points, then lets go.
 		/// </summary>
-		private void DragItem(int slot, GameObject target)
+		private void DragItem(int slot, GameObject target, params Vector2[] then)
 		{
 			Vector2 from = SlotPoint(slot), to = ScreenPointOf(target);
 			Mouse(from, true);
 			for (int step = 1; step <= 10; step++)
 			{
 				Mouse(from + (to - from) * (step / 10f), true);
+			}
+			foreach (Vector2 point in then)
+			{
+				Mouse(to = point, true);
 			}
 			Mouse(to, false);
 			PlayerLoop.Run(0.2f);
@@ -190,21 +196,29 @@ namespace CrimeLab.Tests
 				var fuse = Add<NoKnowledgeInteraction>("Knows Fuse");
 				fuse.m_item = m_fuse;
 				Print(fuse.gameObject.AddComponent<PrintToConsoleReaction>(), "knows fuse").SetField("m_trigger", fuse);
-			}, m_key, m_fuse);
+			}, m_key, m_page, m_fuse);
 
 			Click(model);
 			PlayerLoop.Run(0.5f);
 
+			Assert.Equal(3, m_inventory.InventoryCount);
+			Assert.Same(m_page, m_inventory[1]);
 			Assert.Equal(new[] { "knows both", "knows fuse" }, LoggedOf("knows both", "knows fuse", "knows reversed").OrderBy(line => line));
 		}
 
 		[Fact]
 		public void APickedUpItemGoesInItsSlotWithItsDescriptionFiresItsClickInteractionAndIsRestoredWithTheLevel()
 		{
+			InventoryItemClickedInteraction clicked = null;
+			GameObject shelf = null;
 			Action extras = () =>
 			{
-				var clicked = Add<InventoryItemClickedInteraction>("Key Clicked").SetField("m_item", m_key);
+				clicked = Add<InventoryItemClickedInteraction>("Key Clicked").SetField("m_item", m_key);
 				Print(clicked.gameObject.AddComponent<PrintToConsoleReaction>(), "key clicked").SetField("m_trigger", clicked);
+				shelf = AddTarget("Shelf", 3f, -3f);
+				var shelfPickup = Add<InventoryObject>("Shelf Pickup").SetField("m_items", new List<InventoryItem>()).SetField("m_objectsToPickup", new[] { shelf });
+				shelfPickup.m_pickupInteraction = shelf.AddComponent<ClickInteraction>();
+				shelfPickup.m_item = m_fuse;
 			};
 			var model = LoadLevel(extras, m_key);
 
@@ -224,12 +238,19 @@ namespace CrimeLab.Tests
 			Mouse(SlotPoint(0), false);
 			PlayerLoop.Step();
 			Assert.Contains("key clicked", Logged);
+			clicked.enabled = false;
+			clicked.enabled = true;
+			Mouse(SlotPoint(0), true);
+			Mouse(SlotPoint(0), false);
+			PlayerLoop.Step();
+			Assert.Equal(2, Logged.FindAll(line => line == "key clicked").Count);
 
 			model = LoadLevel(extras, m_key);
 			PlayerLoop.Step();
 			Assert.Same(m_key, m_inventory[0]);
 			Assert.Single(m_inventory.View.itemSlots);
 			Assert.False(model.activeSelf);
+			Assert.True(shelf.activeSelf);
 			Assert.True(m_peekButton.activeSelf);
 			bool opened = false;
 			m_peekButton.transform.parent.GetComponent<InventoryStateListener>().Opened += manager => opened = true;
@@ -238,7 +259,7 @@ namespace CrimeLab.Tests
 			Mouse(SlotPoint(0), true);
 			Mouse(SlotPoint(0), false);
 			PlayerLoop.Step();
-			Assert.Equal(2, Logged.FindAll(line => line == "key clicked").Count);
+			Assert.Equal(3, Logged.FindAll(line => line == "key clicked").Count);
 			Assert.Single(Logged.FindAll(line => line == "inventory opened"));
 			Assert.Empty(Errors);
 		}
@@ -247,7 +268,7 @@ namespace CrimeLab.Tests
 		public void AnItemDroppedOnItsSocketOrDropInteractionIsUsedUpAndAWrongOneIsRefusedAndReturned()
 		{
 			GameObject door = null, openDoor = null, fuseBox = null, fuseInBox = null;
-			var model = LoadLevel(() =>
+			Action extras = () =>
 			{
 				var driver = AddDropTarget("Door", 2f, m_key, "door opened");
 				door = driver.gameObject;
@@ -263,11 +284,15 @@ namespace CrimeLab.Tests
 				Print(refused.gameObject.AddComponent<PrintToConsoleReaction>(), "not a fuse").SetField("m_trigger", refused);
 				fuseBox.AddComponent<ObjectSocket>().SetField("m_key", m_fuse).SetField("m_objectInLock", fuseInBox)
 					.SetField("m_dropInteraction", fitted).SetField("m_incorrectDropInteraction", refused);
-			}, m_key, m_fuse);
-			var printed = new[] { "not a fuse", "wrong item", "right item", "door opened", "fuse fitted" };
+			};
+			var model = LoadLevel(extras, m_key, m_fuse);
+			var printed = new[] { "not a fuse", "wrong item", "fuse fitted", "right item", "door opened" };
+			m_inventory.View.enabled = false;
+			m_inventory.View.enabled = true;
 			Click(model);
 			PlayerLoop.Run(0.5f);
 			Assert.Equal(2, m_inventory.InventoryCount);
+			Assert.Equal(2, m_inventory.View.itemSlots.Count);
 			Assert.False(openDoor.activeSelf);
 			Assert.False(fuseInBox.activeSelf);
 
@@ -277,21 +302,27 @@ namespace CrimeLab.Tests
 			Assert.Equal(Vector3.zero, m_inventory.View.itemSlots[1].transform.localPosition);
 			Assert.Equal(new List<string> { "not a fuse", "wrong item" }, LoggedOf(printed));
 
+			DragItem(1, fuseBox);
+			Assert.True(fuseInBox.activeSelf);
+			Assert.Same(m_key, m_inventory[0]);
+			Assert.Single(m_inventory.View.itemSlots);
+			LoadLevel(extras, m_key, m_fuse);
+			PlayerLoop.Step();
 			DragItem(0, door);
 			Assert.True(openDoor.activeSelf);
-			Assert.Same(m_fuse, m_inventory[0]);
-			Assert.Single(m_inventory.View.itemSlots);
-			DragItem(0, fuseBox);
-			Assert.True(fuseInBox.activeSelf);
 			Assert.Equal(0, m_inventory.InventoryCount);
 			Assert.Empty(m_inventory.View.itemSlots);
+			LoadLevel(extras, m_key, m_fuse);
+			PlayerLoop.Step();
+			Assert.True(fuseInBox.activeSelf);
+			Assert.True(openDoor.activeSelf);
 			Assert.Equal(printed, LoggedOf(printed));
 			Assert.Contains("Telemetry: InventoryItemUsed (Item=Key, CorrectItem=Key, IsCorrect=True, CanInteract=True, ConditionState=NoCondition, Level=Level)", Logged);
 			Assert.Empty(Errors);
 		}
 
 		[Fact]
-		public void AnItemDraggedAtALookAroundPointReachesItsTargetWithoutTurningTheCameraAndTheDropMaskLeavesItsLayersOut()
+		public void AnItemDraggedAtALookAroundPointReachesItsTargetWithoutTurningTheCameraAndIsTakenOnlyWhereLetGoOnADropLayer()
 		{
 			GameObject door = null, painting = null;
 			Transform camera = null;
@@ -299,7 +330,7 @@ namespace CrimeLab.Tests
 			{
 				door = AddDropTarget("Door", 2f, m_key, "door opened").gameObject;
 				painting = AddDropTarget("Painting", -1f, m_key, "painting opened").gameObject;
-				painting.layer = 9;
+				door.layer = 9;
 				m_inventory.GetComponent<InventoryItemView>().m_dropLayerMask = 1 << 9;
 				var globals = UnityEngine.Object.FindObjectOfType<GameSpecificGlobals>();
 				globals.m_cameraManager.CameraControlScreenMask = ~(1 << c_uiLayer);
@@ -313,6 +344,8 @@ namespace CrimeLab.Tests
 			var facing = camera.rotation;
 
 			DragItem(0, painting);
+			DragItem(0, door, ScreenPointOf(painting));
+			DragItem(0, door, Camera.main.WorldToScreenPoint(new Vector3(2f, 2f, 0f)));
 			Assert.Equal(1, m_inventory.InventoryCount);
 			DragItem(0, door);
 
