@@ -340,7 +340,7 @@ namespace CrimeLab
                 if (m_blockCameraIfCan)
                 {
                     var blocker = col.gameObject.GetComponent<CameraMovementBlocker>();
-                    if (blocker != null)
+                    if (blocker != null && blocker.Requesters.Remove(this) && blocker.Requesters.Count == 0)
                     {
                         Destroy(blocker);
                     }

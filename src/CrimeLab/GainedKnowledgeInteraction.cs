@@ -9,10 +9,11 @@ namespace CrimeLab
 	{
 		public List<InventoryItem> m_itemsInOrder;
 		private int m_currentItem;
+		private Action<InventoryItem> m_itemAdded;
 
 		public void Start()
 		{
-			GameSpecificGlobals.GameGlobals.m_inventoryManager.ItemAddedEvent += (item) =>
+			GameSpecificGlobals.GameGlobals.m_inventoryManager.ItemAddedEvent += m_itemAdded = (item) =>
 			{
 				if (m_currentItem >= m_itemsInOrder.Count)
 					return;
@@ -28,5 +29,10 @@ namespace CrimeLab
 			};
 		}
 
+		private void OnDestroy()
+		{
+			if (GameSpecificGlobals.GameGlobals != null && GameSpecificGlobals.GameGlobals.m_inventoryManager != null)
+				GameSpecificGlobals.GameGlobals.m_inventoryManager.ItemAddedEvent -= m_itemAdded;
+		}
 	}
 }

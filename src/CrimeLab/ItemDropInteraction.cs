@@ -68,7 +68,7 @@ namespace CrimeLab
 			else
 			{
 				// Incorrect notification.
-				if (m_correctItem.m_isAKey == true && item.m_isAKey == true)
+				if (m_correctItem != null && m_correctItem.m_isAKey == true && item.m_isAKey == true)
 				{
 					// notify that an unintended key, as opposed to just an incorrect item was dropped.
 					if(IsKeyAndDroppedWrongKey != null)
