@@ -15,8 +15,9 @@ namespace CrimeLab
 
 		// This is here purely so player data (only data thing in INV) can use Dictionary to track items picked up
 		public override bool Equals(object item)
-		{
-			if((item as InventoryItem) != null && (item as InventoryItem).name == this.name)
+		{	// "*" character added into inv name in inspector to match add/pickup methods string.constains
+
+			if((item as InventoryItem) != null && ((item as InventoryItem).name == this.name || (item as InventoryItem).name.Contains("*") || this.name.Contains("*")))
 				return true;
 			else
 				return false;
@@ -24,7 +25,8 @@ namespace CrimeLab
 
 		public override int GetHashCode()
 		{
-			return (this.name.GetHashCode());
+			// one code for all, as a "*" name equals every other
+			return 0;
 		}
 	}	
 }

@@ -196,14 +196,22 @@ namespace CrimeLab.Tests
 				var fuse = Add<NoKnowledgeInteraction>("Knows Fuse");
 				fuse.m_item = m_fuse;
 				Print(fuse.gameObject.AddComponent<PrintToConsoleReaction>(), "knows fuse").SetField("m_trigger", fuse);
-			}, m_key, m_page, m_fuse);
+			}, m_key, m_fuse);
 
 			Click(model);
 			PlayerLoop.Run(0.5f);
 
-			Assert.Equal(3, m_inventory.InventoryCount);
-			Assert.Same(m_page, m_inventory[1]);
 			Assert.Equal(new[] { "knows both", "knows fuse" }, LoggedOf("knows both", "knows fuse", "knows reversed").OrderBy(line => line));
+		}
+
+		[Fact]
+		public void AnItemNamedWithTheWildcardMatchesEveryOtherWhicheverIsPickedUpFirst()
+		{
+			Click(LoadLevel(() => { }, m_page, m_key));
+			PlayerLoop.Run(0.5f);
+
+			Assert.Same(m_page, m_inventory[0]);
+			Assert.Equal(1, m_inventory.InventoryCount);
 		}
 
 		[Fact]
