@@ -17,7 +17,7 @@ namespace CrimeLab
 		public override bool Equals(object item)
 		{	// "*" character added into inv name in inspector to match add/pickup methods string.constains
 
-			if((item as InventoryItem).name == this.name || (item as InventoryItem).name.Contains("*"))
+			if((item as InventoryItem) != null && ((item as InventoryItem).name == this.name || (item as InventoryItem).name.Contains("*") || this.name.Contains("*")))
 				return true;
 			else
 				return false;
@@ -25,7 +25,8 @@ namespace CrimeLab
 
 		public override int GetHashCode()
 		{
-			return (this.name.GetHashCode());
+			// one code for all, as a "*" name equals every other
+			return 0;
 		}
 	}	
 }
