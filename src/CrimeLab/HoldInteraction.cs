@@ -122,6 +122,7 @@ namespace CrimeLab
 		private void Start ()
 		{
 			SetIncrement();
+			Value = m_start;
 		}
 		
 		/// <summary>
@@ -180,7 +181,7 @@ namespace CrimeLab
 				
 				if (this.m_resetOnRelease)
 				{
-					if (m_startedInteracting && Value != m_target)
+					if (m_startedInteracting && Mathf.Abs(Value - m_start) < Mathf.Abs(m_target - m_start))
 					{
 						if (this.CancelledInteracting != null)
 							this.CancelledInteracting();
@@ -189,8 +190,8 @@ namespace CrimeLab
 					// Reset the time
 					this.m_timeHeld = 0f;
 
-					if (Value != 0f)
-						this.m_value = 0f;
+					if (Value != m_start)
+						this.m_value = m_start;
 
 					m_startedInteracting = false;
 

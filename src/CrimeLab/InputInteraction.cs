@@ -106,7 +106,9 @@ namespace CrimeLab
 		/// <param name="version">The version to deal with previous formats.</param>
 		public void OnCaptureLoad(CaptureReader loader, int version)
 		{
-			CanInteract = loader.LoadNative<bool>("CanInteract");
+			bool canInteract = loader.LoadNative<bool>("CanInteract");
+			while (CanInteract != canInteract)
+				CanInteract = canInteract;
 		}
 	}
 }

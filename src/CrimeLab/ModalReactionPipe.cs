@@ -33,6 +33,7 @@ namespace CrimeLab
 			
 			Reaction inReaction = null;
 			Reaction outReaction = null;
+			Reaction r = null;
 			m_inReaction.WhenResolved(delegate(GameObject obj)
 			{
 				inReaction = obj.GetComponent<Reaction>();
@@ -57,17 +58,17 @@ namespace CrimeLab
 						if (m_navManager != null)
 						{
 							m_navManager.Dispose();
+							m_navManager = null;
 						}
 						if (!m_stopBeingModal)
 						{
 							ReactionDriver.Fire(outReaction, this);
 						}
 					}
-					else
+					else if (r == null)
 					{
 						
 						//  Wait for another reaction (can set m_stopBeingModal to true
-						Reaction r = null;
 						m_optionalStopModalNow.WhenResolved(go => {
 							r = go.GetComponent<Reaction>();
 							StopModal(r, m_outStopModalMoment);
@@ -99,6 +100,7 @@ namespace CrimeLab
 				if (m_navManager != null)
 				{
 					m_navManager.Dispose();
+					m_navManager = null;
 				}
 				if (m_modalWidget.cachedGameObject.activeSelf)
 				{

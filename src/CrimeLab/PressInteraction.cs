@@ -74,7 +74,7 @@ namespace CrimeLab
 		
 		private void OnReleaseUp(UICamera.MouseOrTouch touch)
 		{
-			if (m_fireOnRelease && CanInteract)
+			if (CanInteract)
 			{
 				if (Released != null)
 				{

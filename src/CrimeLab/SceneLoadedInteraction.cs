@@ -7,9 +7,12 @@ namespace CrimeLab
 	{
 		public void Start()
 		{
-			Belviro.SceneCapture.SceneCapture.SceneLoaded += delegate {
-				Fire();
-			};
+			Belviro.SceneCapture.SceneCapture.SceneLoaded += Fire;
+		}
+
+		private void OnDestroy()
+		{
+			Belviro.SceneCapture.SceneCapture.SceneLoaded -= Fire;
 		}
 	}
 }

@@ -64,10 +64,12 @@ namespace CrimeLab.Tests
 		{
 			ManualInteraction unlock = null;
 			GameObject door = null;
+			ClickInteraction gate = null;
 			System.Action build = () =>
 			{
 				AddCamera();
 				door = AddInteraction<ClickInteraction>("Door", 0f, "opened").gameObject;
+				gate = AddInteraction<ClickInteraction>("Gate", 3f, "gate opened");
 				unlock = Add<ManualInteraction>("Unlock");
 				var toggle = Add<ToggleInteractionReaction>("Toggle").SetField("m_trigger", unlock).SetField("m_setOn", true)
 					.SetField("m_gameObjectsWithInteractions", new[] { door });
@@ -85,6 +87,8 @@ namespace CrimeLab.Tests
 
 			Load("Level", build);
 			Click(door);
+			gate.CanInteract = false;
+			Click(gate.gameObject);
 			Assert.Equal(new List<string> { "opened", "opened" }, Logged);
 		}
 
@@ -115,7 +119,27 @@ namespace CrimeLab.Tests
 
 			Mouse(ScreenPointOf(hold.gameObject), true);
 			PlayerLoop.Run(1.1f);
+			Mouse(ScreenPointOf(hold.gameObject), false);
 			Assert.Equal(new List<string> { "held" }, Logged);
+			Assert.Equal(1, cancelled);
+		}
+
+		[Fact]
+		public void APressReportsItsReleaseAlsoWhenItDoesNotFireOnRelease()
+		{
+			PressInteraction press = null;
+			Load("Press", () =>
+			{
+				AddCamera();
+				press = AddInteraction<PressInteraction>("Press", 0f, "fired");
+			});
+			var released = new List<bool>();
+			press.Released += released.Add;
+
+			Click(press.gameObject);
+
+			Assert.Equal(new List<bool> { true }, released);
+			Assert.Empty(Logged);
 		}
 
 		[Fact]

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Belviro.Core;
 using System.Linq;
+using Belviro.SceneCapture;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +14,11 @@ namespace CrimeLab.Tests
 		private static PrintToConsoleReaction Print(GameObject go, Interaction trigger, string text)
 		{
 			return go.AddComponent<PrintToConsoleReaction>().SetField("m_trigger", trigger).SetField("m_text", text);
+		}
+
+		private static int DisableRequests(NavigationManager navigation)
+		{
+			return (int)typeof(NavigationManager).GetField("m_disableRequests", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(navigation);
 		}
 
 		[Fact]
@@ -167,6 +175,55 @@ namespace CrimeLab.Tests
 
 			Assert.False(widget.gameObject.activeSelf);
 			Assert.Contains("modal over", Logged);
+		}
+
+		[Fact]
+		public void AModalPipeThatBarsPinchingDisablesNavigationEachTimeItsReactionRuns()
+		{
+			var modal = new RuntimeIdentity();
+			var inReaction = new RuntimeIdentity();
+			ManualInteraction trigger = null;
+			NavigationManager navigation = null;
+			Load("Modal", () =>
+			{
+				var holder = new GameObject("Navigation");
+				holder.SetActive(false);
+				navigation = holder.AddComponent<NavigationManager>();
+				Add<GameSpecificGlobals>("Globals").m_navigationManager = navigation;
+				Add<UIWidget>("Modal Blocker").gameObject.AddComponent<ClaimRuntimeIdentity>().SetField("m_runtimeResolved", modal);
+				trigger = Add<ManualInteraction>("Trigger");
+				trigger.gameObject.AddComponent<TimeoutReaction>().SetField("m_trigger", trigger).m_time = 0.5f;
+				trigger.gameObject.AddComponent<ClaimRuntimeIdentity>().SetField("m_runtimeResolved", inReaction);
+				Add<ModalReactionPipe>("Pipe").SetField("m_modalIser", modal).SetField("m_inReaction", inReaction)
+					.SetField("m_outReaction", new RuntimeIdentity()).SetField("m_AllowPinch", false);
+			});
+
+			for (int run = 0; run < 2; run++)
+			{
+				trigger.Fire();
+				PlayerLoop.Run(0.2f);
+				Assert.Equal(1, DisableRequests(navigation));
+				PlayerLoop.Run(0.5f);
+				Assert.Equal(0, DisableRequests(navigation));
+			}
+		}
+
+		[Fact]
+		public void ASceneLoadedInteractionFiresOnLoadAndLetsGoOfTheEventWhenItsSceneIsLeft()
+		{
+			Action build = () =>
+			{
+				var loaded = Add<SceneLoadedInteraction>("Loaded");
+				Print(loaded.gameObject, loaded, "loaded");
+			};
+			BootSaveSlots();
+			Load("Level", build);
+			Load("Level", build);
+			PlayerLoop.Step();
+
+			Assert.Equal(2, Logged.Count(line => line == "loaded"));
+			var handlers = ((Delegate)typeof(SceneCapture).GetField("SceneLoaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).GetInvocationList();
+			Assert.DoesNotContain(handlers, handler => handler.Target is SceneLoadedInteraction && (SceneLoadedInteraction)handler.Target == null);
 		}
 	}
 }
