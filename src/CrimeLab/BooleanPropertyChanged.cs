@@ -16,6 +16,8 @@ namespace CrimeLab
 		/// </summary>
 		[UnityEngine.SerializeField]
 		private When m_when = When.FIRE_ON_TOGGLE;
+
+		private System.Action m_changed;
 		
 		public enum When
 		{
@@ -26,7 +28,7 @@ namespace CrimeLab
 
 		private void Start()
 		{
-			m_property.Changed += () =>
+			m_changed = () =>
 			{
 				
 				var val = m_property.Value;
@@ -40,8 +42,13 @@ namespace CrimeLab
 				if (shouldFire)
 					Fire();
 			};
+			m_property.Changed += m_changed;
 		}
 
-		
+		private void OnDestroy()
+		{
+			if (m_property != null)
+				m_property.Changed -= m_changed;
+		}
 	}
 }

@@ -13,16 +13,25 @@ namespace CrimeLab
 		/// </summary>
 		[SerializeField]
 		private CameraPoint m_cameraPoint;
+
+		private System.Action<CameraPoint, bool> m_requested;
 	
 		/// <summary>
 		/// Use this for initialization.
 		/// </summary>
 		public void Start()
 		{
-			m_cameraPoint.RequestActivation += (cmp, b) =>
+			m_requested = (cmp, b) =>
 			{
 				Fire();
 			};
+			m_cameraPoint.RequestActivation += m_requested;
+		}
+
+		private void OnDestroy()
+		{
+			if (m_cameraPoint != null)
+				m_cameraPoint.RequestActivation -= m_requested;
 		}
 	}
 }

@@ -36,6 +36,9 @@ namespace CrimeLab
 		public bool
 			Active = true;
 
+		private System.Action
+			m_roomSwitched;
+
 		// ---------------------------------------------------------------------
 
 		private void Start()
@@ -44,10 +47,19 @@ namespace CrimeLab
 
 			if (this.ParentRoom)
 			{
-				this.ParentRoom.Switched += () =>
+				this.m_roomSwitched = () =>
 				{
 					this.Active = !this.Active;
 				};
+				this.ParentRoom.Switched += this.m_roomSwitched;
+			}
+		}
+
+		private void OnDestroy()
+		{
+			if (this.ParentRoom)
+			{
+				this.ParentRoom.Switched -= this.m_roomSwitched;
 			}
 		}
 

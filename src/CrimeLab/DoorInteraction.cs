@@ -32,6 +32,8 @@ namespace CrimeLab
 		/// </summary>
 		[SerializeField]
 		private Mode m_mode;
+
+		private System.Action m_callback;
 	
 		public void Start() 
 		{
@@ -39,12 +41,18 @@ namespace CrimeLab
 				throw new System.ApplicationException(string.Format("Door not set on DoorInteraction \"{0}\""
 					, gameObject.name));
 			
-			System.Action cb = () => 
+			m_callback = () => 
 			{
 				Fire();
 			};
 
-			m_door.OpenCompleted += cb;
+			m_door.OpenCompleted += m_callback;
+		}
+
+		private void OnDestroy()
+		{
+			if (m_door != null)
+				m_door.OpenCompleted -= m_callback;
 		}
 	}
 }

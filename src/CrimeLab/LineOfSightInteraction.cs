@@ -81,6 +81,7 @@ namespace CrimeLab
 						if (qualityManager.Quality <= 1)
 						{
 							waitTime = 1f;
+							waitOnlyOneFrame = false;
 						}
 						else if (qualityManager.Quality <= 3)
 						{

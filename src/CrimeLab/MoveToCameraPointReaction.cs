@@ -34,13 +34,15 @@ namespace CrimeLab
 			GameSpecificGlobals.GameGlobals.m_navigationManager.AutoMoveTo(_newCameraPoint, false, m_pinchOut, null);
 
 			bool finished = false;
-			_newCameraPoint.m_OnArrive += ()=>{
+			System.Action arrived = ()=>{
 				finished = true;
 			} ;
+			_newCameraPoint.m_OnArrive += arrived;
 			while( !finished )
 			{
 				yield return null;
 			}
+			_newCameraPoint.m_OnArrive -= arrived;
 
             yield break;
         }

@@ -10,9 +10,13 @@ namespace CrimeLab
 		private void Start()
 		{
 			if (m_remoteInteraction != null)
-				m_remoteInteraction.Interacted += delegate {
-					Fire();
-				};
+				m_remoteInteraction.Interacted += Fire;
+		}
+
+		private void OnDestroy()
+		{
+			if (m_remoteInteraction != null)
+				m_remoteInteraction.Interacted -= Fire;
 		}
 	}
 }

@@ -35,6 +35,7 @@ namespace CrimeLab
         [SerializeField]
         bool m_reactOnce; // only react once!
         private bool m_completed = false;
+        private Action m_startReactions;
 
 
         #region Notifications
@@ -104,7 +105,7 @@ namespace CrimeLab
 			
 			if (gameObject.activeInHierarchy)
 			{
-                Action startReactions = () => {
+                m_startReactions = () => {
                     if (gameObject.activeInHierarchy)
                     {
                         StartCoroutine(React());
@@ -114,8 +115,8 @@ namespace CrimeLab
                         Logging.LogWarning("Reaction: Skipped since GameObject " + gameObject.name + " is not enabled");
                     }
                 };
-                AttachListener(m_triggerReaction, m_triggerReactionMoment, startReactions);
-                RuntimeIDReaction.AttachListeners(m_runtimeTriggers, startReactions);
+                AttachListener(m_triggerReaction, m_triggerReactionMoment, m_startReactions);
+                RuntimeIDReaction.AttachListeners(m_runtimeTriggers, m_startReactions);
 			}
 			else
 			{
@@ -129,6 +130,18 @@ namespace CrimeLab
             {
                 m_trigger.Interacted -= OnInteraction;
                 m_hasTrigger = false;
+            }
+            if (m_triggerReaction != null)
+            {
+                m_triggerReaction.RemoveListener(m_triggerReactionMoment, m_startReactions);
+            }
+            foreach (var trigger in m_runtimeTriggers)
+            {
+                Reaction reaction = trigger.m_reaction.IsResolved ? trigger.m_reaction.CurrentClaimant.GetComponent<Reaction>() : null;
+                if (reaction != null)
+                {
+                    reaction.RemoveListener(trigger.m_moment, m_startReactions);
+                }
             }
         }
         

@@ -15,6 +15,12 @@ namespace CrimeLab
 			m_property.PropertyChanged += OnPropertyChanged;
 		}
 
+		private void OnDestroy()
+		{
+			if (m_property != null)
+				m_property.PropertyChanged -= OnPropertyChanged;
+		}
+
 		public abstract void OnPropertyChanged(float value);
 	}
 }

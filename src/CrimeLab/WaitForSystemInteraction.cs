@@ -24,6 +24,8 @@ namespace CrimeLab
 		
 		private bool m_showOnlyNotReady = true;
 
+		private bool m_displayProgressText;
+
 		private float m_delay = 0.1f; // seconds to wait before firing once all services are ready.
 
 		public void Start()
@@ -33,7 +35,7 @@ namespace CrimeLab
 		
 		void OnGUI()
 		{
-			if (!string.IsNullOrEmpty(m_progressText))
+			if (m_displayProgressText && !string.IsNullOrEmpty(m_progressText))
 			{
 				string[] progressTextLines = m_progressText.Split(new char[]{'\n'});
 				foreach (string progressTextLine in progressTextLines)
@@ -82,6 +84,7 @@ namespace CrimeLab
 			{
 				shouldDisplayProgressText = true;
 			}
+			m_displayProgressText = shouldDisplayProgressText;
 			if (shouldDisplayProgressText && m_progressTextLabel != null)
 			{
 				m_progressTextLabel.gameObject.SetActive(true);
