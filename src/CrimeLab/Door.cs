@@ -5,7 +5,7 @@ using UnityEngine;
 namespace CrimeLab
 {
 	/// <summary>
-	/// A door the player taps to open: it swings open over a time, then tells that it is open.
+	/// A door the player taps to open: it tells that it starts opening, swings open over a time, then tells that it is open.
 	/// </summary>
 	public class Door : MonoBehaviour
 	{
@@ -20,6 +20,7 @@ namespace CrimeLab
 
 		private bool m_opening;
 
+		public event Action OpenStarted;
 		public event Action OpenCompleted;
 
 		private void OnClick()
@@ -27,6 +28,10 @@ namespace CrimeLab
 			if (!m_opening)
 			{
 				m_opening = true;
+				if (OpenStarted != null)
+				{
+					OpenStarted();
+				}
 				StartCoroutine(Open());
 			}
 		}

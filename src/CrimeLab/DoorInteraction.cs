@@ -46,13 +46,19 @@ namespace CrimeLab
 				Fire();
 			};
 
-			m_door.OpenCompleted += m_callback;
+			if (m_mode == Mode.OpenStarted)
+				m_door.OpenStarted += m_callback;
+			else if (m_mode == Mode.OpenCompleted)
+				m_door.OpenCompleted += m_callback;
 		}
 
 		private void OnDestroy()
 		{
 			if (m_door != null)
+			{
+				m_door.OpenStarted -= m_callback;
 				m_door.OpenCompleted -= m_callback;
+			}
 		}
 	}
 }

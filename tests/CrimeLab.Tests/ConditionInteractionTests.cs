@@ -59,7 +59,12 @@ namespace CrimeLab.Tests
 				AddCamera();
 				door = AddTarget("Door", -3f, 0f);
 				door.AddComponent<Door>();
-				Print(door.AddComponent<DoorInteraction>().SetField("m_door", door.GetComponent<Door>()), "door open");
+				var mode = typeof(DoorInteraction).GetNestedType("Mode", System.Reflection.BindingFlags.NonPublic);
+				foreach (var (value, text) in new[] { (0, "door opening"), (1, "door open"), (3, "door closed") })
+				{
+					Print(door.AddComponent<DoorInteraction>().SetField("m_door", door.GetComponent<Door>())
+						.SetField("m_mode", System.Enum.ToObject(mode, value)), text);
+				}
 				dial = AddTarget("Dial", 3f, 0f);
 				dial.transform.localScale = new Vector3(4f, 4f, 1f);
 				Print(dial.AddComponent<DialInteraction>().SetField("m_thresholdDegrees", 10f), "dial at end");
@@ -68,9 +73,11 @@ namespace CrimeLab.Tests
 
 			Click(door);
 			PlayerLoop.Run(0.5f);
+			Assert.Contains("door opening", Logged);
 			Assert.DoesNotContain("door open", Logged);
 			PlayerLoop.Run(1f);
 			Assert.Contains("door open", Logged);
+			Assert.DoesNotContain("door closed", Logged);
 
 			var centre = ScreenPointOf(dial);
 			Mouse(centre + new Vector2(0f, 100f), true);
