@@ -27,7 +27,7 @@ namespace CrimeLab
             {
                 var aShape = shape as ClickableRectShape;
 
-                Vector3 pos = new Vector3(aShape.GetPosition().x, tapPoint.y, aShape.GetPosition().z);
+                Vector3 pos = new Vector3(aShape.m_position.x + aShape.m_width*0.5f, tapPoint.y, aShape.m_position.z + aShape.m_breadth*0.5f);
                 float distance = Vector3.Distance(tapPoint, pos);
                 if (distance < shortestDistance)
                 {

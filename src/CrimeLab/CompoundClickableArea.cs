@@ -10,6 +10,7 @@ namespace CrimeLab
 
 		protected override void Start()
 		{
+			m_clickArea = GetComponent<ClickableShape>();
     		if(Application.isPlaying)
 			{
 				m_behaviour = ClickableAreaBehaviours.GetBehaviour(m_behaveAs, gameObject);

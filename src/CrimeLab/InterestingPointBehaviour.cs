@@ -47,10 +47,13 @@ namespace CrimeLab
         }
 
         // Use this for initialization
-        private void Start()
+        protected override void Start()
         {
+            base.Start();
+
             foreach (CameraPointBehaviour viewPoint in m_viewPoints.ToList())
             {
+                if (viewPoint == null) continue;
                 viewPoint.m_OnArrive += EnableInteraction;
                 viewPoint.m_OnLeave += DisableInteraction;
             }
@@ -84,6 +87,7 @@ namespace CrimeLab
         {
             foreach (CameraPointBehaviour viewPoint in m_viewPoints)
             {
+                if (viewPoint == null) continue;
                 viewPoint.m_OnArrive -= EnableInteraction;
                 viewPoint.m_OnLeave -= DisableInteraction;
             }

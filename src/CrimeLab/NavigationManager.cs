@@ -244,12 +244,12 @@ namespace CrimeLab
 			return path;
 		}
 
-		void CameraPointSpecificEvents()
+		void CameraPointSpecificEvents(CameraPointBehaviour reached)
 		{
 			System.Action cpSpecificEvent = null;
-			if(m_finalTarget is NavigationPointBehaviour)
+			if(reached is NavigationPointBehaviour)
 				cpSpecificEvent = AtNavigationPoint;
-			else if(m_finalTarget is InspectionPointBehaviour)
+			else if(reached is InspectionPointBehaviour)
 				cpSpecificEvent = AtInspectionPoint;
 			
 			if(cpSpecificEvent != null)
@@ -264,10 +264,12 @@ namespace CrimeLab
 			if(CanITransitionHere != null && !CanITransitionHere(newPoint))
 					return;
 
-			iTween.MoveTo( m_activeCamera.transform.gameObject, iTween.Hash( "position", newPoint.CameraTransform.transform, "time", newPoint.m_positionTransitionTime, "easetype", newPoint.m_positionEasing ) );
 			CPRequestActivation( newPoint, wasPinchOut );
+			if (m_currentCameraPoint != newPoint)
+				return;
+			iTween.MoveTo( m_activeCamera.transform.gameObject, iTween.Hash( "position", newPoint.CameraTransform.transform, "time", newPoint.m_positionTransitionTime, "easetype", newPoint.m_positionEasing ) );
 
-			CameraPointSpecificEvents();
+			CameraPointSpecificEvents(newPoint);
 		}
 		
 		IEnumerator ExecutePath(List<CameraPointBehaviour> path) 
@@ -278,7 +280,7 @@ namespace CrimeLab
 			}
 
 			m_navigationHitPoint = Vector3.zero;
-			CameraPointSpecificEvents();
+			CameraPointSpecificEvents(path[0]);
 		}
 
 		// Here we calculate the path to our current target point

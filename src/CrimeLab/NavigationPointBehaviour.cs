@@ -130,12 +130,9 @@ namespace CrimeLab
                 bool shouldToggleInteraction = true;
 
                 Component interactionObject = (Component)interaction;
-                if(interactionObject != null)
+                if(interactionObject == null)
                 {
-                    if((interactionObject.gameObject == null))
-                    {
-                        shouldToggleInteraction = false;
-                    }
+                    shouldToggleInteraction = false;
                 }
 
                 if(shouldToggleInteraction == true)

@@ -29,7 +29,16 @@ namespace CrimeLab
 		private IEnumerator ShowUntilDismissed(Show3DObjectReaction reaction, GameObject shown)
 		{
 			bool dismissed = false;
-			Action dismiss = () => dismissed = true;
+			Action dismiss = null;
+			dismiss = () =>
+			{
+				dismissed = true;
+				DismissToastsAndMonologues.Dismiss -= dismiss;
+				if (shown)
+				{
+					shown.SetActive(false);
+				}
+			};
 			DismissToastsAndMonologues.Dismiss += dismiss;
 
 			shown.SetActive(true);
@@ -42,9 +51,6 @@ namespace CrimeLab
 			{
 				yield return null;
 			}
-
-			DismissToastsAndMonologues.Dismiss -= dismiss;
-			shown.SetActive(false);
 		}
 	}
 }

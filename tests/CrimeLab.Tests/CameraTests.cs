@@ -175,11 +175,15 @@ namespace CrimeLab.Tests
 		[Fact]
 		public void LocksTheListToCompleteAndReactionsDecideWhereTheCameraMayGo()
 		{
-			ManualInteraction lockB = null, goToB = null, back = null;
+			ManualInteraction lockB = null, goToB = null, back = null, goToLockedB = null;
 			LoadLevel(() =>
 			{
 				lockB = Add<ManualInteraction>("Lock B");
 				Add<LockNavigationPointReaction>("Lock").SetField("m_trigger", lockB).m_navPointCamera = m_b;
+				goToLockedB = Add<ManualInteraction>("Go to locked B");
+				var keepLocked = Triggered<MoveToCameraPointReaction>("Move to locked B", goToLockedB);
+				keepLocked._newCameraPoint = m_b;
+				keepLocked.m_autoUnlock = false;
 				goToB = Add<ManualInteraction>("Go to B");
 				Triggered<MoveToCameraPointReaction>("Move", goToB)._newCameraPoint = m_b;
 				back = Add<ManualInteraction>("Back");
@@ -198,6 +202,9 @@ namespace CrimeLab.Tests
 			PlayerLoop.Step();
 			Tap(m_b);
 			AssertCameraAt(m_a);
+			goToLockedB.Fire();
+			PlayerLoop.Run(2f);
+			AssertCameraAt(m_a);
 			goToB.Fire();
 			PlayerLoop.Run(2f);
 			AssertCameraAt(m_b);
@@ -209,6 +216,36 @@ namespace CrimeLab.Tests
 			back.Fire();
 			PlayerLoop.Run(2f);
 			AssertCameraAt(m_b);
+		}
+
+		[Fact]
+		public void ACompoundAreaIsTappedAtItsOwnShapeAndAnInterestingPointsViewFollowsTheObjectItIsOn()
+		{
+			NavigationPointBehaviour e = null;
+			GameObject car = null, carView = null;
+			LoadLevel(() =>
+			{
+				var area = AddTarget("E", 3f, 0.5f);
+				area.transform.position = new Vector3(3f, 0.5f, 10f);
+				area.transform.parent = m_nav.transform;
+				area.AddComponent<ClickableCircleShape>().m_position = new Vector3(3f, 0f, 10f);
+				area.AddComponent<CompoundClickableArea>();
+				area.AddComponent<CameraPoint>();
+				e = area.AddComponent<NavigationPointBehaviour>().SetField("m_cameraTransformPoint", new GameObject("E view"));
+				e.AccessPoints.Add(m_a);
+				m_a.AccessPoints.Add(e);
+				car = new GameObject("Car");
+				carView = new GameObject("Car view");
+				Add<InterestingPointBehaviour>("Car point").SetField("m_cameraTransformPoint", carView)
+					.SetField("m_childTransformsToThisObject", car.transform).SetField("m_viewPoints", new CameraPointBehaviour[] { m_b });
+			});
+
+			Tap(e);
+			car.transform.position = new Vector3(0f, 0f, 5f);
+
+			AssertCameraAt(e);
+			Assert.Equal(car.transform.position, carView.transform.position);
+			Assert.Empty(Errors);
 		}
 
 		[Fact]
