@@ -27,7 +27,7 @@ namespace CrimeLab
 			m_evidenceInfoListener = FindObjectOfType<CrimeLab.Investigation.EvidencePanel.EvidenceInfoListener>();
 			// Set up our object stuff
 			
-			m_evidenceInspector.InspectorClosed += delegate { 
+			Action closed = delegate { 
 				if (m_navManager.CurrentCameraPoint == this)
 				{
 					foreach(var accessPoints in m_pointsThatCanAccessThis)
@@ -39,6 +39,8 @@ namespace CrimeLab
 					}
 				}
 			};
+			m_evidenceInspector.InspectorClosed += closed;
+			Belviro.Core.ComponentEvents.Get(gameObject).Destroyed += () => m_evidenceInspector.InspectorClosed -= closed;
 
 			if(m_evidenceObject){
 				Locked = true;
@@ -120,7 +122,8 @@ namespace CrimeLab
 		}
 
 		private bool EvidencePanelVisible() {
-			
+			if (!m_evidenceObject)
+				return true;
 			Vector3 dir = m_evidenceObject.PanelPoint.position - m_mainCamera.position; 					// this can provide the direction
 			Ray ray = new Ray(m_mainCamera.position, dir);													// make a ray
 			RaycastHit hit;																					// make a RayCastHit

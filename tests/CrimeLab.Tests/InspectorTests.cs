@@ -332,7 +332,7 @@ namespace CrimeLab.Tests
 
 			Assert.False(m_inspector.isOpen);
 			Assert.True(OpenUI == null);
-			Assert.True(m_knife.activeSelf && !m_knifeModel.activeSelf);
+			Assert.True(m_knife.activeSelf && !m_knifeModel.activeSelf && !m_light.activeSelf);
 			Assert.Equal(0, m_objectCamera.cullingMask);
 			AssertCameraAt(m_a);
 
@@ -371,6 +371,31 @@ namespace CrimeLab.Tests
 			Assert.True(m_drawerHotspot.activeSelf && m_drawer.activeSelf);
 			Assert.Equal(-1, (int)events.eventReceiverMask);
 			AssertCameraAt(m_a);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
+		public void ClosingWhileAHoldTurnsIntoAScanLeavesNoScanRunningAndAPointWithoutAnObjectIsVisitedPlainly()
+		{
+			LoadLevel(() => m_knifePoint.SetField("m_evidenceObject", null));
+			Inspect(m_drawer);
+			Input.SetTouch(0, ScreenPointOf(m_drawerArea));
+			PlayerLoop.Run(0.1f);
+			Input.SetTouch(1, Through(m_uiCamera, OpenUI.CloseButton.gameObject));
+			PlayerLoop.Step();
+			Input.EndTouch(1);
+			PlayerLoop.Run(1f);
+			Input.EndTouch(0);
+			PlayerLoop.Run(2f);
+
+			Assert.False(m_inspector.isOpen);
+			AssertCameraAt(m_a);
+			int scanning = 0;
+			m_inspector.ScanInProgress += () => scanning++;
+			PlayerLoop.Run(1f);
+			Assert.Equal(0, scanning);
+			Tap(ScreenPointOf(m_knifePoint.gameObject));
+			AssertCameraAt(m_knifePoint);
 			Assert.Empty(Errors);
 		}
 

@@ -189,6 +189,7 @@ namespace CrimeLab.Investigation
             m_camera = null;
 
             m_alreadyOpen = false;
+            Scanning = false;
 
             if (m_evidenceInspectorUI.gameObject)
             {
@@ -233,6 +234,7 @@ namespace CrimeLab.Investigation
             EvidenceInspectionObject evidenceInspectionObject = m_currentInspectionObject as EvidenceInspectionObject;
 
             ToggleUIGameObjects(true, evidenceInspectionObject.ObjectInScene);
+            ToggleUIGameObjects(false, m_lights);
             ToggleUserInteractions(false, evidenceInspectionObject.EvidenceInspectorObject.gameObject);
             m_currentActiveEvidenceObject.gameObject.SetActive(false);
             m_currentActiveEvidenceObject = null;
