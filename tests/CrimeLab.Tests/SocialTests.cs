@@ -386,6 +386,10 @@ namespace CrimeLab.Tests
 			Assert.True(google.GetProfilePicFor("110000000000000000002", (info, succeeded) => alex = succeeded ? info : null));
 			Assert.True(Until(() => alex != null));
 			Assert.NotNull(alex.ProfilePic);
+			UserInfo again = null;
+			Assert.True(google.GetProfilePicFor("110000000000000000002", (info, succeeded) => again = succeeded ? info : null));
+			Assert.True(Until(() => again != null));
+			Assert.Same(alex.ProfilePic, again.ProfilePic);
 
 			Assert.True(Post(done => google.PostShare("Can you crack this case?", "https://share.example/q", null, done)));
 			Assert.Contains("Google+: shared link https://share.example/q: Can you crack this case? to  from [{\"m_GooglePlusID\":\"110000000000000000001\",\"m_DisplayName\":\"Test Player\"}]", Logged);

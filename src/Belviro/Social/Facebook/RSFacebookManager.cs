@@ -64,14 +64,14 @@ public class RSFacebookManager : SocialProviderManagerBase<FacebookProviderBase>
 
 	public bool PostShare(string message, string photoUrl, string localImageDataPath, OnSharePostedHandler callback) {
 		if (Provider == null) {
-			return true;
+			return false;
 		}
 		return Provider.PostShare(message, photoUrl, localImageDataPath, callback);
 	}
 
 	public bool PostShare(string[] userIds, string message, string photoUrl, string localImageDataPath, OnSharePostedHandler callback) {
 		if (Provider == null) {
-			return true;
+			return false;
 		}
 		return Provider.PostShare(userIds, message, photoUrl, localImageDataPath, callback);
 	}

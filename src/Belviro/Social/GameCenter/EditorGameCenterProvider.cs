@@ -162,7 +162,7 @@ public class EditorGameCenterProvider : SocialScoreProviderBase {
 		TelemetryParams telemetryParams = new TelemetryParams ("Authentication", success.ToString());
 		if (success) {
 			telemetryParams.Add ("GCUserName", UnityEngine.Social.localUser.userName);
-			telemetryParams.Add ("GCID", Hash.ComputeHash(UnityEngine.Social.localUser.userName, Hash.Algorithm.SHA256, "Belviro"));
+			telemetryParams.Add ("GCID", Hash.ComputeHash(UnityEngine.Social.localUser.id, Hash.Algorithm.SHA256, "Belviro"));
 		}
 		SingletonManager.Get<TelemetryManager> ().LogEvent ("GameCenter", telemetryParams);
 		

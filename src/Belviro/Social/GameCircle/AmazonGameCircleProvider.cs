@@ -277,6 +277,11 @@ namespace Belviro.Social.GameCircle
                     m_profileInfo.Add(unityUser.id, userInfo);
                 }
 
+                if (userInfo.ProfilePic != null)
+                {
+                    Destroy(userInfo.ProfilePic);
+                }
+
                 if (unityUser.image != null)
                 {
                     Logging.Log("AmazonGameCircleProvider: UpdateUserInfo: unityFriend.image != null");

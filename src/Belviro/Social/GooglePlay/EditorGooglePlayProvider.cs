@@ -10,6 +10,8 @@ namespace Belviro.Social.GooglePlay
 {
     public class EditorGooglePlayProvider : GooglePlayProviderBase
     {
+        private bool m_isLoggedIn;
+
         public EditorGooglePlayProvider() : base()
         {
         }
@@ -26,7 +28,7 @@ namespace Belviro.Social.GooglePlay
         {
             get
             {
-                bool loggedIn = false;
+                bool loggedIn = m_isLoggedIn;
                 return loggedIn;
             }
         }
@@ -50,6 +52,7 @@ namespace Belviro.Social.GooglePlay
         public override void Login(SocialProviderDelegate callback)
         {
             Logging.Log("EditorGooglePlayProvider: Login");
+            m_isLoggedIn = true;
             this.OnLoggedIn(true);
             if (callback != null)
             {
@@ -69,6 +72,7 @@ namespace Belviro.Social.GooglePlay
 
         public override void Logout()
         {
+            m_isLoggedIn = false;
         }
 
         public override bool RefreshInfo(SocialProviderDelegate callback)
@@ -101,12 +105,12 @@ namespace Belviro.Social.GooglePlay
 
         public override bool PostShare(string message, string photoUrl, string localImageDataPath, OnSharePostedHandler callback)
         {
-            return true;
+            return false;
         }
 
         public override bool PostShare(string[] userIds, string message, string photoUrl, string localImageDataPath, OnSharePostedHandler callback) 
         {
-            return true;
+            return false;
         }
 
         private void UpdateUserInfo( IEnumerable<UnityEngine.SocialPlatforms.IUserProfile> profiles )

@@ -518,6 +518,10 @@ namespace Belviro.Social.GooglePlay
 				{
 					StartCoroutine(LoadProfileImageByID(userId, true, callback));
 				}
+				else
+				{
+					callback(m_profileInfo[userId], true);
+				}
 			}
 
 			return true;

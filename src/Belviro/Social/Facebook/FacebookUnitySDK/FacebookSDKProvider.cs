@@ -113,6 +113,9 @@ public class FacebookSDKProvider : FacebookSDKProviderBase {
 					}
 				}
 				if(!permissionsOk) {
+					if(callback!=null) {
+						callback(false, string.Empty, null);
+					}
 					return;
 				}
 				CallbackForFBSendAppRequests(to, message, filters, excludeIds, maxRecipients, data, title, callback);
@@ -144,6 +147,9 @@ public class FacebookSDKProvider : FacebookSDKProviderBase {
 					}
 				}
 				if(!permissionsOk) {
+					if(callback!=null) {
+						callback(false);
+					}
 					return;
 				}
 				CallbackForFBSharePost(to, message, photoUrl, imageData, callback);

@@ -150,7 +150,7 @@ public abstract class FacebookSDKProviderBase : FacebookProviderBase {
 		m_refreshInfoCallbacks.Clear();
 		foreach (SocialProviderDelegate callback in callbacks) {
 			if (callback != null) {
-				callback(response != null);
+				callback(response != null && !string.IsNullOrEmpty(response.id));
 			}
 		}
 	}

@@ -228,7 +228,7 @@ namespace Belviro.Social.Facebook.Providers
 
             StartCoroutine("RefreshInfoCoroutine", fbRequestInfoParams);
 
-            return false;
+            return true;
         }
         public override void CheckForRequests()
         {
@@ -492,7 +492,7 @@ namespace Belviro.Social.Facebook.Providers
                     }
                     else
                     {
-                        FBMeRequestCallback(error, result);
+                        successfullyCompleted = FBMeRequestCallback(error, result);
                     }
 
                     isWaiting = false;
@@ -511,7 +511,7 @@ namespace Belviro.Social.Facebook.Providers
             Logging.Log("P31FacebookProvider: RefreshInfo: exit");
         }
 
-        private void FBMeRequestCallback(string error, object result)
+        private bool FBMeRequestCallback(string error, object result)
         {
             try
             {
@@ -521,7 +521,7 @@ namespace Belviro.Social.Facebook.Providers
                 if (profileRequestResponse == null)
                 {
                     Logging.LogError("P31FacebookProvider: FBMeRequestCallback: Failed to parse JSON: " + Json.jsonEncode(result));
-                    return;
+                    return false;
                 }
 
                 UserInfo userInfo = null;
@@ -571,7 +571,7 @@ namespace Belviro.Social.Facebook.Providers
                 if (profileRequestResponse.friends == null)
                 {
                     Logging.LogError("P31FacebookProvider: FBMeRequestCallback: friends == null ");
-                    return;
+                    return true;
                 }
 
                 foreach (var friend in profileRequestResponse.friends.data)
@@ -611,11 +611,12 @@ namespace Belviro.Social.Facebook.Providers
                 }
 
                 FireOnProfilesUpdated();
-
+                return true;
             }
             catch (Exception e)
             {
                 Logging.LogError("P31FacebookProvider: FBMeRequestCallback: Exception: " + e);
+                return false;
             }
         }
 

@@ -622,6 +622,12 @@ namespace Belviro.Social.Twitter.Providers
             if (twitterUserObject == null)
             {
                 Logging.LogError("P31Twitter: GetProfilePicCoroutine: RequestResultObject failed to deserialise as a 'TwitterUserObject'");
+
+                if (requestProfilePicParams.Callback != null)
+                {
+                    requestProfilePicParams.Callback(userInfo, false);
+                }
+
                 yield break;
             }
 
@@ -769,6 +775,7 @@ namespace Belviro.Social.Twitter.Providers
                     message = message + " " + requestPostShareParams.PhotoUrl;
                 }
 
+                bool sent = true;
                 foreach (var userId in requestPostShareParams.To)
                 {
                     if (string.IsNullOrEmpty(userId))
@@ -788,11 +795,12 @@ namespace Belviro.Social.Twitter.Providers
                     };
 
                     yield return StartCoroutine("AddAndWaitForRequestCoroutine", requestParams);
+                    sent &= requestParams.RequestResult;
                 }
 
                 if (requestPostShareParams.Callback != null)
                 {
-                    requestPostShareParams.Callback(true);
+                    requestPostShareParams.Callback(sent);
                 }
             }
             else if (string.IsNullOrEmpty(requestPostShareParams.LocalImageDataPath))
