@@ -27,6 +27,10 @@ namespace Belviro
 				else
 				{
 					StopCoroutine("CheckSceneCoroutine");
+					foreach (DebugRenderCollider drc in Resources.FindObjectsOfTypeAll(typeof(DebugRenderCollider)))
+					{
+						Destroy(drc);
+					}
 				}
 			}
 		}

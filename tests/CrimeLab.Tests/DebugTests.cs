@@ -230,6 +230,10 @@ namespace CrimeLab.Tests
 				new Vector3(0.5f, -0.5f, -1f), new Vector3(0.5f, -0.5f, 1f), new Vector3(0.5f, 0.5f, -1f), new Vector3(0.5f, 0.5f, 1f),
 				new Vector3(1.5f, -0.5f, -1f), new Vector3(1.5f, -0.5f, 1f), new Vector3(1.5f, 0.5f, -1f), new Vector3(1.5f, 0.5f, 1f),
 			}, corners);
+
+			SingletonManager.Get<DebugRenderColliderManager>().ShouldRenderColliders = false;
+			PlayerLoop.Run(0.1f);
+			Assert.Empty(main.GetComponent<BoundBoxesDrawLines>().Outlines);
 		}
 	}
 }
