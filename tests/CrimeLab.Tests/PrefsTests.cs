@@ -122,6 +122,24 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
+		public void AzureCloudNeitherLoadsNorOverwritesASaveWhoseFileCannotBeRead()
+		{
+			using var server = new GameServer();
+			BootReady(AddAzure);
+			server.ServeSavesAsFiles = true;
+			server[DeviceIdManager.DeviceId] = string.Empty;
+			Restart();
+			var prefs = BootReady(AddAzure);
+			Assert.Contains("AzureCloudPlayerPrefsProvider: LoadCoroutine: Failed to download", Errors);
+
+			prefs.SetString("Name", "Ann");
+			prefs.Save();
+			PlayerLoop.Run(40f);
+			Assert.False(Uploaded());
+			Assert.Equal(string.Empty, server[DeviceIdManager.DeviceId]);
+		}
+
+		[Fact]
 		public void AzureCloudCarriesOnLocallyWhileTheServerIsDownAndUploadsOnceItIsBack()
 		{
 			var prefs = BootReady(AddAzure);

@@ -872,7 +872,7 @@ namespace Belviro.PlayerPrefs.Providers
                     //update our copy when we received it earlier
                     LastDownloaded = DateTime.UtcNow;
 
-                    cloudThreadParameter.Succeeded = true;
+                    cloudThreadParameter.Succeeded = cloudThreadParameter.CloudData != null;
                 }
                 else if (string.IsNullOrEmpty(response.FileUrl) == false)
                 {
@@ -919,7 +919,7 @@ namespace Belviro.PlayerPrefs.Providers
                     cloudThreadParameter.CloudData = RESTfulApi.GetItem<PlayerPrefs.Providers.Data.CloudData>(response.FileUrl, bestRequestDetails);
 
                     LastDownloaded = DateTime.UtcNow;
-                    cloudThreadParameter.Succeeded = true;
+                    cloudThreadParameter.Succeeded = cloudThreadParameter.CloudData != null;
                 }
                 else if (String.IsNullOrEmpty(response.Data) == true)
                 {
@@ -1031,7 +1031,7 @@ namespace Belviro.PlayerPrefs.Providers
                 LastUploaded = DateTime.UtcNow;
 
                 //Update the user Id if necessary
-                if ((response.UserId != Guid.Empty) && (response.UserId != UserId))
+                if ((hasReceivedDifferentIds == false) && (response.UserId != Guid.Empty) && (response.UserId != UserId))
                 {
                     Logging.Log("AzureCloudPlayerPrefsProvider: Detected UserId has changed (old = " + UserId + ", new = " + response.UserId + ")");
                     UserId = response.UserId;
@@ -1062,6 +1062,10 @@ namespace Belviro.PlayerPrefs.Providers
                 
                 Logging.Log("AzureCloudPlayerPrefsProvider: SavePlayerPrefsToAzure: Finished");
 
+                if ((hasReceivedDifferentIds == true) || (response.HasSaved == false))
+                {
+                    return false;
+                }
             }
             catch (Exception exception)
             {
