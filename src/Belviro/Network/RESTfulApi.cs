@@ -31,11 +31,7 @@ namespace Belviro.Network
 			{
 				handler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 			}
-			if (details.ValidateServerCertificate == ValidateServerCertificate.None)
-			{
-				handler.ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => true;
-			}
-			else
+			if (details.ValidateServerCertificate == ValidateServerCertificate.Check)
 			{
 				handler.SslProtocols = details.SslProtocol;
 			}

@@ -1,7 +1,7 @@
 namespace Belviro.Network
 {
 	/// <summary>
-	/// Whether a call checks the server's certificate.
+	/// Whether a call (over https) also holds the server to the settings' SSL protocol; its certificate is always checked.
 	/// </summary>
 	public enum ValidateServerCertificate
 	{
