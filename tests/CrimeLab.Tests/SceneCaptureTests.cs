@@ -1,5 +1,8 @@
+using System;
+using System.Reflection;
 using Belviro.Core;
 using Belviro.SceneCapture;
+using Fabric;
 using UnityEngine;
 using Xunit;
 
@@ -47,6 +50,54 @@ namespace CrimeLab.Tests
 			PlayerLoop.Run(0.5f);
 
 			Assert.Single(Logged.FindAll(line => line == "opened"));
+		}
+
+		[Fact]
+		public void AReferenceIsRestoredToItsOwnObjectAmongOthersOfTheSamePath()
+		{
+			ManualInteraction storm = null, save = null;
+			Action build = () =>
+			{
+				Add<EventManager>("Audio");
+				var state = Add<FabricEventsState>("Weather").SetField("m_trigger", Add<SceneLoadedInteraction>("Loaded"));
+				storm = Add<ManualInteraction>("Storm");
+				var calm = Sound("Weather", "Calm");
+				var rain = Sound("Weather", "Rain").SetField("m_trigger", storm);
+				state.SetField("m_StateGroup", States(calm, Sound("CalmBack", "CalmResume"), rain, Sound("RainBack", "RainResume")));
+				save = Add<ManualInteraction>("Save");
+				Add<SaveCaptureReaction>("Saver").SetField("m_trigger", save);
+			};
+			Load("Street", build);
+			storm.Fire();
+			save.Fire();
+			PlayerLoop.Step();
+
+			Load("Street", build);
+			PlayerLoop.Step();
+			Assert.Contains("Fabric: RainResume", Logged);
+			Assert.DoesNotContain("Fabric: CalmResume", Logged);
+		}
+
+		private static FabricEventsReaction Sound(string name, string audioEvent)
+		{
+			return Add<FabricEventsReaction>(name).SetField("m_events", new[] { audioEvent });
+		}
+
+		/// <summary>
+		/// An audio state's list: on load it replays the restore that follows the trigger that fired last.
+		/// </summary>
+		private static Array States(params FabricEventsReaction[] triggerThenRestore)
+		{
+			var type = typeof(FabricEventsState).GetNestedType("State", BindingFlags.NonPublic);
+			var states = Array.CreateInstance(type, triggerThenRestore.Length / 2);
+			for (int i = 0; i < states.Length; ++i)
+			{
+				object state = Activator.CreateInstance(type);
+				type.GetField("Trigger").SetValue(state, triggerThenRestore[2 * i]);
+				type.GetField("Restore").SetValue(state, triggerThenRestore[2 * i + 1]);
+				states.SetValue(state, i);
+			}
+			return states;
 		}
 
 		[Fact]

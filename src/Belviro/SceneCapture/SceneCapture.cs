@@ -173,7 +173,8 @@ namespace Belviro.SceneCapture
 		}
 
 		/// <summary>
-		/// A scene object's place: the path of its GameObject, and for a component its type and index among those on it.
+		/// A scene object's place: the path of its GameObject, and for a component its type and index among those on it,
+		/// counted on from those of the same type on the objects found before it under the same path.
 		/// </summary>
 		internal static string IdentityOf(UnityEngine.Object reference)
 		{
@@ -182,7 +183,20 @@ namespace Belviro.SceneCapture
 			{
 				var type = component.GetType();
 				var sameType = Array.FindAll(component.GetComponents<Component>(), c => c.GetType() == type);
-				return PathOf(component.transform) + ":" + type.FullName + "#" + Array.IndexOf(sameType, component);
+				int index = Array.IndexOf(sameType, component);
+				string path = PathOf(component.transform);
+				foreach (GameObject other in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
+				{
+					if (other == component.gameObject)
+					{
+						break;
+					}
+					if (PathOf(other.transform) == path)
+					{
+						index += Array.FindAll(other.GetComponents<Component>(), c => c.GetType() == type).Length;
+					}
+				}
+				return path + ":" + type.FullName + "#" + index;
 			}
 			var go = reference as GameObject;
 			return go != null ? PathOf(go.transform) : null;
@@ -195,6 +209,7 @@ namespace Belviro.SceneCapture
 				return null;
 			}
 			string[] parts = identity.Split(':');
+			int skipped = 0;
 			foreach (GameObject go in Resources.FindObjectsOfTypeAll(typeof(GameObject)))
 			{
 				if (PathOf(go.transform) != parts[0])
@@ -207,8 +222,12 @@ namespace Belviro.SceneCapture
 				}
 				string[] typeAndIndex = parts[1].Split('#');
 				var matches = Array.FindAll(go.GetComponents<Component>(), c => c.GetType().FullName == typeAndIndex[0]);
-				int index = int.Parse(typeAndIndex[1]);
-				return index < matches.Length ? matches[index] : null;
+				int index = int.Parse(typeAndIndex[1]) - skipped;
+				if (index < matches.Length)
+				{
+					return matches[index];
+				}
+				skipped += matches.Length;
 			}
 			return null;
 		}
