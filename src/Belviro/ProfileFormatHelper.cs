@@ -25,7 +25,7 @@ namespace Belviro
 				int human = Mathf.FloorToInt(length / Mathf.Pow(1024, log));
 				return string.Format("{0} = {1}{2}", name, human, ByteSuffix[log]);
 			}
-			return string.Format("{0}(0) = 0B", name);
+			return string.Format("{0} = 0B", name);
 		}
 	}
 }

@@ -46,7 +46,9 @@ namespace Belviro.Core
 		public void Delete()
 		{
 			Data = new GameData();
+			LastModified = DateTime.MinValue;
 			m_prefs.SetString(m_key, string.Empty);
+			m_prefs.SetString(m_key + ".Saved", string.Empty);
 			m_prefs.Save();
 		}
 	}

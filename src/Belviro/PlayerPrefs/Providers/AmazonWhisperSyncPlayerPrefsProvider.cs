@@ -88,6 +88,12 @@ namespace Belviro.PlayerPrefs.Providers
             AGSWhispersyncClient.OnNewCloudDataEvent -= AGSWhispersyncClient_OnNewCloudDataEvent;
             AGSWhispersyncClient.OnSyncFailedEvent -= AGSWhispersyncClient_OnSyncFailedEvent;
             AGSWhispersyncClient.OnThrottledEvent -= AGSWhispersyncClient_OnThrottledEvent;
+
+            var gameCircleManager = SingletonManager.Get<AmazonGameCircleManager>();
+            if (gameCircleManager != null)
+            {
+                gameCircleManager.OnAuthenticateComplete -= AmazonGameCirclePlayerPrefsProvider_OnAuthenticateComplete;
+            }
         }
 
         protected override string ProviderName
