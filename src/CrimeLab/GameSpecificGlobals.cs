@@ -23,6 +23,7 @@ namespace CrimeLab
 			if(GameGlobals != null && GameGlobals != this)
 			{
 				Destroy(this.gameObject);
+				return;
 			}
 
 			GameGlobals = this;
@@ -35,7 +36,10 @@ namespace CrimeLab
 				Destroyed();
 			}
 			Destroyed = null;
-			GameGlobals = null;
+			if (GameGlobals == this)
+			{
+				GameGlobals = null;
+			}
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace CrimeLab.Tests
 		private Deduction m_weapon, m_motive;
 		private ClueMatcherFactory m_factory;
 		private ClueMatcherButton m_button;
-		private GameObject m_hotspot, m_markers, m_continue;
+		private GameObject m_hotspot, m_markers, m_continue, m_toastSpawn;
 		private ManualInteraction m_examine, m_swab, m_labResult;
 		private Transform m_prefabs;
 		private readonly RuntimeIdentity m_factoryIdentity = new RuntimeIdentity();
@@ -177,7 +177,7 @@ namespace CrimeLab.Tests
 			toast.SetField("m_grid", Child<UIGrid>(toast, "Grid")).SetField("m_title", Localised(toast, "Title", 0f, 60f))
 				.SetField("m_background", Box(Node("Background", toast.transform), 400f, 100f)).SetField("m_clueViewPrefab", clueView)
 				.SetField("m_questionPrefab", Prefab<UIWidget>("QuestionToastIcon"));
-			Add<ClueDiscoveryToastListener>("Toasts").SetField("m_spawnPoint", Node("ToastSpawn", ui, 0f, 430f).transform)
+			Add<ClueDiscoveryToastListener>("Toasts").SetField("m_spawnPoint", (m_toastSpawn = Node("ToastSpawn", ui, 0f, 430f)).transform)
 				.SetField("m_multiToastPrefab", toast).SetField("m_clueMatcherFactory", m_factoryIdentity);
 
 			// The clue matcher
@@ -214,6 +214,8 @@ namespace CrimeLab.Tests
 				.SetField("m_answeredQuestionSlotBg", Child<UISprite>(slots, "AnsweredBackground"))
 				.SetField("m_answeredAnalysisSlotBg", Child<UISprite>(slots, "AnsweredAnalysisBackground"))
 				.SetField("m_answeredQuestionSlotColor", Color.green).SetField("m_analysis", analysis);
+			slots.gameObject.AddComponent<QuestionClueSlotsGreenWhenAnswered>()
+				.SetField("m_sprites", new List<UISprite> { Child<UISprite>(slots, "Frame") }).SetField("m_green", Color.green);
 			var tooltip = Prefab<ClueTooltip>("Tooltip");
 			tooltip.SetField("m_label", Localised(tooltip, "Text", 0f, 0f)).SetField("m_gracePeriod", 0.2f)
 				.SetField("m_dragThreshold", 50f).SetField("m_up", 100f);
@@ -405,10 +407,16 @@ namespace CrimeLab.Tests
 		[Fact]
 		public void TheToastAnnouncesNewCluesAndQuestionsAndTheQuestionsMarkerOpensTheClueMatcherOnIt()
 		{
+			m_toastSpawn.SetActive(false);
 			m_examine.Fire();
 			Steps(3);
-			var toast = Object.FindObjectOfType<MultiToast>();
-			Assert.NotNull(toast);
+			m_swab.Fire();
+			m_labResult.Fire();
+			Steps(3);
+			m_toastSpawn.SetActive(true);
+			Steps(3);
+			var toast = Object.FindObjectsOfType<MultiToast>().Single();
+			Assert.True(m_lipstickClue.IsDiscovered);
 			Assert.Equal("New discoveries", TextOf(toast, "Title"));
 			Assert.True(m_bloodClue.IsDiscovered);
 			Assert.True(m_whoHeld.IsRaised);
@@ -529,6 +537,7 @@ namespace CrimeLab.Tests
 			Click(m_button.gameObject);
 			PlayerLoop.Run(0.6f);
 			Assert.Same(m_whoHeld, Matcher.QuestionClueSlots.Question);
+			Assert.Equal(Color.green, Matcher.QuestionClueSlots.GetComponentsInChildren<UISprite>().First(s => s.name == "Frame").color);
 			Assert.True(m_bloodClue.IsRelevant, "showing the answered question keeps its clues' relevance");
 			Assert.Equal("Solved", MenuViewOf(m_printClue).GetComponent<UISprite>().spriteName);
 			Assert.Equal("BloodType", MenuViewOf(m_bloodClue).GetComponent<UISprite>().spriteName);
@@ -553,6 +562,7 @@ namespace CrimeLab.Tests
 			Assert.False(counter.activeSelf);
 			m_examine.Fire();
 			Steps(3);
+			DismissToastsAndMonologues.Raise();
 			m_swab.Fire();
 			m_labResult.Fire();
 			Steps(3);
@@ -580,11 +590,25 @@ namespace CrimeLab.Tests
 		}
 
 		[Fact]
+		public void TheButtonOpensTheClueMatcherOnTheLatestRaisedQuestion()
+		{
+			m_whoDrank.RequestRaise();
+			Steps(3);
+			DismissToastsAndMonologues.Raise();
+			Steps(3);
+			Click(m_button.gameObject);
+			PlayerLoop.Run(0.6f);
+			Assert.Same(m_whoDrank, Matcher.QuestionClueSlots.Question);
+			Assert.Empty(Errors);
+		}
+
+		[Fact]
 		public void TheInvestigationsStateIsSavedAndRestoredWithTheLevel()
 		{
 			m_swab.Fire();
 			m_labResult.Fire();
 			Steps(2);
+			DismissToastsAndMonologues.Raise();
 			RevealAll();
 			m_knife.MarkDiscovered();
 			OpenClueMatcher(m_whoHeld);

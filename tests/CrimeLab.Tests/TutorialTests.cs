@@ -232,6 +232,9 @@ namespace CrimeLab.Tests
 			Fire(m_finish);
 			Assert.Equal(Vector3.zero, marker.localPosition);
 			Assert.Contains("second done", Logged);
+			Add<GameSpecificGlobals>("Globals");
+			PlayerLoop.Step();
+			Assert.Same(m_globals, GameSpecificGlobals.GameGlobals);
 			Assert.Empty(Errors);
 		}
 

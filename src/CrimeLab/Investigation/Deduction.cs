@@ -74,7 +74,11 @@ namespace CrimeLab.Investigation
                 Logging.LogError(string.Format("No Questions for Deduction \"{0}\"", this.name));
 
             foreach (var q in Questions)
+            {
+                var qCopy = q;
+                q.Answered += () => { if (QuestionAnswered != null) QuestionAnswered(qCopy); };
                 q.Answered += MaybeDeduce;
+            }
         }
 
         // was the last question we answered, our last question?  we are done!

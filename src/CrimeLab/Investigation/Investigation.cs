@@ -229,6 +229,11 @@ namespace CrimeLab.Investigation
                 cCopy.MadeIrrelevant += () =>
                 {
                     RemoveIrrelevantClueFromUnansweredQuestions(cCopy);
+
+                    if (ClueMadeIrrelevant != null)
+                    {
+                        ClueMadeIrrelevant(cCopy);
+                    }
                 };
             }
         }

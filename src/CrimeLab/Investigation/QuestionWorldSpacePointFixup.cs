@@ -53,7 +53,10 @@ namespace CrimeLab.Investigation {
 				if (m_parent.Length > 0) {
 					var q = GetComponent<Question>();
 					var p = m_points.Find(x => x.questionPoint.name.Equals(m_parent));
-					q.WorldSpacePoint = p.questionPoint;
+					if (p != null)
+						q.WorldSpacePoint = p.questionPoint;
+					else
+						m_parent = string.Empty;
 				}
 			}
 		}

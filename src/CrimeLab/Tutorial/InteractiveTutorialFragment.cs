@@ -44,6 +44,7 @@ namespace CrimeLab.Tutorial
     private void Start()
     {
       SceneCapture.SceneLoaded += new Action(this.AfterLoad);
+      ComponentEvents.Get(this.gameObject).Destroyed += (Action) (() => SceneCapture.SceneLoaded -= new Action(this.AfterLoad));
     }
 
     private void AfterLoad()

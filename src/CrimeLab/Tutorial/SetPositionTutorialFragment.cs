@@ -10,6 +10,7 @@ namespace CrimeLab.Tutorial
     private RuntimeIdentity m_position;
     private Vector3 m_resolvedPosition;
     private Vector3 m_previousPosition;
+    private bool m_moved;
 
     protected override bool Init()
     {
@@ -17,6 +18,9 @@ namespace CrimeLab.Tutorial
         return false;
       this.m_position.WhenResolved((Action<GameObject>) (go =>
       {
+        if (this.m_completed)
+          return;
+        this.m_moved = true;
         this.m_resolvedPosition = go.transform.localPosition;
         this.m_previousPosition = this.m_resolvedGameObject.transform.localPosition;
         this.m_resolvedGameObject.transform.localPosition = this.m_resolvedPosition;
@@ -26,7 +30,8 @@ namespace CrimeLab.Tutorial
 
     public override void Complete()
     {
-      this.m_resolvedGameObject.transform.localPosition = this.m_previousPosition;
+      if (this.m_moved)
+        this.m_resolvedGameObject.transform.localPosition = this.m_previousPosition;
       base.Complete();
     }
   }

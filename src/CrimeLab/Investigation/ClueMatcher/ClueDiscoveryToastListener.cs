@@ -84,8 +84,6 @@ namespace CrimeLab.Investigation.ClueMatcher
 
 			yield return null;
 
-			m_isProcessing = false;
-
 			while(!m_spawnPoint.gameObject.activeInHierarchy)
 			{
 				yield return null;
@@ -130,6 +128,10 @@ namespace CrimeLab.Investigation.ClueMatcher
 			
 			while(!done)
 				yield return null;
+
+			m_isProcessing = false;
+			if(m_queue.Count > 0)
+				StartCoroutine(ProcessQueue());
 		}
 	}
 }

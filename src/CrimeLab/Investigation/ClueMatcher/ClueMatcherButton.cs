@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using System.Linq;
 
 namespace CrimeLab.Investigation.ClueMatcher
 {
@@ -83,8 +82,7 @@ namespace CrimeLab.Investigation.ClueMatcher
 		public void MakeClueMatcher(Investigation i)
 		{
 			m_counter.Clear();
-			var question = i.Questions.First();
-			m_factory.MakeClueMatcher(i, question);
+			m_factory.MakeClueMatcher(i, null);
 		}
 	}
 }

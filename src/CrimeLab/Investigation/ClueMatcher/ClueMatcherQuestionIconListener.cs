@@ -44,6 +44,7 @@ namespace CrimeLab.Investigation.ClueMatcher
             };
 
             Belviro.SceneCapture.SceneCapture.SceneLoaded += initCreate;
+            Belviro.Core.ComponentEvents.Get(gameObject).Destroyed += () => Belviro.SceneCapture.SceneCapture.SceneLoaded -= initCreate;
         }
 
         void OnQuestionRaised(Investigation i, Question q)

@@ -28,12 +28,12 @@ namespace CrimeLab.Investigation.ClueMatcher
 
 		void Update()
 		{
-			m_cachedTransform.position = (m_viewTransform.TransformPoint(m_viewTransform.localPosition + m_upAmount));
+			m_cachedTransform.position = (m_viewTransform.TransformPoint(m_upAmount));
 		}
 
 		public IEnumerator Start()
 		{
-			m_cachedTransform.position = (m_viewTransform.TransformPoint(m_viewTransform.localPosition + m_upAmount));
+			m_cachedTransform.position = (m_viewTransform.TransformPoint(m_upAmount));
 
 			yield return new WaitForSeconds(m_gracePeriod);
 

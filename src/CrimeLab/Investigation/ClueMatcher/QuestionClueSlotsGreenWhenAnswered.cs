@@ -15,6 +15,10 @@ namespace CrimeLab.Investigation.ClueMatcher
 		{
 			QuestionClueSlots questionClueSlots = GetComponent<QuestionClueSlots>();
 			Question question = questionClueSlots.Question;
+			if (question.IsAnswered)
+			{
+				GoGreen();
+			}
 			question.Answered += GoGreen;
 			ComponentEvents events = Belviro.Core.ComponentEvents.Get(gameObject);
 			events.Destroyed += () => {question.Answered -= GoGreen;};
