@@ -16,7 +16,7 @@ namespace CrimeLab
         {
             if (Switch.Value > 0.01f)
             {
-                float temp = Mathf.SmoothStep(1f, Bloom.Value, Switch.Value);
+                float temp = Mathf.Min(Mathf.SmoothStep(1f, Bloom.Value, Switch.Value), 0.99f);
 
                 material.EnableKeyword("BLOOM_ON");
 

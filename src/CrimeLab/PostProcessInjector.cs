@@ -15,6 +15,10 @@ namespace CrimeLab
 		{
 			if (m_sceneTexture == null || m_sceneTexture.width != Screen.width || m_sceneTexture.height != Screen.height)
 			{
+				if (m_sceneTexture != null)
+				{
+					m_sceneTexture.Release();
+				}
 				m_sceneTexture = new RenderTexture(Screen.width, Screen.height, 24);
 			}
 

@@ -43,7 +43,7 @@ namespace CrimeLab
 
         static HashSet<Material> GetMaterialSet(IEnumerable<Renderer> renderers)
         {
-            return new HashSet<Material>(renderers.SelectMany(i => i.materials));
+            return new HashSet<Material>(renderers.SelectMany(i => i.sharedMaterials));
         }
 
         public bool IsMaterialExcluded(Material material)

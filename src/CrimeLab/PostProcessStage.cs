@@ -11,8 +11,11 @@ namespace CrimeLab
 
 		public RenderTexture Source { get; set; }
 
+		private RenderTexture m_passTexture;
+
 		/// <summary>
-		/// Blits Source through the material's pass into a texture 1/downsample of the screen's size (0: full size), which becomes the Source.
+		/// Blits Source through the material's pass into a texture 1/downsample of the screen's size (0: full size), which becomes the Source;
+		/// the texture of the stage's previous pass is released.
 		/// </summary>
 		public void PerformPass(int downsample, Material material, int pass)
 		{
@@ -20,7 +23,11 @@ namespace CrimeLab
 			RenderTexture destination = new RenderTexture(Screen.width / scale, Screen.height / scale, 0);
 
 			Graphics.Blit(Source, destination, material, pass);
-			Source = destination;
+			if (m_passTexture != null)
+			{
+				m_passTexture.Release();
+			}
+			Source = m_passTexture = destination;
 		}
 	}
 }

@@ -58,11 +58,12 @@ namespace UnityEngine
 
     public static class Profiler
     {
-        // Textures as uncompressed RGBA32; other objects count nothing.
+        // Textures as uncompressed RGBA32 (a released render texture nothing); other objects count nothing.
         public static int GetRuntimeMemorySize(Object o)
         {
             var texture = o as Texture;
-            return texture != null ? texture.width * texture.height * 4 : 0;
+            var renderTexture = o as RenderTexture;
+            return texture != null && (renderTexture == null || !renderTexture.released) ? texture.width * texture.height * 4 : 0;
         }
     }
 }

@@ -255,6 +255,14 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        // Frees the texture's memory (the profiler then counts nothing for it).
+        public void Release()
+        {
+            released = true;
+        }
+
+        internal bool released { get; private set; }
     }
 
     // Nothing is drawn: a blit records its source on the material as _MainTex, as Unity hands it to the shader.

@@ -82,7 +82,7 @@ namespace CrimeLab.Tests
 		public void TheChainRunsEachEffectOnItsStageAndPresetReactionsBlendFromWhereTheLastLeftOff()
 		{
 			ManualInteraction brighten = null, darken = null;
-			Material wall = null;
+			Material wall = null, statue = null;
 			Load("Chain", () =>
 			{
 				AddChain();
@@ -91,7 +91,14 @@ namespace CrimeLab.Tests
 				wall.SetFloat("Saturation", 0.5f);
 				Add<MeshRenderer>("Wall").sharedMaterial = wall;
 				brighten = Add<ManualInteraction>("Brighten");
-				PresetReaction("Bright", brighten, 1f, "Brightness", 1.5f, "BlurSwitch", 1f, "Blurriness", 0.8f, "Saturation", 0.5f);
+				statue = new Material();
+				statue.SetFloat("Saturation", 0.5f);
+				var model = Add<MeshRenderer>("Statue");
+				model.sharedMaterial = statue;
+				var identity = new RuntimeIdentity();
+				model.gameObject.AddComponent<ClaimRuntimeIdentity>().SetField("m_runtimeResolved", identity);
+				PresetReaction("Bright", brighten, 1f, "Brightness", 1.5f, "BlurSwitch", 1f, "Blurriness", 0.8f, "Saturation", 0.5f)
+					.GetComponent<PostProcessPresetGroup>().Model = identity;
 				darken = Add<ManualInteraction>("Darken");
 				PresetReaction("Dark", darken, 1f, "Brightness", -0.8f);
 			});
@@ -107,10 +114,15 @@ namespace CrimeLab.Tests
 			Assert.Equal(2f, Material.GetFloat("_Brightness"));
 			Assert.Equal(1.5f, Material.GetFloat("_Saturation"), 3);
 			Assert.Equal(1f, wall.GetFloat("Saturation"), 3);
+			Assert.Equal(0.5f, statue.GetFloat("Saturation"), 3);
 			Assert.True(Material.IsKeywordEnabled("BLUR_ON"));
 			Assert.Equal(0.8f, Material.GetFloat("_GlobalBlur"), 3);
 			Assert.Equal(Screen.width / 4, m_sceneStage.Source.width);
 			Assert.Same(sceneImage, Material.GetTexture("_MainTex"));
+			var blurred = m_sceneStage.Source;
+			PlayerLoop.Step();
+			Assert.Equal(0, Profiler.GetRuntimeMemorySize(blurred));
+			Assert.NotEqual(0, Profiler.GetRuntimeMemorySize(m_sceneStage.Source));
 
 			darken.Fire();
 			PlayerLoop.Run(0.5f);
@@ -205,6 +217,7 @@ namespace CrimeLab.Tests
 			});
 			var manager = SingletonManager.Get<QualityManager>();
 			Assert.True(Material.IsKeywordEnabled("BLOOM_ON"));
+			Assert.False(float.IsInfinity(Material.GetFloat("_BloomScale")));
 
 			PlayerLoop.Run(2.5f, 0.1f);
 			Assert.Equal(4, manager.Quality);
