@@ -340,7 +340,9 @@ namespace CrimeLab
 				m_setActiveOnCorrect.SetActive(loader.LoadNative<bool>("active"));
 			}
 
-			CanInteract = loader.LoadNative<bool>("CanInteract");
+			bool canInteract = loader.LoadNative<bool>("CanInteract");
+			while (CanInteract != canInteract)
+				CanInteract = canInteract;
 		}
 
 		/// <inheritdoc />

@@ -316,6 +316,10 @@ namespace CrimeLab.Tests
 			Assert.Single(m_inventory.View.itemSlots);
 			LoadLevel(extras, m_key, m_fuse);
 			PlayerLoop.Step();
+			door.GetComponent<ItemDropInteraction>().CanInteract = false;
+			DragItem(0, door);
+			Assert.False(openDoor.activeSelf);
+			door.GetComponent<ItemDropInteraction>().CanInteract = true;
 			DragItem(0, door);
 			Assert.True(openDoor.activeSelf);
 			Assert.Equal(0, m_inventory.InventoryCount);

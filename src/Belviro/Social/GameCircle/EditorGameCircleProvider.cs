@@ -210,7 +210,7 @@ namespace Belviro.Social.GameCircle
             if ( success == true )
             {
                 analyticsParams.Add( "GCUserName", GameCircleSocial.Instance.localUser.userName );
-                analyticsParams.Add( "GCID", Core.Crypto.Hash.ComputeHash( GameCircleSocial.Instance.localUser.userName, Core.Crypto.Hash.Algorithm.MD5, "Belviro" ) );
+                analyticsParams.Add( "GCID", Core.Crypto.Hash.ComputeHash( GameCircleSocial.Instance.localUser.id, Core.Crypto.Hash.Algorithm.MD5, "Belviro" ) );
             }
             Core.SingletonManager.Get<TelemetryManager>().LogEvent( "GameCircle", analyticsParams );
 
