@@ -15,7 +15,7 @@ namespace CrimeLab.Tutorial
 
     public override void Complete()
     {
-      Debug.Log((object) ((Object) this.gameObject).name);
+      Debug.Log(this.gameObject.name);
       foreach (ScannableArea scannableArea in this.m_resolvedGameObject.GetComponentsInChildren<ScannableArea>())
         scannableArea.enabled = true;
       base.Complete();

@@ -11,24 +11,24 @@ namespace CrimeLab.Tutorial
   {
     [SerializeField]
     private RuntimeIdentity m_evidenceInspectorFactor;
-    private TutorialSystem t;
+    private TutorialSystem m_tutorialSystem;
     [SerializeField]
     private List<TutorialSystem.MessageAtLocation> m_tutorialMessages = new List<TutorialSystem.MessageAtLocation>();
 
     private void Start()
     {
-      this.t = this.GetComponent<TutorialSystem>();
-      this.m_evidenceInspectorFactor.WhenResolved((Action<GameObject>) (go =>
+      this.m_tutorialSystem = this.GetComponent<TutorialSystem>();
+      this.m_evidenceInspectorFactor.WhenResolved(go =>
       {
         EvidenceInspectorStateListener component = go.GetComponent<EvidenceInspectorStateListener>();
         component.InspectorCreated += new Action<EvidenceInspectorUI>(this.InspectorCreated);
         component.InspectorDestroyed += new Action<EvidenceInspectorUI>(this.InspectorDestroyed);
-      }));
+      });
     }
 
     private void LookingAtHandEvent(EvidenceInspectorUI ei)
     {
-      this.StartCoroutine(this.ShowTutorial(ei, this.t));
+      this.StartCoroutine(this.ShowTutorial(ei, this.m_tutorialSystem));
     }
 
     private void InspectorCreated(EvidenceInspectorUI ei)
@@ -53,12 +53,12 @@ namespace CrimeLab.Tutorial
           yield return null;
         Vector3 pos = sys.Camera.WorldToViewportPoint(message.m_location.CurrentClaimant.transform.position);
         bool done = false;
-        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), (Action) (() => done = true));
+        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), () => done = true);
         while (!done)
           yield return null;
       }
       this.TutorialEnded();
-      if ((object) messages == (object) this.m_tutorialMessages)
+      if (messages == this.m_tutorialMessages)
         this.m_hasShown = true;
     }
   }

@@ -1,6 +1,5 @@
 using CrimeLab.Investigation;
 using Belviro.Core;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +16,7 @@ namespace CrimeLab.Tutorial
     private void Start()
     {
       TutorialSystem t = this.GetComponent<TutorialSystem>();
-      this.m_evidenceInspectorFactor.WhenResolved((Action<GameObject>) (go => go.GetComponent<EvidenceInspectorStateListener>().InspectorCreated += (Action<EvidenceInspectorUI>) (cm => this.StartCoroutine(this.ShowTutorial(cm, t)))));
+      this.m_evidenceInspectorFactor.WhenResolved(go => go.GetComponent<EvidenceInspectorStateListener>().InspectorCreated += cm => this.StartCoroutine(this.ShowTutorial(cm, t)));
     }
 
     private IEnumerator ShowTutorial(EvidenceInspectorUI cm, TutorialSystem sys)
@@ -33,13 +32,13 @@ namespace CrimeLab.Tutorial
           yield return null;
         Vector3 pos = sys.Camera.WorldToViewportPoint(message.m_location.CurrentClaimant.transform.position);
         bool done = false;
-        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), (Action) (() => done = true));
+        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), () => done = true);
         while (!done)
           yield return null;
       }
       this.TutorialEnded();
       cm.TutorialIsOverriding = false;
-      if ((object) messages == (object) this.m_tutorialMessages)
+      if (messages == this.m_tutorialMessages)
         this.m_hasShown = true;
     }
   }

@@ -17,17 +17,17 @@ namespace CrimeLab.Tutorial
     private void Start()
     {
       TutorialSystem t = this.GetComponent<TutorialSystem>();
-      this.m_evidenceInspectorFactor.WhenResolved((Action<GameObject>) (go =>
+      this.m_evidenceInspectorFactor.WhenResolved(go =>
       {
         EvidenceInfoListener factory = go.GetComponent<EvidenceInfoListener>();
-        Action<EvidencePanel> ShowTheTutorial = (Action<EvidencePanel>) null;
-        ShowTheTutorial = (Action<EvidencePanel>) (cm =>
+        Action<EvidencePanel> ShowTheTutorial = null;
+        ShowTheTutorial = cm =>
         {
           this.StartCoroutine(this.ShowTutorial(cm, t));
           factory.PanelCreated -= ShowTheTutorial;
-        });
+        };
         factory.PanelCreated += ShowTheTutorial;
-      }));
+      });
     }
 
     private IEnumerator ShowTutorial(EvidencePanel cm, TutorialSystem sys)
@@ -41,7 +41,7 @@ namespace CrimeLab.Tutorial
           yield return null;
         Vector3 pos = sys.Camera.WorldToViewportPoint(message.m_location.CurrentClaimant.transform.position);
         bool done = false;
-        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), (Action) (() => done = true));
+        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), () => done = true);
         while (!done)
           yield return null;
       }

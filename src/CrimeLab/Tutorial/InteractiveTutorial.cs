@@ -41,15 +41,14 @@ namespace CrimeLab.Tutorial
     private void InitFragments()
     {
       this.m_fragments = this.gameObject.GetComponentsInChildren<InteractiveTutorialFragment>();
-      RuntimeIdentity.WhenResolved(this.m_completeReaction, (Action<GameObject>) (go =>
+      RuntimeIdentity.WhenResolved(this.m_completeReaction, go =>
       {
         Reaction component = go.GetComponent<Reaction>();
         Reaction.AttachListener(component, this.m_completeMoment, new Action(this.StopFragments));
-      }));
-      foreach (InteractiveTutorialFragment m_fragment in this.m_fragments)
+      });
+      foreach (InteractiveTutorialFragment fragment in this.m_fragments)
       {
-        InteractiveTutorialFragment fc = m_fragment;
-        fc.Setup();
+        fragment.Setup();
       }
       this.m_alreadyExecuted = true;
     }
@@ -58,12 +57,12 @@ namespace CrimeLab.Tutorial
     {
       if (this.m_alreadyExecuted || this.Completed)
         return;
-      if ((UnityEngine.Object) this.m_overrideStartReaction != (UnityEngine.Object) null)
-        RuntimeIdentity.WhenResolved(this.m_overrideStartReaction, (Action<GameObject>) (go =>
+      if (this.m_overrideStartReaction != null)
+        RuntimeIdentity.WhenResolved(this.m_overrideStartReaction, go =>
         {
           Reaction component = go.GetComponent<Reaction>();
           component.AttachListener(this.m_startMoment, new Action(this.InitFragments));
-        }));
+        });
       else
         this.InitFragments();
     }
@@ -72,11 +71,10 @@ namespace CrimeLab.Tutorial
     {
       if (this.m_completed)
         return;
-      foreach (InteractiveTutorialFragment m_fragment in this.m_fragments)
+      foreach (InteractiveTutorialFragment fragment in this.m_fragments)
       {
-        InteractiveTutorialFragment fc = m_fragment;
-        if (!fc.HasDismissOverride)
-          fc.Complete();
+        if (!fragment.HasDismissOverride)
+          fragment.Complete();
       }
       if (this.AllFragmentsComplete != null)
         this.AllFragmentsComplete();

@@ -29,7 +29,7 @@ namespace CrimeLab.Tutorial
     {
       get
       {
-        return (UnityEngine.Object) this.m_overrideDisplayReaction != (UnityEngine.Object) null;
+        return this.m_overrideDisplayReaction != null;
       }
     }
 
@@ -37,14 +37,14 @@ namespace CrimeLab.Tutorial
     {
       get
       {
-        return (UnityEngine.Object) this.m_overrideDismissReaction != (UnityEngine.Object) null;
+        return this.m_overrideDismissReaction != null;
       }
     }
 
     private void Start()
     {
       SceneCapture.SceneLoaded += new Action(this.AfterLoad);
-      ComponentEvents.Get(this.gameObject).Destroyed += (Action) (() => SceneCapture.SceneLoaded -= new Action(this.AfterLoad));
+      ComponentEvents.Get(this.gameObject).Destroyed += () => SceneCapture.SceneLoaded -= new Action(this.AfterLoad);
     }
 
     private void AfterLoad()
@@ -58,39 +58,39 @@ namespace CrimeLab.Tutorial
     {
       if (this.m_alreadyExecuted || this.m_completed)
         return;
-      if ((UnityEngine.Object) this.m_affectedObject != (UnityEngine.Object) null)
+      if (this.m_affectedObject != null)
       {
-        this.m_affectedObject.WhenResolved((Action<GameObject>) (go =>
+        this.m_affectedObject.WhenResolved(go =>
         {
           this.m_resolvedGameObject = go;
-          RuntimeIdentity.WhenResolved(this.m_overrideDismissReaction, (Action<GameObject>) (react =>
+          RuntimeIdentity.WhenResolved(this.m_overrideDismissReaction, react =>
           {
             Reaction component = react.GetComponent<Reaction>();
             component.AttachListener(this.m_dismissMoment, new Action(this.Complete));
-          }));
-          if ((UnityEngine.Object) this.m_overrideDisplayReaction != (UnityEngine.Object) null)
-            RuntimeIdentity.WhenResolved(this.m_overrideDisplayReaction, (Action<GameObject>) (react =>
+          });
+          if (this.m_overrideDisplayReaction != null)
+            RuntimeIdentity.WhenResolved(this.m_overrideDisplayReaction, react =>
             {
               Reaction component = react.GetComponent<Reaction>();
               component.AttachListener(this.m_displayMoment, new Action(this.Execute));
-            }));
+            });
           else
             this.Execute();
-        }));
+        });
       }
       else
       {
-        RuntimeIdentity.WhenResolved(this.m_overrideDismissReaction, (Action<GameObject>) (react =>
+        RuntimeIdentity.WhenResolved(this.m_overrideDismissReaction, react =>
         {
           Reaction component = react.GetComponent<Reaction>();
           component.AttachListener(this.m_dismissMoment, new Action(this.Complete));
-        }));
-        if ((UnityEngine.Object) this.m_overrideDisplayReaction != (UnityEngine.Object) null)
-          RuntimeIdentity.WhenResolved(this.m_overrideDisplayReaction, (Action<GameObject>) (react =>
+        });
+        if (this.m_overrideDisplayReaction != null)
+          RuntimeIdentity.WhenResolved(this.m_overrideDisplayReaction, react =>
           {
             Reaction component = react.GetComponent<Reaction>();
             component.AttachListener(this.m_displayMoment, new Action(this.Execute));
-          }));
+          });
         else
           this.Execute();
       }

@@ -17,7 +17,7 @@ namespace CrimeLab.Tutorial
 
     private void Complete()
     {
-      ReactionDriver.Fire(this.m_completed, (MonoBehaviour) this);
+      ReactionDriver.Fire(this.m_completed, this);
       this.m_tutorial.AllFragmentsComplete -= new Action(this.Complete);
     }
   }

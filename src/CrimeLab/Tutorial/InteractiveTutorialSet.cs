@@ -31,29 +31,29 @@ namespace CrimeLab.Tutorial
       if (this.m_currentTutorial > 0)
         this.StartSet();
       else
-        this.m_startWhen.WhenResolved((Action<GameObject>) (go =>
+        this.m_startWhen.WhenResolved(go =>
         {
           this.m_start = go.GetComponent<Reaction>();
           this.m_start.Started += new Action(this.StartSet);
-        }));
+        });
     }
 
     public void StartSet()
     {
       if (this.m_currentTutorial >= this.m_tutorials.Length)
       {
-        if ((UnityEngine.Object) this.m_start != (UnityEngine.Object) null)
+        if (this.m_start != null)
           this.m_start.Started -= new Action(this.StartSet);
       }
       else
       {
-        if ((UnityEngine.Object) this.m_start != (UnityEngine.Object) null)
+        if (this.m_start != null)
           this.m_start.Started -= new Action(this.StartSet);
-        this.m_tutorials[this.m_currentTutorial].AllFragmentsComplete += (Action) (() =>
+        this.m_tutorials[this.m_currentTutorial].AllFragmentsComplete += () =>
         {
           ++this.m_currentTutorial;
           this.StartSet();
-        });
+        };
         this.m_tutorials[this.m_currentTutorial].StartFragments();
       }
     }

@@ -1,5 +1,4 @@
 using Belviro.Core;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,16 +15,16 @@ namespace CrimeLab.Tutorial
     private void Start()
     {
       TutorialSystem t = this.GetComponent<TutorialSystem>();
-      this.m_evidenceInspectorFactor.WhenResolved((Action<GameObject>) (go =>
+      this.m_evidenceInspectorFactor.WhenResolved(go =>
       {
         InventoryStateListener factory = go.GetComponent<InventoryStateListener>();
-        factory.Opened += (Action<InventoryManager>) (manager =>
+        factory.Opened += manager =>
         {
           if (manager.InventoryCount <= 0)
             return;
           this.StartCoroutine(this.ShowTutorial(t, factory));
-        });
-      }));
+        };
+      });
     }
 
     private IEnumerator ShowTutorial(TutorialSystem sys, InventoryStateListener listener)
@@ -41,7 +40,7 @@ namespace CrimeLab.Tutorial
           yield return null;
         Vector3 pos = sys.Camera.WorldToViewportPoint(message.m_location.CurrentClaimant.transform.position);
         bool done = false;
-        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), (Action) (() => done = true));
+        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), () => done = true);
         while (!done)
           yield return null;
       }

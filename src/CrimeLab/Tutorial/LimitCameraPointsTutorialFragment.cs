@@ -14,19 +14,19 @@ namespace CrimeLab.Tutorial
     {
       if (!base.Init())
         return false;
-      this.m_cameraPoint.WhenResolved((Action<GameObject>) (go =>
+      this.m_cameraPoint.WhenResolved(go =>
       {
         this.m_cameraPointBeh = go.GetComponent<CameraPointBehaviour>();
-        if ((bool) (UnityEngine.Object) this.m_cameraPointBeh && !(this.m_cameraPointBeh is EvidenceInspectionPointBehaviour))
+        if (this.m_cameraPointBeh && !(this.m_cameraPointBeh is EvidenceInspectionPointBehaviour))
           this.m_cameraPointBeh.Locked = false;
         this.m_resolvedGameObject.GetComponent<NavigationManager>().CanITransitionHere += new Func<CameraPointBehaviour, bool>(this.CanNavigate);
         Action<bool, CameraPointBehaviour> MovedForward = null;
-        MovedForward = (Action<bool, CameraPointBehaviour>) ((b, c) =>
+        MovedForward = (b, c) =>
         {
           this.m_resolvedGameObject.GetComponent<NavigationManager>().OnTransition -= MovedForward;
-        });
+        };
         this.m_resolvedGameObject.GetComponent<NavigationManager>().OnTransition += MovedForward;
-      }));
+      });
       return true;
     }
 
@@ -38,7 +38,7 @@ namespace CrimeLab.Tutorial
 
     private bool CanNavigate(CameraPointBehaviour cmp)
     {
-      return (UnityEngine.Object) cmp == (UnityEngine.Object) this.m_cameraPointBeh;
+      return cmp == this.m_cameraPointBeh;
     }
   }
 }

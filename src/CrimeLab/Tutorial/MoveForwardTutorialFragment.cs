@@ -1,5 +1,4 @@
 using Belviro.Core;
-using System;
 using UnityEngine;
 
 namespace CrimeLab.Tutorial
@@ -14,7 +13,7 @@ namespace CrimeLab.Tutorial
     {
       if (!base.Init())
         return false;
-      this.m_cameraPoint.WhenResolved((Action<GameObject>) (go => this.m_cameraPointBeh = go.GetComponent<CameraPointBehaviour>()));
+      this.m_cameraPoint.WhenResolved(go => this.m_cameraPointBeh = go.GetComponent<CameraPointBehaviour>());
       return true;
     }
   }

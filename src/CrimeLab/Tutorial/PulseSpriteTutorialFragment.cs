@@ -11,15 +11,15 @@ namespace CrimeLab.Tutorial
       if (!base.Init())
         return false;
       InteractiveTutorialFragment[] componentsInChildren = this.m_resolvedGameObject.GetComponentsInChildren<InteractiveTutorialFragment>(true);
-      this.m_spritePulseGo = componentsInChildren.Length <= 0 ? (GameObject) null : ((Component) componentsInChildren[0]).gameObject;
-      if ((Object) this.m_spritePulseGo != (Object) null)
+      this.m_spritePulseGo = componentsInChildren.Length <= 0 ? null : componentsInChildren[0].gameObject;
+      if (this.m_spritePulseGo != null)
         this.m_spritePulseGo.SetActive(true);
       return true;
     }
 
     public override void Complete()
     {
-      if ((Object) this.m_spritePulseGo != (Object) null)
+      if (this.m_spritePulseGo != null)
         this.m_spritePulseGo.SetActive(false);
       base.Complete();
     }

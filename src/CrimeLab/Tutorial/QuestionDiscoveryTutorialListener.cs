@@ -1,6 +1,5 @@
 using CrimeLab.Investigation.ClueMatcher;
 using Belviro.Core;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,16 +16,16 @@ namespace CrimeLab.Tutorial
     private void Start()
     {
       TutorialSystem t = this.GetComponent<TutorialSystem>();
-      this.m_evidenceInspectorFactor.WhenResolved((Action<GameObject>) (go =>
+      this.m_evidenceInspectorFactor.WhenResolved(go =>
       {
         ClueDiscoveryToastListener component = go.GetComponent<ClueDiscoveryToastListener>();
-        component.MultiToastCreated += (Action<MultiToast>) (mt =>
+        component.MultiToastCreated += mt =>
         {
-          if (!(bool) (UnityEngine.Object) mt.QuestionForClueMatcher)
+          if (!mt.QuestionForClueMatcher)
             return;
           this.StartCoroutine(this.ShowTutorial(t));
-        });
-      }));
+        };
+      });
     }
 
     private IEnumerator ShowTutorial(TutorialSystem sys)
@@ -42,7 +41,7 @@ namespace CrimeLab.Tutorial
           yield return null;
         Vector3 pos = sys.Camera.WorldToViewportPoint(message.m_location.CurrentClaimant.transform.position);
         bool done = false;
-        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), (Action) (() => done = true));
+        sys.ShowMessage(message.m_message, new Vector2(pos.x, pos.y), () => done = true);
         while (!done)
           yield return null;
       }

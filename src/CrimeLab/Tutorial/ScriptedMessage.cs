@@ -36,8 +36,8 @@ namespace CrimeLab.Tutorial
     {
       get
       {
-        GameObject gameObject = !((Object) this.m_boxCollider != (Object) null) ? (GameObject) null : this.m_boxCollider.CurrentClaimant;
-        return !((Object) gameObject != (Object) null) ? (BoxCollider) null : gameObject.GetComponent<BoxCollider>();
+        GameObject gameObject = this.m_boxCollider == null ? null : this.m_boxCollider.CurrentClaimant;
+        return gameObject == null ? null : gameObject.GetComponent<BoxCollider>();
       }
     }
 
@@ -59,8 +59,8 @@ namespace CrimeLab.Tutorial
 
     public void Start()
     {
-      if ((Object) this.Prefab == (Object) null)
-        throw new System.ApplicationException(string.Format("Prefab must be set on \"{0}\"", (object) this.name));
+      if (this.Prefab == null)
+        throw new System.ApplicationException(string.Format("Prefab must be set on \"{0}\"", this.name));
     }
 
     public enum Continuation

@@ -1,5 +1,4 @@
 using Belviro.Core;
-using System;
 using UnityEngine;
 
 namespace CrimeLab.Tutorial
@@ -16,7 +15,7 @@ namespace CrimeLab.Tutorial
     {
       if (!base.Init())
         return false;
-      this.m_position.WhenResolved((Action<GameObject>) (go =>
+      this.m_position.WhenResolved(go =>
       {
         if (this.m_completed)
           return;
@@ -24,7 +23,7 @@ namespace CrimeLab.Tutorial
         this.m_resolvedPosition = go.transform.localPosition;
         this.m_previousPosition = this.m_resolvedGameObject.transform.localPosition;
         this.m_resolvedGameObject.transform.localPosition = this.m_resolvedPosition;
-      }));
+      });
       return true;
     }
 
