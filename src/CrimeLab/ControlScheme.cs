@@ -1,4 +1,4 @@
-// camera: the kinds of camera control a camera point can ask CameraManager for, one per CameraControlScheme subclass.
+// The kinds of camera control a camera point can ask CameraManager for, one per CameraControlScheme subclass.
 namespace CrimeLab
 {
 	public enum ControlScheme

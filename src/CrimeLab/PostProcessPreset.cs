@@ -1,4 +1,4 @@
-// postprocess: one adjustment of a PostProcessPresetGroup: the setting's name and the offset to blend it to.
+// One adjustment of a PostProcessPresetGroup: the setting's name and the offset to blend it to.
 using System;
 
 namespace CrimeLab

@@ -1,4 +1,4 @@
-// inspector: which behaviour an inspected scene object runs: its scene behaviour or its inspection behaviour.
+// Which behaviour an inspected scene object runs: its scene behaviour or its inspection behaviour.
 namespace CrimeLab.SceneReaction
 {
 	public enum LogicState
