@@ -277,7 +277,7 @@ namespace CrimeLab
 		}
 		protected virtual IEnumerator TweenFOV(float speed)
 		{
-			Camera cam = Camera.main as Camera;
+			Camera cam = Camera.main;
 			float currentFOV = cam.fieldOfView;
 			while (Mathf.Abs(currentFOV -_cameraSettings.m_fov) > .05f)
 			{

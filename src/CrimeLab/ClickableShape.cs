@@ -30,9 +30,7 @@ namespace CrimeLab
 			if(m_followThisObject)
 				m_followedObjectPreviousPosition = m_followThisObject.transform.position;
 
-			var enabled = (m_followThisObject != null);
-
-			if(enabled)
+			if(m_followThisObject != null)
 				StartCoroutine(UpdatePositionCoroutine());
 		}
 

@@ -80,16 +80,16 @@ namespace CrimeLab
 
 		public override bool CanBeAccessedDirectly (CameraPointBehaviour request)
 		{
-			bool flag = base.CanBeAccessedDirectly(request);
-			bool panelFlag = EvidencePanelVisible();
-			return flag && panelFlag;
+			bool accessible = base.CanBeAccessedDirectly(request);
+			bool panelVisible = EvidencePanelVisible();
+			return accessible && panelVisible;
 			
 		}
 
 		public override void AddControlScheme(bool autoControl)
 		{
 			CameraManager cameraMgr = GameSpecificGlobals.GameGlobals.m_cameraManager;
-			CameraControlScheme controlScheme = (CameraControlScheme) cameraMgr.AddControlScheme(ControlScheme.OrbitControl, this);
+			CameraControlScheme controlScheme = cameraMgr.AddControlScheme(ControlScheme.OrbitControl, this);
 
 			// Delay the camera auto-control until we are at the end of the transition.
 			if (!autoControl)

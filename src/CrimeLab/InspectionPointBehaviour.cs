@@ -54,8 +54,7 @@ namespace CrimeLab
 			}
 			foreach(GameObject go in m_objectsWhichContainInteractions)
 			{
-				GameObject gameObject = go;
-				IEnumerable objects = gameObject.GetInterfacesInChildren<IInteraction>();
+				IEnumerable objects = go.GetInterfacesInChildren<IInteraction>();
 				foreach(var obj in objects)
 				{
 					IInteraction i = obj as IInteraction;
@@ -104,7 +103,7 @@ namespace CrimeLab
 		public virtual void AddControlScheme(bool autoControl)
 		{
 			CameraManager cameraMgr = GameSpecificGlobals.GameGlobals.m_cameraManager;
-            CameraControlScheme controlScheme = (CameraControlScheme)cameraMgr.AddControlScheme(ControlScheme.OrbitControl, this);
+            CameraControlScheme controlScheme = cameraMgr.AddControlScheme(ControlScheme.OrbitControl, this);
 			// Delay the camera auto-control until we are at the end of the transition.
 			if (!autoControl)
 			{

@@ -9,8 +9,6 @@ namespace CrimeLab
 
         protected override float Interpret(Dragger.Drag drag)
         {
-            var cam = UICamera.currentCamera;
-
             var from = m_slideAxis.InverseTransformPoint(drag.from);
             var to = m_slideAxis.InverseTransformPoint(drag.to);
 
@@ -46,9 +44,7 @@ namespace CrimeLab
                 delta = to - from;
             }
 
-            var result = delta.x;
-
-            return result;
+            return delta.x;
         }
     }
 }

@@ -98,9 +98,7 @@ namespace CrimeLab.FrontEnd
 		private string GetMonthName(int month)
 		{
 			string format	= string.Format("FrontEnd_SelectGameScreen_Month{0:D2}", month);
-			string text		= EZi18n.Get(format);
-
-			return text;
+			return EZi18n.Get(format);
 		}
 
 

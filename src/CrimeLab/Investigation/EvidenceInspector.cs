@@ -247,8 +247,6 @@ namespace CrimeLab.Investigation
 
         private void OpenObjectInScene()
         {
-            SceneInspectionObject sceneObject = m_currentInspectionObject as SceneInspectionObject;
-
             m_currentInspectionObject.SwitchLogicTo(LogicState.Inspection);
             m_navManager.Pinched += m_evidenceInspectorUI.PinchedToExit;
             m_camera = m_sceneInspectionCamera;

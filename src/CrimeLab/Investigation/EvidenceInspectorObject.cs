@@ -125,8 +125,7 @@ namespace CrimeLab.Investigation
         {
             get
             {
-                HoldInteraction[] children = GetComponentsInChildren<HoldInteraction>();
-                return children;
+                return GetComponentsInChildren<HoldInteraction>();
             }
         }
     }

@@ -33,8 +33,7 @@ namespace CrimeLab.Investigation
 		{
 			get
 			{
-				Evidence[] evidenceArray = GetComponentsInChildren<Evidence>();
-				return evidenceArray;
+				return GetComponentsInChildren<Evidence>();
 			}
 		}
 

@@ -69,7 +69,7 @@ namespace CrimeLab.Lightmapping {
 		
 		IEnumerator<object> GetTogglerInternal(bool to_default) {
 			try {
-				yield return (object)to_default;
+				yield return to_default;
 			}
 			finally {
 				if (to_default) {

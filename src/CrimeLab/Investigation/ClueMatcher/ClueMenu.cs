@@ -219,17 +219,15 @@ namespace CrimeLab.Investigation.ClueMatcher
 
         ClueSlot SlotForClue(Clue c)
         {
-            var slot = m_slots
+            return m_slots
                 .Where(s => s.ClueView != null && s.ClueView.Clue == c)
                 .FirstOrDefault();
-            return slot;
         }
 
         ClueView ViewForClue(Clue c)
         {
             var slot = SlotForClue(c);
-            var view = slot != null ? slot.ClueView : null;
-            return view;
+            return slot != null ? slot.ClueView : null;
         }
     }
 }

@@ -216,8 +216,7 @@ namespace CrimeLab.Investigation.ClueMatcher
         //Look for the question the clue matcher will open
         private static Question SelectClueMatcherQuestion(IEnumerable<ClueDiscoveryToastListener.QueuedEntity> queue)
         {
-            var question = queue.Where(x => x.m_question != null).Select(x => x.m_question).FirstOrDefault();
-            return question;
+            return queue.Where(x => x.m_question != null).Select(x => x.m_question).FirstOrDefault();
         }
 
         private void StartAnim()
