@@ -53,10 +53,10 @@ namespace CrimeLab
 		
 		private bool FireOnToggle()
 		{
-			var val1 = m_currentState != m_previousState;
-			var val2 = (m_currentState.HasValue ^ m_previousState.HasValue);
+			var stateChanged = m_currentState != m_previousState;
+			var hasValueChanged = (m_currentState.HasValue ^ m_previousState.HasValue);
 			
-			return val1 || val2;
+			return stateChanged || hasValueChanged;
 		}
 		
 		private void Update()

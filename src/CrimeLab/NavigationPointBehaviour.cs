@@ -181,15 +181,15 @@ namespace CrimeLab
             if (AccessPoints.Count == 0)
                 return null;
 
-            List<CameraPointBehaviour> path_setP = new List<CameraPointBehaviour>();
-            path_setP.Add(this);
+            List<CameraPointBehaviour> path = new List<CameraPointBehaviour>();
+            path.Add(this);
 
-            FillPathRecursive(currentPoint, this, null, path_setP, 8);
+            FillPathRecursive(currentPoint, this, null, path, 8);
 
-            if (path_setP.Contains(currentPoint))
+            if (path.Contains(currentPoint))
             {
-                path_setP.Remove(currentPoint);
-                return path_setP;
+                path.Remove(currentPoint);
+                return path;
             }
 
             return null;

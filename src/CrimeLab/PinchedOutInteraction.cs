@@ -10,8 +10,8 @@ namespace CrimeLab
 		{
 			m_navManager = GameSpecificGlobals.GameGlobals.m_navigationManager;
 			
-			m_navManager.OnTransition += delegate(bool arg1, CameraPointBehaviour arg2) {
-				if (arg1)
+			m_navManager.OnTransition += delegate(bool pinchedOut, CameraPointBehaviour point) {
+				if (pinchedOut)
 					Fire();
 			};
 		}

@@ -15,7 +15,7 @@ namespace CrimeLab
         [SerializeField]
         PostProSetting Radius = new PostProSetting("VignetteRadius", 0f, 0f, 2f);
 
-        public override void Execute(PostProcessStage injector, Material material)
+        public override void Execute(PostProcessStage stage, Material material)
         {
             if (Switch.Value > 0.01f)
             {

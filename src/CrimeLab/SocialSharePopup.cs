@@ -50,18 +50,18 @@ namespace CrimeLab
                 return null;
             }
 
-            GameObject ratingPopupPrefabInstance = (GameObject)Instantiate(socialSharePopupPrefab);
+            GameObject socialSharePopupPrefabInstance = (GameObject)Instantiate(socialSharePopupPrefab);
 
-            ratingPopupPrefabInstance.transform.parent = parentTransform;
+            socialSharePopupPrefabInstance.transform.parent = parentTransform;
 
-            ratingPopupPrefabInstance.transform.localPosition = Vector3.zero;
-            ratingPopupPrefabInstance.transform.localScale = Vector3.one;
+            socialSharePopupPrefabInstance.transform.localPosition = Vector3.zero;
+            socialSharePopupPrefabInstance.transform.localScale = Vector3.one;
 
-            SocialSharePopup ratingPopup = ratingPopupPrefabInstance.GetComponent<SocialSharePopup>();
+            SocialSharePopup socialSharePopup = socialSharePopupPrefabInstance.GetComponent<SocialSharePopup>();
 
-            ratingPopupPrefabInstance.SetActive(true);
+            socialSharePopupPrefabInstance.SetActive(true);
 
-            return ratingPopup;
+            return socialSharePopup;
         }
 
         public static bool IsAvailable<U>() 

@@ -138,8 +138,8 @@ namespace CrimeLab.Investigation.ClueMatcher
 		void OnIconClick(DeductionMapQuestionIcon icon)
 		{
 			var q = icon != null ? icon.Question : null;
-			var answered = q != null && !q.IsRaised;
-			if (answered) return;
+			var notRaised = q != null && !q.IsRaised;
+			if (notRaised) return;
 			
 			if (icon == null || icon != m_currentSelection)
 			{
@@ -177,10 +177,10 @@ namespace CrimeLab.Investigation.ClueMatcher
                 return;
             }
 
-            var go = (Instantiate(prefab)) as DeductionMapConnectingLine; 
-            go.transform.parent = transform; 
-            go.transform.localScale = Vector3.one; 
-            go.Setup(a.transform, b.transform);
+            var line = Instantiate(prefab) as DeductionMapConnectingLine; 
+            line.transform.parent = transform; 
+            line.transform.localScale = Vector3.one; 
+            line.Setup(a.transform, b.transform);
         }
 	}
 }

@@ -143,21 +143,21 @@ namespace CrimeLab.Investigation.ClueMatcher
         /// </summary>
         private void CreateSlot(Question q)
         {
-            QuestionClueSlot slotPrefab = Instantiate(m_questionClueSlotPrefab) as QuestionClueSlot;
-            slotPrefab.Setup(q);
-            m_questionClueSlots.Add(slotPrefab);
+            QuestionClueSlot questionSlot = Instantiate(m_questionClueSlotPrefab) as QuestionClueSlot;
+            questionSlot.Setup(q);
+            m_questionClueSlots.Add(questionSlot);
 
-            UIWidget widget = slotPrefab.GetComponent<UIWidget>();
+            UIWidget widget = questionSlot.GetComponent<UIWidget>();
             widget.SetDimensions(this.GetComponent<UIWidget>().width, widget.height);
 
             //Make the slot a child of the content panel, which will parent it to the scroll view
-            Transform trans = slotPrefab.transform;
+            Transform trans = questionSlot.transform;
             trans.parent = m_contents.transform;
             trans.localScale = Vector3.one;
             trans.localPosition = Vector3.zero;
 
             //Listen for the ClueView being dropped onto it
-            ClueSlot slot = slotPrefab.ClueSlot;
+            ClueSlot slot = questionSlot.ClueSlot;
             slot.ClueDropped += (Clue c) => OnSlotReceiveClue(slot, c);
             m_slots.Add(slot);
         }
