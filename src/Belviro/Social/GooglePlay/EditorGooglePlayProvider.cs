@@ -28,8 +28,7 @@ namespace Belviro.Social.GooglePlay
         {
             get
             {
-                bool loggedIn = m_isLoggedIn;
-                return loggedIn;
+                return m_isLoggedIn;
             }
         }
 

@@ -40,7 +40,7 @@ namespace Belviro.Social.GooglePlay
 
     public override bool IsLoggedIn
     {
-      get { bool isLoggedIn = false; return isLoggedIn; }
+      get { return false; }
     }
 
     public override string UserId
@@ -202,8 +202,7 @@ namespace Belviro.Social.GooglePlay
         }
       }
 
-      String recipientListAsJSON = (String) JSONSerialiserAlternative.AsString<List<Recipient>>(recipients);      
-      return recipientListAsJSON;
+      return JSONSerialiserAlternative.AsString<List<Recipient>>(recipients);
     }
 
     public string GetSelf_AsJSON()
@@ -211,8 +210,7 @@ namespace Belviro.Social.GooglePlay
       List<Recipient> recipients = new List<Recipient>();
       recipients.Add(new Recipient() { m_GooglePlusID = UserId, m_DisplayName = Username });
 
-      String recipientListAsJSON = (String)JSONSerialiserAlternative.AsString<List<Recipient>>(recipients);
-      return recipientListAsJSON;
+      return JSONSerialiserAlternative.AsString<List<Recipient>>(recipients);
     }
 
     public string GetRecipients_AsJSON()
@@ -226,8 +224,7 @@ namespace Belviro.Social.GooglePlay
 
       if (recipients.Count > 0)
       {
-        String recipientListAsJSON = (String)JSONSerialiserAlternative.AsString<List<Recipient>>(recipients);
-        return recipientListAsJSON;
+        return JSONSerialiserAlternative.AsString<List<Recipient>>(recipients);
       }
 
       return string.Empty;

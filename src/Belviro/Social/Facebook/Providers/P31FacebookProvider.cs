@@ -343,7 +343,6 @@ namespace Belviro.Social.Facebook.Providers
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             ApplicationSettings applicationSettings = SingletonManager.Get<ApplicationSettingsBehaviour>().ApplicationSettings;
-            string fullLinkUrl = applicationSettings.FacebookSettings.LinkUrl;
             string shortLinkUrl = applicationSettings.FacebookSettings.ShortLinkUrl;
             parameters.Add("link", shortLinkUrl);
             parameters.Add("name", applicationSettings.productName);
